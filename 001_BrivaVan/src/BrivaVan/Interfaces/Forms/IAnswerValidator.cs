@@ -1,0 +1,11 @@
+namespace BrivaVan.Interfaces.Forms
+{
+    public interface IAnswerValidator
+    {
+        /// <summary>
+        /// The old value is passed so that validity may depend on the change made.
+        /// </summary>
+        bool IsValid(object oldValue, object value, object answerConfig);
+        bool IsDirty(object oldValue, object newValue);
+    }
+}

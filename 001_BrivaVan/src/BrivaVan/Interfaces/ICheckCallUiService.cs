@@ -1,0 +1,9 @@
+using BrivaVan.Models;
+
+namespace BrivaVan.Interfaces
+{
+    public interface ICheckCallUiService
+    {
+        CheckCallUiInfo GetCheckCallUiInfo();
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrivaVan.Interfaces
+{
+    public interface IDeviceInfo
+    {
+        string GetModel();
+        string GetManufacturer();
+        string GetOsVersion();
+        string GetOsName();
+        string GetSystemVersion();
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrivaVan.Interfaces
+{
+    public interface IFileHelper
+    {
+        string GetLocalFilePath(string filename);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace BrivaVan.Interfaces
+{
+    public interface IMediaService
+    {
+        Task<bool> GetCameraPermission();
+        /// <summary>
+        /// Returns the photo path along with a success flag.
+        /// </summary>
+        Task<(string, bool)> TakePhoto(StoreCameraMediaOptions options, string directoryName);
+        Task<string> TakeVideo();
+    }
+}

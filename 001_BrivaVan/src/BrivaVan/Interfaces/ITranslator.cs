@@ -1,0 +1,10 @@
+namespace BrivaVan.Interfaces
+{
+    public interface ITranslator
+    {
+        /// <summary>
+        /// Looks up translated text by key.
+        /// </summary>
+        string GetValue(string key);
+    }
+}

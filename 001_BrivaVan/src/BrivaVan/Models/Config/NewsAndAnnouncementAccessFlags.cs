@@ -1,0 +1,13 @@
+using System;
+
+namespace BrivaVan.Models.Config
+{
+    [Flags]
+    public enum NewsAndAnnouncementAccessFlags
+    {
+        /// <summary>
+        /// A single bit for news and announcements.
+        /// </summary>
+        Component = 1
+    }
+}

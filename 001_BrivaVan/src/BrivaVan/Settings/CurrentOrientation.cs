@@ -1,0 +1,12 @@
+namespace BrivaVan.Settings
+{
+    public enum CurrentOrientation
+    {
+        LandScapeLeft = 0,
+        /// <summary>
+        /// Portait is spelled this way in code; keep the name as it is.
+        /// </summary>
+        Portait = 1,
+        LandScapeRight = 2
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrivaVan.Views
+{
+	[XamlFilePath("Views\\AuditsListPage.xaml")]
+	public partial class AuditsListPage : ContentPage
+	{
+		public AuditsListPage()
+		{
+			// InitializeComponent builds the page from its XAML; nothing else happens here.
+			InitializeComponent();
+		}
+	}
+}

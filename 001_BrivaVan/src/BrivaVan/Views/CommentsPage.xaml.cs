@@ -1,0 +1,21 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrivaVan.Views
+{
+	[XamlFilePath("Views\\CommentsPage.xaml")]
+	public partial class CommentsPage : ContentPage
+	{
+		public CommentsPage()
+		{
+			InitializeComponent();
+		}
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // Focuses the editor on every appearance so typing can start straight away.
+            CustomEditor.Focus();
+        }
+    }
+}

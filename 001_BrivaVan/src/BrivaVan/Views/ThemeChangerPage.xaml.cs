@@ -1,0 +1,20 @@
+using BrivaVan.CustomControls;
+using BrivaVan.Models.App;
+using BrivaVan.Models.Sync;
+using BrivaVan.Services;
+using BrivaVan.ViewModels;
+using BrivaVan.ViewModels.Base;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrivaVan.Views
+{
+    public partial class ThemeChangerPage : ContentPage
+    {
+        public ThemeChangerPage()
+        {
+            // Builds the XAML-declared layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
