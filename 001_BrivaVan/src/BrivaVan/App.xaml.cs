@@ -115,6 +115,16 @@ namespace BrivaVan
         private int _reAttemptSyncDelayMilliseconds;
 
         /// <summary>
+        /// Registers the app's services and the pages it navigates to by name.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            ContainerRegistrations.RegisterServices(containerRegistry);
+            ContainerRegistrations.RegisterPages(containerRegistry);
+            containerRegistry.RegisterForNavigation<RootPage>();
+        }
+
+        /// <summary>
         /// Called when [initialized].
         /// </summary>
         protected override async void OnInitialized()

@@ -47,6 +47,16 @@ namespace BrivaVan
         {
         }
 
+        /// <summary>
+        /// Registers the app's services and the pages it navigates to by name.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            ContainerRegistrations.RegisterServices(containerRegistry);
+            ContainerRegistrations.RegisterPages(containerRegistry);
+            containerRegistry.RegisterForNavigation<RootPage>();
+        }
+
         protected override async void OnInitialized()
         {
             InitializeComponent();
@@ -131,8 +141,8 @@ namespace BrivaVan
                 INetworkManager networkManager = Container.Resolve<INetworkManager>();
 
                 networkManager.AttemptBackgroundSync(configurationManager, _applicationProperties,
-                    isOnInitStartUp: false,
-                    networkConnectionRestored: true
+                    showToast: false,
+                    checkForNetworkAccess: true
                 );
             }
         }
@@ -226,8 +236,8 @@ namespace BrivaVan
                 if (onStart) await RunDataRetentionWorkflow(); //it is entirely possible that user can be logged in and not use app for more than authToken expiration date. So clear them.
 
                 networkManager.AttemptBackgroundSync(configManager, _applicationProperties,
-                    isOnInitStartUp: false,
-                    networkConnectionRestored: true
+                    showToast: false,
+                    checkForNetworkAccess: true
                 );
             }
 
@@ -276,8 +286,8 @@ namespace BrivaVan
                         // it in UpdateAppProperties.
                         _applicationProperties.SaveProperty("MustSync", true, isFlushRequired: true);
                         Container.Resolve<INetworkManager>().AttemptBackgroundSync(configurationManager, _applicationProperties,
-                            isOnInitStartUp: true,
-                            networkConnectionRestored: true
+                            showToast: true,
+                            checkForNetworkAccess: true
                         );
                     }
                 }

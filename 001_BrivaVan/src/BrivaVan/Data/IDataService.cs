@@ -3,7 +3,6 @@ using BrivaVan.Models.Forms.UI;
 using System;
 using System.Collections.Generic;
 using BrivaVan.Models.NonSync;
-using BrivaVan.Models.ZeeForms;
 using BrivaVan.Settings;
 using BrivaVan.Models.Sync;
 

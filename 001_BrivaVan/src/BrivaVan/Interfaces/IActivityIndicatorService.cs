@@ -5,6 +5,6 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// isRunning shows or hides the indicator; message is optional.
         /// </summary>
-        void ShowLoading(bool isRunning, string message = null);
+        void ShowLoading(bool isRunning = true, string message = null);
     }
 }

@@ -9,16 +9,17 @@ namespace BrivaVan.Interfaces
     public interface IApplicationProperties
     {
         /// <summary>
-        /// saveImmediately false defers the write until SaveAllProperties.
+        /// isFlushRequired false defers the write until SaveAllProperties.
         /// </summary>
-        void SaveProperty(string key, object value, bool saveImmediately = true);
+        void SaveProperty(string key, object value, bool isFlushRequired = true);
         object GetValueForKey(string key);
         /// <summary>
-        /// Saves and returns defaultValueToSave when the key is missing.
+        /// Saves and returns defaultValue when the key is missing.
         /// </summary>
-        object GetValueForKeyWithDefault(string key, object defaultValueToSave, bool saveImmediately = true);
+        object GetValueForKeyWithDefault(string key, object defaultValue, bool isFlushRequired = true);
         bool ContainsKey(string key);
         void Delete(string key);
         void SaveAllProperties();
+        string GetDeviceId();
     }
 }

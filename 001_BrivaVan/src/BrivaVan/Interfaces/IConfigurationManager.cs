@@ -81,6 +81,6 @@ namespace BrivaVan.Interfaces
         string GetCurrentAppPath(bool UseCacheDatabase = false);
 
         void ResetPreviousZumeroCredentials();
-        (string, string, string) GetSiteSwitchInfo(string zumeroUser);
+        (string databasePath, string siteId, string zumeroPassword) GetSiteSwitchInfo(string zumeroUser);
     }
 }

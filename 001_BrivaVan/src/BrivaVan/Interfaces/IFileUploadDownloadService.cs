@@ -53,6 +53,6 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// Uploads one photo keyed by submission, form, section and field.
         /// </summary>
-        Task<OperationDetail> UploadFormPhoto(Guid submissionId, Guid publishedId, int sectionId, int fieldId, byte[] imageBytes);
+        Task<OperationDetail> UploadFormPhoto(Guid submissionId, Guid publishedId, int sectionId, int questionId, byte[] photoImage);
     }
 }

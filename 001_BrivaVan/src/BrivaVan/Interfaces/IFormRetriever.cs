@@ -18,8 +18,8 @@ namespace BrivaVan.Interfaces
         /// Returns the items together with the operation outcome and load state, so callers can
         /// tell a failure from an empty list.
         /// </summary>
-        Task<(IList<FormItem>, OperationDetail, FormRetriever.FormLoadState)> RetrieveFormItemsForUserContext(string languageCode = null, IList<FormItem> formItems = null);
-        (bool, IList<FormItem>) PartiallyPopulateForms(IList<FormItem> forms);
+        Task<(IList<FormItem> formItems, OperationDetail retrievalOpDtl, FormRetriever.FormLoadState loadState)> RetrieveFormItemsForUserContext(string languageCode = null, IList<FormItem> formItems = null);
+        (bool isAnyFormLoadError, IList<FormItem> formItems) PartiallyPopulateForms(IList<FormItem> forms);
         FormRetriever.FormLoadState PopulateForm(FormItem form, bool deepPopulation = false);
         IList<FormItem> GetFormItems(int employeeId, int dutyId, DataService.FormTypeQuery typeQuery = DataService.FormTypeQuery.AdhocFormQuery, int incidentTypeId = 0);
         string FormSubmissionToJson(IFormSchemaSubmission formSchemaSubmission);

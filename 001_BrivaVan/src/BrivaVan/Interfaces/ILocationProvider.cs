@@ -11,7 +11,7 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// The timeout is given in seconds and defaults to 30.
         /// </summary>
-        Task<(GPSData, OperationDetail)> GetLocationAsync(int seconds = 30);
+        Task<(GPSData gpsData, OperationDetail operationDetail)> GetLocationAsync(int seconds = 30);
         void ShowOnTheMap(string address);
         /// <summary>
         /// Reports problems such as disabled location through an OperationDetail rather than by

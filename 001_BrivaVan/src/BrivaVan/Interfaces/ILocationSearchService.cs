@@ -15,6 +15,6 @@ namespace BrivaVan.Interfaces
         /// Returns the chain of locations that leads to the given one.
         /// </summary>
         IList<SiteLocation> GetLocationPathOfThisLocation(SiteLocation location, IList<SiteLocation> allSiteLocations);
-        (string, string) GetLocationNameAndPath(string siteId, Guid locationId);
+        (string pagetTitle, string fullPath) GetLocationNameAndPath(string siteId, Guid locationId);
     }
 }

@@ -9,7 +9,7 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// Returns the photo path along with a success flag.
         /// </summary>
-        Task<(string, bool)> TakePhoto(StoreCameraMediaOptions options, string directoryName);
+        Task<(string Filename, bool StorageError)> TakePhoto(StoreCameraMediaOptions options, string directoryName);
         Task<string> TakeVideo();
     }
 }

@@ -9,6 +9,6 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// Builds a book-on, check-call or SOS punch; a failure is reported in the OperationDetail.
         /// </summary>
-        Task<(IRequest, OperationDetail)> CreatePunchRequestDataAsync(string sin, string pin, RequestType requestType, bool isLogin = false, bool isNFCScan = false);
+        Task<(IRequest requestData, OperationDetail operationDetail)> CreatePunchRequestDataAsync(string sin, string pin, RequestType requestType, bool isLogin = false, bool isNFCScan = false);
     }
 }

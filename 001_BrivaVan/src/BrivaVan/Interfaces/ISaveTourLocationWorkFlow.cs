@@ -16,10 +16,10 @@ namespace BrivaVan.Interfaces
         /// <summary>
         /// A failure reason id is nullable; it is expected only when a location was not visited.
         /// </summary>
-        Task<OperationResult> Execute(GPSData gpsData, IList<TourLocation> locationsNotVisited, bool isVisited, string comment, bool tagScanned, int? failureReasonId, IList<PhotoItem> photosList, FormItem formItem = null);
+        Task<OperationResult> Execute(GPSData gpsData, IList<TourLocation> locationsNotVisited, bool checkTagInfo, string comment, bool checkTagType, int? failureReasonId, IList<PhotoItem> photosList = null, FormItem formItem = null);
         /// <summary>
         /// Saves the log for a single location; touch-and-go tours are flagged separately.
         /// </summary>
-        Task<OperationResult> LocationLogSaveWorkFlow(GPSData gpsData, TourLocation _tourLocation, bool IsVisited, string _comments, bool _tagScanned, TourLocationFailureReasons SelectedFailureReason, ObservableCollection<PhotoItem> _photosList, bool IsTouchAndGoTour = false, FormItem formItem = null);
+        Task<OperationResult> LocationLogSaveWorkFlow(GPSData gpsData, TourLocation tourLocation, bool tagVisited, string comments, bool _tagScanned = true, TourLocationFailureReasons SelectedFailureReason = null, ObservableCollection<PhotoItem> _photosList = null, bool IsTouchAndGoTour = false, FormItem formItem = null);
     }
 }

@@ -11,6 +11,11 @@ namespace BrivaVan.Models
         Http = 3,
         JsonResponse = 4,
         SystemException = 5,
-        Zumero = 6
+        Zumero = 6,
+        None = Notset,
+        WebClient = 7,
+        WebServer = 8,
+        AppClient = 9,
+        WindowsService = 10
     }
 }

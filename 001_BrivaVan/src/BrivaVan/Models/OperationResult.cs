@@ -82,7 +82,7 @@ namespace BrivaVan.Models
                 case "/clockin/1.0/tourtoken?databaseid=":
                     responseObject = jsonManager.DeserializeFromJson<TokenResponseData>(RawContent);
                     break;
-                case "https://login.microsoftonline.com/your-tenant.onmicrosoft.com/oauth2/token?api-version=1.0":
+                case Constants.OAuthUrl:
                     responseObject = jsonManager.DeserializeFromJson<OAuthResponseData>(RawContent);
                     break;
                 case "/clockin/1.0/login":

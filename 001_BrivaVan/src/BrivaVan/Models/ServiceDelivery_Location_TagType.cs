@@ -3,7 +3,6 @@ namespace BrivaVan.Models
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using SQLite;
-    using BrivaVan.Common;
 
     /// <summary>
     /// A lookup of tag types for locations. TagType may be null and then prints as empty.

@@ -4,7 +4,6 @@ namespace BrivaVan.Models
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using SQLite;
-    using BrivaVan.Common;
 
     /// <summary>
     /// A service profile with a name, a description, flags and an optional heartbeat occurrence.

@@ -3,7 +3,6 @@ namespace BrivaVan.Models
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using SQLite;
-    using BrivaVan.Common;
     using System;
 
     /// <summary>

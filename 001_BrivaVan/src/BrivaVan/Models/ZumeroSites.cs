@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text;
 using SQLite;
-using BrivaVan.Helpers.Converters;
 using BrivaVan.Interfaces;
 using Xamarin.Forms;
 

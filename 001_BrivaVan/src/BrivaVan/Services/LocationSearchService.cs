@@ -4,7 +4,7 @@ using System.Linq;
 using BrivaVan.Data;
 using BrivaVan.Interfaces;
 using BrivaVan.Models.Sync;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.Services
 {

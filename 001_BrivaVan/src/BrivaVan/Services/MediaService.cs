@@ -72,7 +72,7 @@ namespace BrivaVan.Services
         /// means nothing was saved: options were null, a capture was already running, or the
         /// capture threw.
         /// </summary>
-        public async Task<(string PhotoPath, bool StorageError)> TakePhoto(StoreCameraMediaOptions options, string directoryName)
+        public async Task<(string Filename, bool StorageError)> TakePhoto(StoreCameraMediaOptions options, string directoryName)
         {
             await CrossMedia.Current.Initialize();
             // The tapped check comes before any permission prompt, so a double tap never stacks

@@ -5,7 +5,7 @@ using BrivaVan.Interfaces.Forms;
 using System.Threading.Tasks;
 using BrivaVan.Settings;
 using BrivaVan.Data;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.Services
 {

@@ -1,11 +1,10 @@
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrivaVan.Data;
 using BrivaVan.Interfaces;
 using BrivaVan.Models.NonSync;
-using BrivaVan.Repositories;
 using Unity;
 using BrivaVan.Models.Sync;
 using BrivaVan.Settings;

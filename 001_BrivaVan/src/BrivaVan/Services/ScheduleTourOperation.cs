@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BrivaVan.Data;
 using BrivaVan.Interfaces;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.Services
 {

@@ -6,6 +6,7 @@ namespace BrivaVan.Settings
         /// EmployeeApp is 0 and so is the default.
         /// </summary>
         EmployeeApp = 0,
-        ManagerApp = 1
+        ManagerApp = 1,
+        Staff = EmployeeApp
     }
 }

@@ -864,5 +864,13 @@ namespace BrivaVan.Settings
         /// </summary>
         public static System.DateTime MINDATE_ONE_DAY = System.DateTime.MinValue.AddDays(1);
         public static int EIGHT_HOURS = 8;
+
+        public static class ObnedorConstants
+        {
+            public static class Config
+            {
+                public const string IsRegistered = IS_REGISTERED;
+            }
+        }
     }
 }

@@ -7,6 +7,7 @@ namespace BrivaVan.Settings
         /// Portait is spelled this way in code; keep the name as it is.
         /// </summary>
         Portait = 1,
+        Portrait = Portait,
         LandScapeRight = 2
     }
 }

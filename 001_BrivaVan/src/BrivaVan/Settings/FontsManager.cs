@@ -21,7 +21,7 @@ namespace BrivaVan.Settings
                 { "Nobile", FontFamilyNameNobile },
                 { "OpenSans", FontFamilyNameOpenSans },
                 { "SourceSans", FontFamilyNameSourceSans },
-                { "BeltarixIcons", FontFamilyNameBeltarixIcons },
+                { "InnoIcons", FontFamilyNameBeltarixIcons },
             };
 
         /// <summary>

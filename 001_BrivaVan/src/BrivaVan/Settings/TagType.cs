@@ -6,6 +6,8 @@ namespace BrivaVan.Settings
         /// Starts at 1, so 0 is not a valid tag type.
         /// </summary>
         Nfc = 1,
-        Qr = 2
+        Qr = 2,
+        NFC = Nfc,
+        QR = Qr
     }
 }

@@ -10,6 +10,7 @@ namespace BrivaVan.Settings
         Paused = 2,
         Resumed = 3,
         Completed = 4,
-        Incomplete = 5
+        Incomplete = 5,
+        Waiting = NotStarted
     }
 }

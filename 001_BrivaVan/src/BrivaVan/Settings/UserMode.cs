@@ -7,6 +7,7 @@ namespace BrivaVan.Settings
         /// </summary>
         Single = 0,
         Multi = 1,
-        Shared = 2
+        Shared = 2,
+        Normal = Single
     }
 }

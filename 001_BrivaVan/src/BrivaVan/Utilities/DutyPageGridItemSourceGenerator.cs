@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrivaVan.Data;
-using BrivaVan.Data.DataService;
+using static BrivaVan.Data.DataService;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Settings;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 namespace BrivaVan.Utilities
@@ -106,7 +106,7 @@ namespace BrivaVan.Utilities
                 {
                     DataItems = availableForms.OfType<object>().ToList(),
                     Type = ServiceType.Form,
-                    ExistingIncidentsCount = availableForms.Count(form => form.Status < FormStatus.Complete && form.Status > FormStatus.NotStarted),
+                    ExistingIncidentsCount = availableForms.Count(form => form.Status < FormState.Completed && form.Status > FormState.NotStarted),
                     Icon = "icon-stack-list",
                     Name = _translator.GetValue("Forms")
                 };

@@ -11,7 +11,7 @@ using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.Sync;
 using BrivaVan.Settings;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 using Plugin.Permissions.Abstractions;
 

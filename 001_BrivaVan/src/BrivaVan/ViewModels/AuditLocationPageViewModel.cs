@@ -15,7 +15,7 @@ using BrivaVan.Models.Sync;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 using BrivaVan.Wrapper;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 

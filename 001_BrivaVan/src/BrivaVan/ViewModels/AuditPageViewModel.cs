@@ -16,7 +16,7 @@ using BrivaVan.Services;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 using BrivaVan.Wrapper;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 namespace BrivaVan.ViewModels
@@ -993,11 +993,11 @@ namespace BrivaVan.ViewModels
 
             if (selectedTour.StateId == (int)TourState.Started)
             {
-                selectedTour.StartDate = DateTime.UtcNow.AddSeconds(_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
+                selectedTour.StartDate = DateTime.UtcNow.AddSeconds((double)_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
             }
             else if (selectedTour.StateId == (int)TourState.Completed)
             {
-                selectedTour.EndDate = DateTime.UtcNow.AddSeconds(_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
+                selectedTour.EndDate = DateTime.UtcNow.AddSeconds((double)_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
             }
 
             var serviceDeliveryTour = new ServiceDelivery_Tour()

@@ -9,16 +9,13 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Utilities;
-using BrivaVan.ViewModels.Base;
 using BrivaVan.Data;
 using System.Linq;
 using BrivaVan.Interfaces;
-using BrivaVan.Helpers;
 using BrivaVan.Models.Sync;
 using BrivaVan.Models;
-using BrivaVan.Models.Base;
 using Plugin.Multilingual.Abstractions;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.ViewModels
 {
@@ -323,7 +320,7 @@ namespace BrivaVan.ViewModels
                 // When the multilingual service or its culture is null, the language code passed
                 // on is null.
                 var languageCode = _multilingual?.CurrentCultureInfo?.TwoLetterISOLanguageName;
-                var (_, retrieveFormsResult) = await _formRetriever.RetrieveFormItemsForUserContext(languageCode, formItems);
+                var (_, retrieveFormsResult, _) = await _formRetriever.RetrieveFormItemsForUserContext(languageCode, formItems);
                 // A failed download shows a warning toast for 6000 and the list stays usable. Only
                 // OperationCanceledException is caught here. Other exceptions propagate to the
                 // async void caller.

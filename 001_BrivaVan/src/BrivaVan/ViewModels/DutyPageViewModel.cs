@@ -64,7 +64,7 @@ namespace BrivaVan.ViewModels
         private string _syncButtonBackgroundColor = "#C4C0C0";  
 
         //Live Constructor
-        [Unity.Attributes.InjectionConstructor]
+        [Unity.InjectionConstructor]
         public DutyPageViewModel(INavigationService navigationService,
             IDutyPageGridItemSourceGenerator dutyPageGridItemSourceGenerator, ICheckCallUiService checkCallUiService,
             IAlertService alertService, ILoggingService loggingService, IActivityIndicatorService activityIndicatorService,
@@ -429,7 +429,7 @@ namespace BrivaVan.ViewModels
         private void SetInitialSyncButton()
         {
             var currentSyncStatus = ((App)Application.Current).CurrentSyncStatus;
-            if (currentSyncStatus == ApplicationSyncStatus.SyncRunningStatus.SyncRunning)
+            if (currentSyncStatus == SyncStatus.InProgress)
             {
                 IsSyncButtonEnabled = false;
                 SyncButtonBackgroundColor = "#C4C0C0";

@@ -5,7 +5,7 @@ using Prism.Navigation;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Settings;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 using Prism.Commands;
 using BrivaVan.Features;

@@ -10,7 +10,7 @@ using BrivaVan.Features.Form;
 using BrivaVan.Interfaces;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Utilities;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.ViewModels
 {

@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrivaVan.Extentions;
 using BrivaVan.Features.Duty;
 using BrivaVan.Features.EmployeePortal;
 using BrivaVan.Features.SearchForWork;
@@ -17,7 +16,7 @@ using BrivaVan.Models.WebService;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 using BrivaVan.Views;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 namespace BrivaVan.ViewModels

@@ -22,9 +22,8 @@ using BrivaVan.Models.Sync;
 using BrivaVan.Models.WebService;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
-using BrivaVan.Data.DataServices.ServiceDelivery;
 using System.ComponentModel;
 
 namespace BrivaVan.ViewModels

@@ -44,7 +44,7 @@ namespace BrivaVan.ViewModels
         /// Xamarin.Forms DependencyService. The other constructor receives the data service
         /// directly.
         /// </summary>
-        [Unity.Attributes.InjectionConstructor]
+        [Unity.InjectionConstructor]
         public IncidentsListPageViewModel(INavigationService navigationService,
                                           IAlertService alertService,
                                           IActivityIndicatorService activityIndicatorService,

@@ -38,6 +38,7 @@ namespace BrivaVan.ViewModels
         private List<ToolbarItem> _toolBarItems;
         private DelegateCommand _navigateToAboutPageCommand;
         private string _pin;
+        private Color _pinTextColor, _pinPlaceHolderColor;
         private UserMode _appUserMode;
         private DelegateCommand _textChangedCommand;
         private DelegateCommand _loginCommand;

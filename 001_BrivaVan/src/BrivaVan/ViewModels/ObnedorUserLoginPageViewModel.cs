@@ -31,7 +31,7 @@ namespace BrivaVan.ViewModels
         private readonly IFeatureBaseWorkflow _featureBaseWorkflow;
         private readonly IAppConfigWorkflow _appConfigWorkflow;
         private readonly INavigationService _navigationService;
-        private readonly ICredentials _credentials;
+        private readonly Interfaces.ICredentials _credentials;
         private readonly IOperatingSystemMethods _operatingSystemMethods;
         private readonly IXamarinFormsDeviceWrapper _device;
 
@@ -54,7 +54,7 @@ namespace BrivaVan.ViewModels
             IApplicationProperties applicationProperties,
             IFeatureBaseWorkflow featureBaseWorkflow,
             IAppConfigWorkflow appConfigWorkflow,
-            ICredentials credentials,
+            Interfaces.ICredentials credentials,
             INavigationService navigationService,
             IOperatingSystemMethods operatingSystemMethods,
             IXamarinFormsDeviceWrapper device)
@@ -211,6 +211,7 @@ namespace BrivaVan.ViewModels
         }
 
         private string _username;
+        private Color _usernameTextColor, _usernamePlaceHolderColor, _passwordTextcolor, _passwordPlaceHolderColor;
 
         public string Username
         {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using CarouselView.FormsPlugin.Abstractions;
 using Caltemex.Obnedor.DomainObject.FormsSchema;
-using Caltemex.Obnedor.DomainObject.Location;
 using Prism.AppModel;
 using Prism.Mvvm;
 using Prism.Navigation;
@@ -18,27 +17,16 @@ using BrivaVan.CustomControls;
 using BrivaVan.Data;
 using BrivaVan.Features.Form;
 using BrivaVan.Features.Form.Answer;
-using BrivaVan.Features.Form.Serializer;
-using BrivaVan.Frameworks.Core.Utility.Serializer;
-using BrivaVan.Frameworks.Domain.Service;
 using BrivaVan.Interfaces;
 using BrivaVan.Interfaces.Forms;
 using BrivaVan.Models;
 using BrivaVan.Models.Forms.UI;
-using BrivaVan.Resx;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 using BrivaVan.Utilities.Forms;
-using BrivaVan.Utilities.IO;
 using BrivaVan.Views;
-using BrivaVan.Views.Forms;
-using Configuration = BrivaVan.Frameworks.Domain.Service.Configuration;
-using Caltemex.Obnedor.DomainObject.FormsSchema.QuestionConfigurations;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using BrivaVan.Accessors.Toasts;
-using BrivaVan.Features.Form.Submission;
-using BrivaVan.Features.Network;
 
 namespace BrivaVan.ViewModels
 {
@@ -2374,6 +2362,16 @@ namespace BrivaVan.ViewModels
             var items = CreateSelectionItemList(selectionConfig);
             ListItems = new ObservableCollection<ListItem>(items);
             SetSelectedItemsInList();
+        }
+
+        /// <summary>
+        /// Ticks the choices of the saved answer: a string array as answered here, or a JSON array
+        /// when the answer was read back from the cached submission.
+        /// </summary>
+        private void SetSelectedItemsInList()
+        {
+            var submissionValue = (SelectedQuestion?.SubmissionValue as IEnumerable<object>)?.Select(value => value.ToString()).ToArray();
+            StyleEachItem(submissionValue);
         }
 
         private void StyleEachItem(string[] submissionValue)

@@ -38,6 +38,7 @@ namespace BrivaVan.ViewModels
         private string _obnedorCode;
         private string _password;
         private string _username;
+        private Color _obnedorCodeTextColor, _obnedorCodePlaceHolderColor, _passwordTextcolor, _passwordPlaceHolderColor, _usernameTextColor, _usernamePlaceHolderColor;
         private bool _alreadyHandlingTap;
         private bool _needsToRegister;
         private DelegateCommand<ItemTappedEventArgs> _authenicateCommand;

@@ -10,7 +10,6 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
-using BrivaVan.Constants;
 using BrivaVan.CustomControls;
 using BrivaVan.Features;
 using BrivaVan.Interfaces;
@@ -22,7 +21,6 @@ using BrivaVan.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using IActivityIndicatorService = BrivaVan.Interfaces.IActivityIndicatorService;
-using IApplicationInfo = BrivaVan.Interfaces.IApplicationInfo;
 using IConfigurationManager = BrivaVan.Interfaces.IConfigurationManager;
 using ILoggingService = BrivaVan.Interfaces.ILoggingService;
 using ITranslator = BrivaVan.Interfaces.ITranslator;
@@ -63,6 +61,7 @@ namespace BrivaVan.ViewModels
         private bool _pinEntryVisibility;
         private string _obnedorCode;
         private string _pin;
+        private Color _obnedorCodeTextColor, _obnedorCodePlaceHolderColor, _pinTextColor, _pinPlaceHolderColor;
         private DelegateCommand<ItemTappedEventArgs> _textChangedCommand;
         public string Title
         {
@@ -273,12 +272,12 @@ namespace BrivaVan.ViewModels
                     // alert 640. Any other nonzero code shows its own error info.
                     if (result1.ErrorCode != 120 && result1.ErrorCode != 0)
                     {
-                        _ = await _alertService.DisplayAlertUsingErrorInfo(result1);
+                        await _alertService.DisplayAlertUsingErrorInfo(result1);
                     }
                     else if (result.OperationDetail.ErrorCode != 80)
                     {
                         _loggingService.Debug($"Registration failed. Because {result1.ErrorCode} : {result1.ErrorMsg}");
-                        _ = await _alertService.DisplayAlertForCode(640);
+                        await _alertService.DisplayAlertForCode(640);
                     }
                 }
 
@@ -290,7 +289,7 @@ namespace BrivaVan.ViewModels
                 else
                 {
                     _loggingService.Trace("Registration failed");
-                    _ = await _alertService.DisplayAlertForCode(987);
+                    await _alertService.DisplayAlertForCode(987);
                 }
             }
             catch (Exception ex)
@@ -298,7 +297,7 @@ namespace BrivaVan.ViewModels
                 // Every exception ends here as error 989, including the OperationCanceledException
                 // rethrown by OkTapRegistrationWorkflow.
                 var result1 = new OperationDetail(989, ex);
-                _ = await _alertService.DisplayAlertUsingErrorInfo(result1);
+                await _alertService.DisplayAlertUsingErrorInfo(result1);
                 _loggingService.Warn($"Exception in App Registration: {ex.Message}");
                 _loggingService.Debug($"Exception in App Registration: {ex.StackTrace}");
                 _loggingService.Debug($"Registration failed. Because ({655}) : {_translator.GetValue("ErrorCode_655")}");

@@ -9,7 +9,7 @@ using BrivaVan.Features.SearchForWork;
 using BrivaVan.Interfaces;
 using BrivaVan.Models.Config;
 using BrivaVan.Models.SearchForWork;
-using Unity.Attributes;
+using Unity;
 
 namespace BrivaVan.ViewModels
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Prism.Mvvm;
 using Prism.Navigation;
-using Unity.Attributes;
+using Unity;
 using BrivaVan.Features.SearchForWork;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;

@@ -425,7 +425,7 @@ namespace BrivaVan.ViewModels
         private void SetInitialSyncButton()
         {
             var syncState = _applicationSyncStatus.CurrentSyncStatus;
-            if (syncState == ApplicationStatus.Syncing)
+            if (syncState == SyncStatus.InProgress)
             {
                 IsSyncButtonEnabled = false;
                 ResetDataSyncIsEnabled = false;

@@ -3,7 +3,7 @@ using Prism.Navigation;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using BrivaVan.Models;
-using Unity.Attributes;
+using Unity;
 namespace BrivaVan.ViewModels
 {
     /// <summary>

@@ -277,10 +277,10 @@ namespace BrivaVan.ViewModels
             NotesButtonVisibility = TourNotesAvailable() || LocationNotesAvailable();
             // The NFC button appears only on iOS, the only platform where ScanNfc starts a read;
             // elsewhere this page only handles tags raised through NewTag.
-            NfcButtonVisibility = (_tourLocation?.TagTypeId == (int)BrivaVan.Settings.Tag.TagType.NFC && Device.RuntimePlatform == Device.iOS)
+            NfcButtonVisibility = (_tourLocation?.TagTypeId == (int)BrivaVan.Settings.TagType.NFC && Device.RuntimePlatform == Device.iOS)
                                &&  notPersisted && RequiresTagScan();
 
-            QrButtonVisibility = _tourLocation?.TagTypeId == (int)BrivaVan.Settings.Tag.TagType.QR
+            QrButtonVisibility = _tourLocation?.TagTypeId == (int)BrivaVan.Settings.TagType.QR
                               && notPersisted && RequiresTagScan();
 
                 // A persisted location cannot be saved again.

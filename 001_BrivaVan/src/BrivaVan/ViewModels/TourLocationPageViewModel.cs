@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using BrivaVan.Data;
-using BrivaVan.Data.DataService;
+using static BrivaVan.Data.DataService;
 using BrivaVan.Features;
 using BrivaVan.Features.Form;
 using BrivaVan.Interfaces;
@@ -19,7 +19,7 @@ using BrivaVan.Models.Sync;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 using BrivaVan.Wrapper;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 namespace BrivaVan.ViewModels
@@ -365,11 +365,11 @@ namespace BrivaVan.ViewModels
                 var tourFormItems = _dataService.GetForms(_configurationManager.PunchResponseData.EmployeeId,
                     int.Parse(_configurationManager.PunchResponseData.DutyId),
                     FormTypeQuery.ByTourLocationId,
-                    offSet: 0,
-                    location: null,
+                    incidentTypeId: 0,
+                    incId: null,
                     tourDefinitionId: _tourLocation.TourDefinitionId,
                     tourId: _tourLocation.TourId,
-                    tourLocationId: _tourLocation.TourDefinitionLocationId);
+                    tourDefinitionLocationId: _tourLocation.TourDefinitionLocationId);
 
                 // Only the first form returned is used, and DisableFormQuestions hides it even
                 // when one exists.
@@ -612,7 +612,7 @@ namespace BrivaVan.ViewModels
                    
                     // A GPS error stops the save and shows alert 675, and nothing is written.
                     var gpsInfo = await _locationProvider.GetLocationAsync(30);
-                    if (gpsInfo.detail.IsError)
+                    if (gpsInfo.operationDetail.IsError)
                     {
                         await _alertService.DisplayAlertForCode(675);
                         return;

@@ -21,8 +21,9 @@ using TourLocation = BrivaVan.Models.Sync.TourLocation;
 using BrivaVan.Data;
 using Prism.Unity;
 using TourState = BrivaVan.Settings.TourState;
-using Unity.Attributes;
+using Unity;
 using Plugin.Permissions.Abstractions;
+using Entry = Microcharts.Entry;
 
 namespace BrivaVan.ViewModels
 {

@@ -16,7 +16,7 @@ using BrivaVan.Models.Forms.UI;
 using BrivaVan.Models.Sync;
 using BrivaVan.Utilities;
 using BrivaVan.Data;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using Microcharts;

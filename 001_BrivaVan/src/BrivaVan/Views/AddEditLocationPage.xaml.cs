@@ -1,8 +1,6 @@
-using BrivaVan.Config;
 using BrivaVan.CustomControls;
 using BrivaVan.Models;
 using BrivaVan.Services;
-using BrivaVan.Utils;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;
 

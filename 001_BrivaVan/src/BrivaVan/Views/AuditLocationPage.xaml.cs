@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\AuditLocationPage.xaml")]
 	public partial class AuditLocationPage : ContentPage
 	{
 		/// <summary>

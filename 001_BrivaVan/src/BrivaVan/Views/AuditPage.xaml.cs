@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\AuditPage.xaml")]
 	public partial class AuditPage : ContentPage
 	{
 		public AuditPage()

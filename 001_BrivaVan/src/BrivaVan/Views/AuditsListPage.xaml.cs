@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\AuditsListPage.xaml")]
 	public partial class AuditsListPage : ContentPage
 	{
 		public AuditsListPage()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\BriefingPage.xaml")]
 	public partial class BriefingPage : ContentPage
 	{
 		public BriefingPage()

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\CommentsPage.xaml")]
 	public partial class CommentsPage : ContentPage
 	{
 		public CommentsPage()

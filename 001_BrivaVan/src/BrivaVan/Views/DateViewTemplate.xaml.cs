@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\FormFieldTemplates\\v1_0_0\\DateViewTemplate.xaml")]
 	public partial class DateViewTemplate : ContentView
 	{
 		private const double SCALE_DOWN_SIZE = 2.5;

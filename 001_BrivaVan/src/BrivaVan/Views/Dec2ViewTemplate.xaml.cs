@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\FormFieldTemplates\\v1_0_0\\Dec2ViewTemplate.xaml")]
 	public partial class Dec2ViewTemplate : ContentView
 	{
         public Dec2ViewTemplate()

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\DutyCallsPage.xaml")]
 	public partial class DutyCallsPage : ContentPage
 	{
 		public DutyCallsPage()

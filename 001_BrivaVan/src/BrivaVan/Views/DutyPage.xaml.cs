@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\DutyPage.xaml")]
 	public partial class DutyPage : CustomContentPage
 	{
 		/// <summary>

@@ -1,11 +1,9 @@
-using BrivaVan.Enums.Forms.Questions;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\EditPhotoPage.xaml")]
 	public partial class EditPhotoPage : ContentPage
 	{
         /// <summary>

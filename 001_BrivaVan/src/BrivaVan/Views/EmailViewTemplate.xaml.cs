@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\FormFieldTemplates\\v1_0_0\\EmailViewTemplate.xaml")]
 	public partial class EmailViewTemplate : ContentView
 	{
 		public EmailViewTemplate()

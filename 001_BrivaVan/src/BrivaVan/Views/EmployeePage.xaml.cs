@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\EmployeePage.xaml")]
 	public partial class EmployeePage : CustomContentPage
 	{
 		public EmployeePage()

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Prism.Unity;
 using BrivaVan.CustomControls;
-using BrivaVan.Helpers;
 using BrivaVan.Interfaces;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;

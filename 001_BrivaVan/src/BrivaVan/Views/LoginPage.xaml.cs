@@ -1,4 +1,3 @@
-using BrivaVan.Helpers;
 using BrivaVan.Interfaces;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using BrivaVan.CustomControls;
-using BrivaVan.Helpers;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;
 

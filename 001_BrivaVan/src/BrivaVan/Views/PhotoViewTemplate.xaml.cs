@@ -9,7 +9,6 @@ using Prism;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\FormFieldTemplates\\v1_0_0\\PhotoViewTemplate.xaml")]
 	public partial class PhotoViewTemplate : ContentView
 	{
         /// <summary>

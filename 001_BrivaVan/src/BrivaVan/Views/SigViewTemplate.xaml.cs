@@ -10,7 +10,6 @@ using Prism;
 
 namespace BrivaVan.Views
 {
-	[XamlFilePath("Views\\FormFieldTemplates\\v1_0_0\\SigViewTemplate.xaml")]
 	public partial class SigViewTemplate : ContentView
 	{
 		public SigViewTemplate()

@@ -1,9 +1,7 @@
 using BrivaVan.CustomControls;
-using BrivaVan.Models.App;
 using BrivaVan.Models.Sync;
 using BrivaVan.Services;
 using BrivaVan.ViewModels;
-using BrivaVan.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using BrivaVan.Models.App;
 using BrivaVan.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

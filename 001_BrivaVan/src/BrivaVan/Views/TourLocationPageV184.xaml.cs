@@ -1,6 +1,4 @@
-using BrivaVan.Models.App;
 using BrivaVan.ViewModels;
-using BrivaVan.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,14 +3,11 @@ using AutoMapper;
 using BrivaVan.Interfaces;
 using Plugin.Media.Abstractions;
 using System.Linq.Expressions;
-using BrivaVan.Manager;
 using PCLStorage;
 using BrivaVan.Models;
 using BrivaVan.Models.Sync;
 using BrivaVan.Models.NonSync;
 using BrivaVan.Models.WebService;
-using BrivaVan.Interfaces.SyncProcess;
-using BrivaVan.Models.Cache;
 using BrivaVan.ViewModels;
 using Caltemex.Obnedor.DomainObject.FormsSchema.Schemas.v1_0_0.Models;
 using BrivaVan.Settings;
@@ -45,6 +42,9 @@ namespace BrivaVan.Wrapper
             {
                 var auto = new MapperConfiguration(cfg =>
                 {
+                    // Maps read no static (extension) methods: AutoMapper would otherwise close System.Linq's
+                    // generic ones over Guid and DateTime members, which .NET 7 and later refuse.
+                    cfg.ShouldMapMethod = method => !method.IsStatic;
                     cfg.CreateMap<ServiceDelivery_Incidents, ServiceDelivery_IncidentsV184>();
                     cfg.CreateMap<ServiceDelivery_Incidents, ServiceDelivery_IncidentsV202>();
                     cfg.CreateMap<ServiceDelivery_Incidents, ServiceDelivery_IncidentsV213>();

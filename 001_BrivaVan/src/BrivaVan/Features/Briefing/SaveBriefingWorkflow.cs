@@ -1,11 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using BrivaVan.Data;
-using BrivaVan.Helpers;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Services.Webservice;
-using Unity.Attributes;
+using Unity;
 using Xamarin.Forms;
 
 namespace BrivaVan.Features.Briefing

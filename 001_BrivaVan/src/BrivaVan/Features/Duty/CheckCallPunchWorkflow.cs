@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using BrivaVan.Helpers;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.WebService;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BrivaVan.Helpers;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.WebService;

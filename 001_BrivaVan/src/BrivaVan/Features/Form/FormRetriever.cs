@@ -5,16 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using Caltemex.Obnedor.Business.FormsSchema;
 using Caltemex.Obnedor.DomainObject.FormsSchema;
-using Caltemex.Obnedor.DomainObject.FormsSchema.Submission;
 using BrivaVan.Data;
-using BrivaVan.Data.Utilities;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Models.NonSync;
 using BrivaVan.Models.WebService;
 using BrivaVan.Utilities;
-using Unity.Attributes;
+using Unity;
 using Unity.Exceptions;
 using static BrivaVan.Data.DataService;
 #endregion

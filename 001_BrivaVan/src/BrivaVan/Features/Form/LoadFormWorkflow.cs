@@ -1,10 +1,9 @@
-using Caltemex.Apps.API.Models;
 using Plugin.Multilingual;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using FormRetriever = Caltemex.Obnedor.Business.FormsRetriever.FormRetriever;
+using FormRetriever = BrivaVan.Features.Form.FormRetriever;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Interfaces;
 

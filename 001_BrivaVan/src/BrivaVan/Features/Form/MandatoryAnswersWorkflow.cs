@@ -1,5 +1,4 @@
 using System.Linq;
-using Caltemex.Obnedor.Business.FormsRetriever;
 using BrivaVan.Interfaces;
 
 namespace BrivaVan.Features.Form

@@ -1,6 +1,4 @@
-using Caltemex.Obnedor.Business.FormsRetriever;
 using Caltemex.Obnedor.Business.FormsSchema;
-using Caltemex.Obnedor.DomainObject.FormsRetriever;
 using Caltemex.Obnedor.DomainObject.FormsSchema;
 using Caltemex.Obnedor.DomainObject.FormsSchema.Schemas.v1_0_0.Models;
 using System;
@@ -12,7 +10,6 @@ using BrivaVan.Models.Forms;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Models.NonSync;
 using Xamarin.Forms;
-using BrivaVan.Features.Form.Constant;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;
 
@@ -122,7 +119,7 @@ namespace BrivaVan.Features.Form
             {
                 SubmissionId = formSubmissionId,
                 StatusId = stateId,
-                LogDateTime = isNewFormSubmission ? formSubmissionStartDate : DateTime.UtcNow.AddSeconds(_applicationProperties.GetValueForKey("DateTimeDiffSecs")),
+                LogDateTime = isNewFormSubmission ? formSubmissionStartDate : DateTime.UtcNow.AddSeconds((double)_applicationProperties.GetValueForKey("DateTimeDiffSecs")),
                 GPSLatitude = Convert.ToDecimal(gpsLat),
                 GPSLongitude = Convert.ToDecimal(gpsLong),
                 EmployeeId = employeeId
@@ -232,11 +229,11 @@ namespace BrivaVan.Features.Form
             {
                 // Start and end times use UTC shifted by DateTimeDiffSecs, the same offset used
                 // for log times.
-                formItem.StartDate = DateTime.UtcNow.AddSeconds(_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
+                formItem.StartDate = DateTime.UtcNow.AddSeconds((double)_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
             }
             else if (formItem.Status == FormState.Completed && saveEndDate)
             {
-                formItem.EndDate = DateTime.UtcNow.AddSeconds(_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
+                formItem.EndDate = DateTime.UtcNow.AddSeconds((double)_applicationProperties.GetValueForKey("DateTimeDiffSecs"));
             }
 
             // DutyId is held as text in the punch response and parsed here; a value that is not a

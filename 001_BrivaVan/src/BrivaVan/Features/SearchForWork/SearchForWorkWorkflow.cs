@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.Threading.Tasks;
 using BrivaVan.Interfaces;
-using Unity.Attributes;
+using Unity;
 using BrivaVan.Services.Webservice;
 using BrivaVan.Models;
 using BrivaVan.Models.WebService;

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using BrivaVan.Features.Form;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
+using BrivaVan.Models.Forms.UI;
 using BrivaVan.Models.Sync;
 using BrivaVan.Settings;
 using BrivaVan.Utilities;

@@ -5,7 +5,7 @@ namespace BrivaVan.Interfaces.Forms
         /// <summary>
         /// The old value is passed so that validity may depend on the change made.
         /// </summary>
-        bool IsValid(object oldValue, object value, object answerConfig);
-        bool IsDirty(object oldValue, object newValue);
+        bool IsValid(object previousAnswer, object currentAnswer, object answerConfig);
+        bool IsDirty(object previousAnswer, object currentAnswer);
     }
 }

@@ -27,7 +27,7 @@ namespace BrivaVan.Models.Config
         public long DuressCode;
         public string Telephone;
         public string Voicemail;
-        public int[] HomeScreenMenu;
+        public HomeScreenMenuItem[] HomeScreenMenu;
         public ulong ModifiedDateTime;
         [JsonConverter(typeof(StringEnumConverter))]
         public HomeScreenButtonsLayout HomeScreenButtonsLayout;

@@ -9,6 +9,7 @@ namespace BrivaVan.Models.SearchForWork
         LockedAccount = 1,
         None = 2,
         InvalidParams = 3,
-        NoPortalAccess = 4
+        NoPortalAccess = 4,
+        Unknown = 5
     }
 }

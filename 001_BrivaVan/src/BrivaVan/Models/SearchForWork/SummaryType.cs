@@ -5,7 +5,7 @@ namespace BrivaVan.Models.SearchForWork
         /// <summary>
         /// Item kinds in the search-for-work summary list.
         /// </summary>
-        Duty = 0,
+        RosterShift = 0,
         Event = 1,
         DateHeader = 2,
         LastItem = 3

@@ -48,7 +48,7 @@ namespace BrivaVan.Services.LocationService
 
         //If the seconds = 30, return the cached location from the device os
         //returns the latest location from geolocator
-        public async Task<ValueTuple<GPSData, OperationDetail>> GetLocationAsync(int seconds = 30)
+        public async Task<(GPSData gpsData, OperationDetail operationDetail)> GetLocationAsync(int seconds = 30)
         {
             GPSData gpsData = null;
             var operationDetail = new OperationDetail();

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.WebService;
+using ICredentials = BrivaVan.Interfaces.ICredentials;
 
 namespace BrivaVan.Services.Webservice
 {
@@ -17,6 +18,12 @@ namespace BrivaVan.Services.Webservice
     /// </summary>
     public class RestService : IRestService
     {
+        /// <summary>
+        /// The back end's address from BRIVAVAN_API_URL; unset, the company's hosts below. The token
+        /// URL keeps its path on this host.
+        /// </summary>
+        private static readonly string ApiUrl = Environment.GetEnvironmentVariable("BRIVAVAN_API_URL");
+
         private readonly IRestClient _client;
         private readonly IConfigurationManager _configurationManager;
         private readonly ICredentials _credentials;
@@ -59,14 +66,14 @@ namespace BrivaVan.Services.Webservice
                 // The token endpoint takes form-encoded content, so the content type is switched
                 // here. SetHeaders switches it back to JSON before each back-end call.
                 SetHeadersForAuthentication();
-                var url = new Uri($"https://login.microsoftonline.com/staffapp-tenant.example/oauth2/token?api-version=1.0");
+                var url = ApiUrl == null ? new Uri(Settings.Constants.OAuthUrl) : new Uri(new Uri(ApiUrl), new Uri(Settings.Constants.OAuthUrl).PathAndQuery);
                 var content = NetworkManager.GetOAuthContent();
                 httpResponseMessage = await GetContent(url, content, CancellationToken.None).ConfigureAwait(false);
 
                 // The parsed response object is cast to OAuthResponseData, so
                 // ProcessResponseMessage must yield that type for the token URL or the cast
                 // throws.
-                result = await ProcessResponseMessage(httpResponseMessage, $"https://login.microsoftonline.com/staffapp-tenant.example/oauth2/token?api-version=1.0");
+                result = await ProcessResponseMessage(httpResponseMessage, Settings.Constants.OAuthUrl);
                 var oauthResponse = (OAuthResponseData)result.ResponseObject;
                 // A null token object is treated like an error, so nothing is saved and any
                 // earlier token stays in place.
@@ -116,7 +123,7 @@ namespace BrivaVan.Services.Webservice
         /// A null method means POST. Cancellation is logged and then rethrown, so callers must
         /// handle it.
         /// </summary>
-        public async Task<OperationResult> SendRequestToBackEnd(string jsonRequestStr, string path, HttpMethod httpMethod = null)
+        public async Task<OperationResult> SendRequestToBackEnd(string jsonRequestStr, string path, HttpMethod httpMethod = HttpMethod.Post)
         {
             try
             {
@@ -246,7 +253,7 @@ namespace BrivaVan.Services.Webservice
             return 0;
         }
 
-        private async Task<OperationResult> SendWebRequest(string requestJson, string path, HttpMethod httpMethod = null)
+        private async Task<OperationResult> SendWebRequest(string requestJson, string path, HttpMethod? httpMethod = null)
         {
             // The method is compared by reference against the HttpMethod statics, so a method
             // other than POST, GET or PUT sends nothing. A null response then ends up as
@@ -263,7 +270,7 @@ namespace BrivaVan.Services.Webservice
             HttpResponseMessage httpResponseMessage = null;
             try
             {
-                var url = GetValidUrl("https://api-gateway.example", path);
+                var url = GetValidUrl(ApiUrl ?? "https://api-gateway.example", path);
                 // An empty body is sent as null content rather than as an empty JSON string.
                 StringContent content = string.IsNullOrEmpty(requestJson) ? null : new StringContent(requestJson, Encoding.UTF8, "application/json");
 

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BrivaVan.Views
+{
+    public partial class SiteInfoPage : ContentPage
+    {
+        public SiteInfoPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using Plugin.Geolocator.Abstractions;
+using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
+
+namespace BrivaVan.Host
+{
+    /// <summary>The typed commands (PLAN.md, "The host"): each does what the user would do on the phone.</summary>
+    public sealed class CommandRunner
+    {
+        private const BindingFlags Public = BindingFlags.Public | BindingFlags.Instance;
+        private const string Usage = "commands: page, set NAME VALUE, tap NAME [ARG], answer TEXT, back, scan nfc ID, scan qr TEXT, photo FILE, gps LAT LON, offline, online, sleep, resume, wait [SECONDS], quit";
+        private readonly DeviceHost _host;
+        public CommandRunner(DeviceHost host) => _host = host;
+
+        public bool HasQuit { get; private set; }
+
+        public void Execute(string line)
+        {
+            var (command, rest) = Split(line);
+            var (first, second) = Split(rest);
+            var viewModel = _host.TopPage()?.BindingContext;
+            switch (command.ToLowerInvariant())
+            {
+                case "": break;
+                case "page": PrintPage(_host.TopPage()); break;
+                case "set": Set(viewModel, first, second); break;
+                case "tap": Tap(viewModel, first, second); break;
+                case "answer": Console.Write(_host.Dialogs.Answer(rest) ? string.Empty : $"no open dialog takes '{rest}'{Environment.NewLine}"); break;
+                case "back": _host.Back(); break;
+                case "scan" when first == "nfc": _host.Nfc.Scan(second); break;
+                case "scan" when first == "qr": ScanQr(second); break;
+                case "photo": Photo(rest); break;
+                case "gps":
+                    Console.WriteLine($"[gps] {first} {second}");
+                    _host.Geolocator.SetPosition(new Position { Latitude = double.Parse(first, CultureInfo.InvariantCulture), Longitude = double.Parse(second, CultureInfo.InvariantCulture) });
+                    break;
+                case "offline":
+                case "online":
+                    Console.WriteLine($"[device] {command}");
+                    _host.Connectivity.SetConnected(command == "online");
+                    break;
+                case "sleep": _host.Sleep(); break;
+                case "resume": _host.Resume(); break;
+                case "wait": _host.Loop.RunFor(TimeSpan.FromSeconds(rest.Length == 0 ? 1 : double.Parse(rest, CultureInfo.InvariantCulture))); break;
+                case "quit":
+                    _host.Sleep();
+                    HasQuit = true;
+                    break;
+                default: Console.WriteLine(Usage); break;
+            }
+        }
+
+        /// <summary>The page, its view model's fields with their values, its commands, and what is open over it.</summary>
+        private void PrintPage(Page page)
+        {
+            Console.WriteLine(page == null ? "no page is shown" : $"page {page.GetType().Name}" + (string.IsNullOrEmpty(page.Title) ? string.Empty : $" \"{page.Title}\""));
+            var viewModel = page?.BindingContext;
+            var properties = viewModel?.GetType().GetProperties(Public).Where(p => p.GetIndexParameters().Length == 0 && p.CanRead).ToList() ?? new List<PropertyInfo>();
+            foreach (var property in properties.Where(p => !typeof(ICommand).IsAssignableFrom(p.PropertyType)))
+            {
+                Console.WriteLine($"  {property.Name} = {Read(property, viewModel, Format)}");
+            }
+            foreach (var property in properties.Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)))
+            {
+                Console.WriteLine($"  {property.Name}  [command, {Read(property, viewModel, c => c == null ? "none" : CanExecute((ICommand)c, null) ? "can run" : "cannot run now")}]");
+            }
+            if ((UserDialogs.Instance as UserDialogsImpl)?.CurrentLoading is ProgressDialog loading)
+            {
+                Console.WriteLine($"  (loading indicator: {loading.Title})");
+            }
+            foreach (var dialog in _host.Dialogs.Showing())
+            {
+                Console.WriteLine("  " + dialog);
+            }
+        }
+
+        /// <summary>Sets a view-model property, as typing into its field (or choosing in its picker) does.</summary>
+        private void Set(object viewModel, string name, string text)
+        {
+            var property = viewModel?.GetType().GetProperty(name, Public | BindingFlags.IgnoreCase);
+            if (property?.SetMethod?.IsPublic != true)
+            {
+                Console.WriteLine($"the page has no field {name}");
+                return;
+            }
+            property.SetValue(viewModel, Parse(text, property.PropertyType, viewModel));
+            Console.WriteLine($"{property.Name} = {Read(property, viewModel, Format)}");
+        }
+
+        /// <summary>Runs a view-model command, as a tap on its button does: only if it can run.</summary>
+        private void Tap(object viewModel, string name, string text)
+        {
+            var property = viewModel?.GetType().GetProperties(Public).FirstOrDefault(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)
+                && (string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.Name, name + "Command", StringComparison.OrdinalIgnoreCase)));
+            if (!(property?.GetValue(viewModel) is ICommand command))
+            {
+                Console.WriteLine($"the page has no command {name}");
+                return;
+            }
+            var type = command.GetType();
+            while (type != null && !type.IsGenericType)
+            {
+                type = type.BaseType;
+            }
+            var argument = text.Length == 0 ? null : Parse(text, type?.GetGenericArguments()[0] ?? typeof(string), viewModel);
+            if (!CanExecute(command, argument))
+            {
+                Console.WriteLine($"{property.Name} cannot run now");
+                return;
+            }
+            command.Execute(argument);
+        }
+
+        private void ScanQr(string text)
+        {
+            if (!(_host.TopPage() is ZXingScannerPage scanner))
+            {
+                Console.WriteLine("no scanner is open");
+            }
+            else if (!scanner.ReportResult(new ZXing.Result(text, Encoding.UTF8.GetBytes(text), null, ZXing.BarcodeFormat.QR_CODE)))
+            {
+                Console.WriteLine("the scanner is not scanning");
+            }
+        }
+
+        private void Photo(string file)
+        {
+            Console.WriteLine(File.Exists(file) ? $"[camera] the next photo is {file}" : $"no file {file}");
+            _host.Media.NextPhotoPath = File.Exists(file) ? Path.GetFullPath(file) : null;
+        }
+
+        private static string Format(object value)
+        {
+            switch (value)
+            {
+                case null: return "null";
+                case string text: return "\"" + Shorten(text) + "\"";
+                case Color color: return color.ToHex();
+                case IFormattable formattable: return formattable.ToString(null, CultureInfo.InvariantCulture);
+                case IEnumerable items:
+                    var list = items.Cast<object>().ToList();
+                    return $"[{list.Count} item(s)" + (list.Count == 0 ? "]" : ": " + Shorten(string.Join(", ", list.Take(3).Select(Describe))) + (list.Count > 3 ? ", ...]" : "]"));
+                default: return Shorten(Describe(value));
+            }
+        }
+
+        /// <summary>
+        /// Typed text as a value of the type; for other types, the item of one of the view model's
+        /// lists whose text, or one of whose string properties, is the text.
+        /// </summary>
+        private static object Parse(string text, Type type, object viewModel)
+        {
+            var underlying = Nullable.GetUnderlyingType(type);
+            type = underlying ?? type;
+            if (text == "null" && (underlying != null || !type.IsValueType))
+            {
+                return null;
+            }
+            if (type == typeof(string) || type == typeof(object))
+            {
+                return text;
+            }
+            if (type.IsEnum || type == typeof(Guid) || type == typeof(TimeSpan))
+            {
+                return type.IsEnum ? Enum.Parse(type, text, true) : type == typeof(Guid) ? Guid.Parse(text) : (object)TimeSpan.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (typeof(IConvertible).IsAssignableFrom(type))
+            {
+                return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            }
+            return viewModel.GetType().GetProperties(Public)
+                .Where(p => p.GetIndexParameters().Length == 0 && typeof(IEnumerable).IsAssignableFrom(p.PropertyType) && p.PropertyType != typeof(string))
+                .SelectMany(p => (p.GetValue(viewModel) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                .FirstOrDefault(o => type.IsInstanceOfType(o) && (Describe(o) == text || o.GetType().GetProperties(Public)
+                    .Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0 && (string)p.GetValue(o) == text)))
+                ?? throw new ArgumentException($"no {type.Name} '{text}' in the page's lists");
+        }
+
+        private static string Read(PropertyInfo property, object viewModel, Func<object, string> format)
+        {
+            try
+            {
+                return format(property.GetValue(viewModel));
+            }
+            catch (TargetInvocationException ex)
+            {
+                return $"<{ex.InnerException?.GetType().Name}>";
+            }
+        }
+
+        private static bool CanExecute(ICommand command, object argument)
+        {
+            try
+            {
+                return command.CanExecute(argument);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private static string Describe(object value) => value?.ToString() == value?.GetType().FullName ? value.GetType().Name : value?.ToString() ?? "null";
+
+        private static string Shorten(string text)
+        {
+            text = text.Replace("\r", string.Empty).Replace("\n", " ");
+            return text.Length <= 70 ? text : text.Substring(0, 70) + "...";
+        }
+
+        private static (string, string) Split(string text)
+        {
+            var parts = text.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            return (parts.Length > 0 ? parts[0] : string.Empty, parts.Length > 1 ? parts[1].Trim() : string.Empty);
+        }
+    }
+}

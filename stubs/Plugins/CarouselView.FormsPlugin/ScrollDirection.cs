@@ -1,0 +1,11 @@
+// Stand-in for CarouselView.FormsPlugin (ScrollDirection).
+namespace CarouselView.FormsPlugin.Abstractions
+{
+    public enum ScrollDirection
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for Microcharts.Forms (ChartView).
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+
+namespace Microcharts.Forms
+{
+    /// <summary>
+    /// A canvas view that draws its chart and repaints when the chart changes.
+    /// </summary>
+    public class ChartView : SKCanvasView
+    {
+        public static readonly BindableProperty ChartProperty =
+            BindableProperty.Create(nameof(Chart), typeof(Chart), typeof(ChartView), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((ChartView)bindable).InvalidateSurface());
+
+        public ChartView()
+        {
+            PaintSurface += (sender, e) => Chart?.Draw(e.Surface.Canvas, e.Info.Width, e.Info.Height);
+        }
+
+        public Chart Chart
+        {
+            get => (Chart)GetValue(ChartProperty);
+            set => SetValue(ChartProperty, value);
+        }
+    }
+}

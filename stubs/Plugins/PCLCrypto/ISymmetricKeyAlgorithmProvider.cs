@@ -1,0 +1,8 @@
+// Stand-in for PCLCrypto (ISymmetricKeyAlgorithmProvider).
+namespace PCLCrypto
+{
+    public interface ISymmetricKeyAlgorithmProvider
+    {
+        ICryptographicKey CreateSymmetricKey(byte[] keyMaterial);
+    }
+}

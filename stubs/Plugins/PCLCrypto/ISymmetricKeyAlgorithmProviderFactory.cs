@@ -1,0 +1,8 @@
+// Stand-in for PCLCrypto (ISymmetricKeyAlgorithmProviderFactory).
+namespace PCLCrypto
+{
+    public interface ISymmetricKeyAlgorithmProviderFactory
+    {
+        ISymmetricKeyAlgorithmProvider OpenAlgorithm(SymmetricAlgorithm algorithm);
+    }
+}

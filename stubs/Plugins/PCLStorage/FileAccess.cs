@@ -1,0 +1,9 @@
+// Stand-in for PCLStorage (FileAccess).
+namespace PCLStorage
+{
+    public enum FileAccess
+    {
+        Read,
+        ReadAndWrite
+    }
+}

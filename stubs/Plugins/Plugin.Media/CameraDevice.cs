@@ -1,0 +1,9 @@
+// Stand-in for Xam.Plugin.Media (CameraDevice).
+namespace Plugin.Media.Abstractions
+{
+    public enum CameraDevice
+    {
+        Rear,
+        Front
+    }
+}

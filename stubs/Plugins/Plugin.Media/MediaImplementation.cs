@@ -1,0 +1,51 @@
+// Stand-in for Xam.Plugin.Media (the default implementation).
+using System.IO;
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace Plugin.Media
+{
+    /// <summary>
+    /// A camera that is absent until <see cref="IsCameraAvailable"/> is set. A photo is the
+    /// picture file given in <see cref="NextPhotoPath"/>, copied to Directory/Name under
+    /// <see cref="MediaFolder"/>; with none given the capture counts as cancelled. It records no video.
+    /// </summary>
+    public class MediaImplementation : IMedia
+    {
+        public bool IsCameraAvailable { get; set; }
+
+        public bool IsTakePhotoSupported => IsCameraAvailable;
+
+        public bool IsTakeVideoSupported => false;
+
+        /// <summary>
+        /// Folder the captures are stored under.
+        /// </summary>
+        public string MediaFolder { get; set; } = Path.Combine(Path.GetTempPath(), "Pictures");
+
+        /// <summary>
+        /// The picture the next photo returns; used once.
+        /// </summary>
+        public string NextPhotoPath { get; set; }
+
+        public Task<bool> Initialize() => Task.FromResult(true);
+
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
+        {
+            var source = NextPhotoPath;
+            NextPhotoPath = null;
+            if (!IsCameraAvailable || source == null)
+            {
+                return Task.FromResult<MediaFile>(null);
+            }
+            var folder = Path.Combine(MediaFolder, options.Directory ?? string.Empty);
+            Directory.CreateDirectory(folder);
+            var name = string.IsNullOrEmpty(options.Name) ? Path.GetFileName(source) : options.Name;
+            var target = Path.Combine(folder, name);
+            File.Copy(source, target, true);
+            return Task.FromResult(new MediaFile(target));
+        }
+
+        public Task<MediaFile> TakeVideoAsync(StoreVideoOptions options) => Task.FromResult<MediaFile>(null);
+    }
+}

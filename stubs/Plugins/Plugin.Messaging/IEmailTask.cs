@@ -1,0 +1,13 @@
+// Stand-in for Xam.Plugins.Messaging (IEmailTask).
+namespace Plugin.Messaging
+{
+    /// <summary>
+    /// The device's mail app.
+    /// </summary>
+    public interface IEmailTask
+    {
+        bool CanSendEmailAttachments { get; }
+
+        void SendEmail(IEmailMessage email);
+    }
+}
