@@ -10,6 +10,6 @@ namespace PCLStorage
     public static class FileSystem
     {
         public static IFileSystem Current { get; set; } =
-            new DesktopFileSystem(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
+            new DesktopFileSystem(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create));
     }
 }
