@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -22,87 +20,25 @@ using Xunit;
 namespace BrivaVan.Tests
 {
     /// <summary>
-    /// The facts run alone, after the other tests: the one with the app sets Xamarin.Forms'
-    /// Application.Current, through which the sync service reports.
+    /// The sync service against the replacement back end's site databases.
     /// </summary>
-    [Collection(nameof(SyncTests))]
-    public class SyncTests : IClassFixture<SyncTests.BackEndProcess>
+    public class SyncTests
     {
-        [CollectionDefinition(nameof(SyncTests), DisableParallelization = true)]
-        public class Serial
-        {
-        }
-
-        /// <summary>
-        /// The back end (stubs/BackEnd) on a free loopback port with a data folder of its own, for
-        /// the tests of the class.
-        /// </summary>
-        public sealed class BackEndProcess : IDisposable
-        {
-            private readonly Process _process;
-
-            public string Url { get; }
-            public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "brivavan-sync-" + Guid.NewGuid().ToString("N"));
-
-            public BackEndProcess()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                Url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-                listener.Stop();
-                string root = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "BrivaVan.sln")))
-                {
-                    root = Path.GetDirectoryName(root);
-                }
-
-                _process = Process.Start(new ProcessStartInfo("dotnet", $"run --project \"{Path.Combine(root, "stubs", "BackEnd")}\" --no-launch-profile -- --urls {Url} --data \"{DataDir}\"")
-                {
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true
-                });
-                _process.OutputDataReceived += (sender, line) => { };
-                _process.ErrorDataReceived += (sender, line) => { };
-                _process.BeginOutputReadLine();
-                _process.BeginErrorReadLine();
-                using var http = new HttpClient();
-                for (var start = DateTime.UtcNow; ; Thread.Sleep(250))
-                {
-                    try
-                    {
-                        if (http.GetAsync(Url + "/logo.png").Result.IsSuccessStatusCode) break;
-                    }
-                    catch (AggregateException) when (!_process.HasExited && DateTime.UtcNow - start < TimeSpan.FromMinutes(2))
-                    {
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                _process.Kill(true);
-                _process.WaitForExit();
-                Directory.Delete(DataDir, true);
-            }
-        }
-
-        private readonly BackEndProcess _backEnd;
         private readonly string _deviceDir = Path.Combine(Path.GetTempPath(), "brivavan-device-" + Guid.NewGuid().ToString("N"));
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
         private readonly IConfigurationManager _configuration;
         private readonly DataService _dataService;
         private readonly ZumeroSyncService _syncService;
 
-        public SyncTests(BackEndProcess backEnd)
+        public SyncTests()
         {
-            _backEnd = backEnd;
             Application.Current = null;
             Directory.CreateDirectory(_deviceDir);
             _configuration = Fake<IConfigurationManager>.Of((name, args) => name switch
             {
                 "get_ZumeroUsername" => "site501",
                 "get_ZumeroPassword" => "zs-501-secret",
-                "get_Config" => new BrivaVanConfig { ZumeroUrl = backEnd.Url },
+                "get_Config" => new BrivaVanConfig { ZumeroUrl = BackEndServer.Url },
                 "GetCurrentAppPath" => Path.Combine(_deviceDir, (bool)args[0] ? "cache.db3" : "site501.db3"),
                 "GetSiteSwitchInfo" => (string.Empty, string.Empty, string.Empty),
                 _ => throw new NotSupportedException(name)
@@ -116,7 +52,7 @@ namespace BrivaVan.Tests
 
         private int ServerRows(string sql, params object[] args)
         {
-            using var db = new SQLiteConnection(Path.Combine(_backEnd.DataDir, "sites", "site501.db3"));
+            using var db = new SQLiteConnection(Path.Combine(BackEndServer.DataFolder, "sites", "site501.db3"));
             return db.ExecuteScalar<int>(sql, args);
         }
 

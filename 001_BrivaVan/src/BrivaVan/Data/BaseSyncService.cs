@@ -22,9 +22,9 @@ namespace BrivaVan.Data
         private static int _lastCancelToken;
         private static CancellationTokenSource _cancellation;
 
-        private readonly IConfigurationManager _configurationManager;
+        protected readonly IConfigurationManager _configurationManager;
         private readonly IDataService _dataService;
-        protected readonly ILoggingService _loggingService;
+        private readonly ILoggingService _loggingService;
         private readonly IApplicationProperties _applicationProperties;
 
         /// <summary>

@@ -11,12 +11,9 @@ namespace BrivaVan.Data
     /// </summary>
     public class ZumeroSyncService : BaseSyncService
     {
-        private readonly IConfigurationManager _configurationManager;
-
         public ZumeroSyncService(IConfigurationManager configurationManager, IDependencyServiceWrapper dependencyService, ILoggingService loggingService, IApplicationProperties applicationProperties)
             : base(configurationManager, dependencyService, loggingService, applicationProperties)
         {
-            _configurationManager = configurationManager;
         }
 
         protected override int Sync(SyncParams syncParams, CancellationToken token)
