@@ -18,7 +18,7 @@ namespace BrivaVan.Host
     public sealed class CommandRunner
     {
         private const BindingFlags Public = BindingFlags.Public | BindingFlags.Instance;
-        private const string Usage = "commands: page, set NAME VALUE, tap NAME [ARG], answer TEXT, back, scan nfc ID, scan qr TEXT, photo FILE, gps LAT LON, offline, online, sleep, resume, wait [SECONDS], quit";
+        private const string Usage = "commands: page, set NAME VALUE, tap NAME [ARG], tap LIST ROW, scroll LIST, answer TEXT, back, scan nfc ID, scan qr TEXT, photo FILE, gps LAT LON, offline, online, sleep, resume, wait [SECONDS], quit";
         private readonly DeviceHost _host;
         public CommandRunner(DeviceHost host) => _host = host;
 
@@ -37,6 +37,7 @@ namespace BrivaVan.Host
                 case "tap": Tap(viewModel, first, second); break;
                 case "answer": Console.Write(_host.Dialogs.Answer(rest) ? string.Empty : $"no open dialog takes '{rest}'{Environment.NewLine}"); break;
                 case "back": _host.Back(); break;
+                case "scroll": Scroll(first); break;
                 case "scan" when first == "nfc": _host.Nfc.Scan(second); break;
                 case "scan" when first == "qr": ScanQr(second); break;
                 case "photo": Photo(rest); break;
@@ -74,6 +75,14 @@ namespace BrivaVan.Host
             {
                 Console.WriteLine($"  {property.Name}  [command, {Read(property, viewModel, c => c == null ? "none" : CanExecute((ICommand)c, null) ? "can run" : "cannot run now")}]");
             }
+            foreach (var (name, list) in Lists(page))
+            {
+                Console.WriteLine($"  list {name}:");
+                for (int row = 0; row < list.TemplatedItems.Count; row++)
+                {
+                    Console.WriteLine($"    {row + 1}. {RowText(list.TemplatedItems[row])}");
+                }
+            }
             if ((UserDialogs.Instance as UserDialogsImpl)?.CurrentLoading is ProgressDialog loading)
             {
                 Console.WriteLine($"  (loading indicator: {loading.Title})");
@@ -104,6 +113,12 @@ namespace BrivaVan.Host
                 && (string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.Name, name + "Command", StringComparison.OrdinalIgnoreCase)));
             if (!(property?.GetValue(viewModel) is ICommand command))
             {
+                var list = Lists(_host.TopPage()).FirstOrDefault(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)).List;
+                if (list != null && int.TryParse(text, out var row) && row >= 1 && row <= list.TemplatedItems.Count)
+                {
+                    TapRow(list, row - 1);
+                    return;
+                }
                 Console.WriteLine($"the page has no command {name}");
                 return;
             }
@@ -120,6 +135,47 @@ namespace BrivaVan.Host
             }
             command.Execute(argument);
         }
+
+        /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row takes none.</summary>
+        private static void TapRow(ListView list, int row)
+        {
+            var cell = list.TemplatedItems[row];
+            if (!cell.IsEnabled)
+            {
+                Console.WriteLine($"row {row + 1} takes no tap");
+                return;
+            }
+            list.NotifyRowTapped(row, cell);
+        }
+
+        /// <summary>Scrolls a list down to its end: each of its rows comes into view in turn.</summary>
+        private void Scroll(string name)
+        {
+            var list = Lists(_host.TopPage()).FirstOrDefault(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)).List;
+            if (list == null)
+            {
+                Console.WriteLine($"the page has no list {name}");
+                return;
+            }
+            var rows = list.TemplatedItems.Count;
+            for (int row = 0; row < rows; row++)
+            {
+                list.SendCellAppearing(list.TemplatedItems[row]);
+            }
+        }
+
+        /// <summary>The page's lists, each named by the view-model property it shows.</summary>
+        private static IEnumerable<(string Name, ListView List)> Lists(Page page)
+        {
+            var viewModel = page?.BindingContext;
+            var properties = viewModel?.GetType().GetProperties(Public).Where(p => p.GetIndexParameters().Length == 0 && typeof(IEnumerable).IsAssignableFrom(p.PropertyType) && p.PropertyType != typeof(string)).ToList();
+            return (page?.Descendants().OfType<ListView>() ?? Enumerable.Empty<ListView>())
+                .Select(l => (properties?.FirstOrDefault(p => l.ItemsSource != null && ReferenceEquals(Value(p, viewModel), l.ItemsSource))?.Name ?? "list", l)).ToList();
+        }
+
+        /// <summary>A row as its cell reads: the texts of its visible labels.</summary>
+        private static string RowText(Cell cell) => cell is TextCell text ? $"{text.Text} | {text.Detail}"
+            : string.Join(" | ", cell.Descendants().OfType<Label>().Where(l => l.IsVisible && !string.IsNullOrEmpty(l.Text)).Select(l => Shorten(l.Text)));
 
         private void ScanQr(string text)
         {
@@ -195,6 +251,18 @@ namespace BrivaVan.Host
             catch (TargetInvocationException ex)
             {
                 return $"<{ex.InnerException?.GetType().Name}>";
+            }
+        }
+
+        private static object Value(PropertyInfo property, object viewModel)
+        {
+            try
+            {
+                return property.GetValue(viewModel);
+            }
+            catch (TargetInvocationException)
+            {
+                return null;
             }
         }
 

@@ -65,9 +65,15 @@ namespace BrivaVan.Host
             if (_loop == null)
             {
                 _loop = new MainLoop();
-                _dialogs = new DialogStack();
                 TaskScheduler.UnobservedTaskException += (s, e) => MainLoop.Report("unobserved", e.Exception);
             }
+            else
+            {
+                // A start is a new process: the app started before in this one went, with its
+                // dialogs and its messaging-center subscribers (Xamarin.Forms' own reset for tests).
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            }
+            _dialogs = new DialogStack();
             var host = new DeviceHost(Path.GetFullPath(dataFolder));
             _loop.Enqueue(() => host.Launch(appName));
             host.Settle();
@@ -144,12 +150,20 @@ namespace BrivaVan.Host
             PopupNavigation.Instance = new PopupNavigationImpl();
 
             // Forms.Init
-            Device.PlatformServices = new HostPlatformServices(_loop, Path.Combine(DataFolder, "IsolatedStorage"));
+            var store = Directory.CreateDirectory(Path.Combine(DataFolder, "IsolatedStorage")).FullName;
+            Device.PlatformServices = new HostPlatformServices(_loop, store);
             Device.Info = new HostScreen();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResourcesProvider>();
-            var properties = new FileDeserializer(Path.Combine(DataFolder, "PropertyStore.forms"));
+            // As on Android, the properties are kept in the isolated storage, not among the local
+            // files that the app deletes (ConfigurationManager.DeletePreviousSiteIdFiles); a data
+            // folder of an older host has them at its top.
+            if (File.Exists(Path.Combine(DataFolder, "PropertyStore.forms")) && !File.Exists(Path.Combine(store, "PropertyStore.forms")))
+            {
+                File.Move(Path.Combine(DataFolder, "PropertyStore.forms"), Path.Combine(store, "PropertyStore.forms"));
+            }
+            var properties = new FileDeserializer(Path.Combine(store, "PropertyStore.forms"));
             DependencyService.RegisterSingleton<IDeserializer>(properties);
             Console.WriteLine($"[device] data folder {DataFolder}, {properties.DeserializePropertiesAsync().Result.Count} properties saved");
 
@@ -172,7 +186,7 @@ namespace BrivaVan.Host
             CrossMedia.Current = Media;
             CrossPermissions.Current = new PermissionsImplementation();
             CrossMultilingual.Current = new MultilingualImplementation();
-            CrossMessaging.Current = new MessagingImplementation();
+            CrossMessaging.Current = new HostMessaging();
 
             // LoadApplication
             App = appName == nameof(ManagerApp) ? (PrismApplicationBase)new ManagerApp(new HostInitializer()) : new App(new HostInitializer());

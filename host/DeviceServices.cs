@@ -67,7 +67,8 @@ namespace BrivaVan.Host
             var tapped = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var text = string.IsNullOrEmpty(title) ? $"{type}: {description}" : $"{type}: {title} | {description}";
             var toast = _dialogs.Open("toast", text, clickable ? new[] { "tap" } : new string[0], null, false, _ => tapped.TrySetResult(true));
-            Task.Delay(duration).ContinueWith(_ => _dialogs.Close(toast) && tapped.TrySetResult(false));
+            // Untapped, also when a new start of the device has taken it off the screen.
+            Task.Delay(duration).ContinueWith(_ => _dialogs.Close(toast) | tapped.TrySetResult(false));
             return tapped.Task;
         }
     }

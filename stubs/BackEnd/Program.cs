@@ -190,7 +190,9 @@ app.MapGet("/employeeapp/1.0/engagement/authorizeportalcredentials", (HttpReques
     return Results.Json(new { Response = ok, IsSuccess = reason == 2, ReasonForFailure = reason });
 }));
 
-// Shifts and events between the dates, within the distance (miles) of the employee's home.
+// Shifts and events starting between the dates, within the distance (miles) of the employee's home:
+// one day's work a reply, under that day's header. The reply's StartDate is where the next page
+// starts (the finish date when no work is left), as the app's "more on scrolling" reads it.
 app.MapGet("/employeeapp/1.0/engagement/searchforwork", (HttpRequest r) => Locked(() =>
 {
     if (!IsCompany(Q(r, "clockinId"))) return Refuse(Codes.UnknownCompany, "InvalidCode");
@@ -208,11 +210,19 @@ app.MapGet("/employeeapp/1.0/engagement/searchforwork", (HttpRequest r) => Locke
         .Select(w => (w, start: today.AddDays(w.DayOffset) + TimeSpan.Parse(w.Start, CultureInfo.InvariantCulture), miles: Miles(e.Lat, e.Lon, w.Lat, w.Lon)))
         .Select(x => (x.w, x.start, end: x.start.Date + TimeSpan.Parse(x.w.End, CultureInfo.InvariantCulture), x.miles))
         .Select(x => (x.w, x.start, end: x.end <= x.start ? x.end.AddDays(1) : x.end, x.miles))
-        .Where(x => x.start < to && x.end > from && x.miles <= distance)
+        .Where(x => x.start >= from && x.start < to && x.miles <= distance)
         .OrderBy(x => x.start)
-        .Select(x => new { x.w.Id, x.w.Type, x.w.Description, x.w.Address, Distance = Math.Round(x.miles, 1), StartTime = x.start, FinishTime = x.end })
         .ToList();
-    return Results.Json(new { Response = ok, SearchForWorkModel = new { StartDate = from, FinishDate = to, WorkSummaries = found } });
+    var day = found.Select(x => x.start.Date).FirstOrDefault();
+    var page = found.Where(x => x.start.Date == day)
+        .Select(x => new { x.w.Id, x.w.Type, x.w.Description, x.w.Address, Distance = (double?)Math.Round(x.miles, 1), StartTime = x.start, FinishTime = x.end })
+        .ToList();
+    if (page.Count > 0)
+    {
+        page.Insert(0, new { Id = 0L, Type = 2, Description = (string)null, Address = (string)null, Distance = (double?)null, StartTime = day, FinishTime = day });
+    }
+    var next = found.Select(x => x.start.Date).FirstOrDefault(d => d > day);
+    return Results.Json(new { Response = ok, SearchForWorkModel = new { StartDate = next == default ? to : next, FinishDate = to, WorkSummaries = page } });
 }));
 
 app.MapGet("/employeeapp/1.0/engagement/requestwork", (HttpRequest r) => Locked(() =>
@@ -429,7 +439,7 @@ List<Call> Calls(Duty duty, DateTime day, int dutyId)
 
 // Book on, check call, book off or SOS (RequestType 10/20/30/40) by PIN or badge, at the site of the
 // SIN, or without one at the site of the employee's duty. The duty id is the duty's id times 1000
-// plus the day of the year.
+// plus the day of the year. The company's duress code typed as the SIN names no site.
 IResult Punch(PunchIn p, bool isLogin, HttpRequest r)
 {
     if (!store.Devices.Any(d => d.ClockInDeviceId == p.ClockInDeviceId)) return Refuse(Codes.UnknownDevice, "Registration");
@@ -438,7 +448,7 @@ IResult Punch(PunchIn p, bool isLogin, HttpRequest r)
     var employee = byBadge ? store.Employees.FirstOrDefault(e => e.Badge == p.RFID) : store.Employees.FirstOrDefault(e => SamePin(e.Pin, p.Pin));
     if (employee == null) return byBadge ? Refuse(Codes.UnknownBadge, "The badge is not known.") : Refuse(Codes.WrongPin, "ErrorCode_620");
     Site site = null;
-    if (!string.IsNullOrEmpty(p.Sin?.TrimStart('0')))
+    if (!string.IsNullOrEmpty(p.Sin?.TrimStart('0')) && p.Sin != store.Company.Config["DuressCode"]?.ToString())
     {
         site = store.Sites.FirstOrDefault(s => SameSin(s.Sin, p.Sin));
         if (site == null) return Refuse(Codes.UnknownSin, "The site number (SIN) is not known.");

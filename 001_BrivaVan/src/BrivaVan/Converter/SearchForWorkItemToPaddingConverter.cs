@@ -13,7 +13,7 @@ namespace BrivaVan.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return ((WorkSummary)value).Type == SummaryType.DateHeader ? new Thickness(5, 15, 5, 5) : new Thickness(20, 5, 5, 5);
+            return (value as WorkSummary)?.Type == SummaryType.DateHeader ? new Thickness(5, 15, 5, 5) : new Thickness(20, 5, 5, 5);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

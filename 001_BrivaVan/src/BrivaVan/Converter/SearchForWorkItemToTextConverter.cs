@@ -13,15 +13,15 @@ namespace BrivaVan.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var item = (WorkSummary)value;
-            switch (item.Type)
+            var item = value as WorkSummary;
+            switch (item?.Type)
             {
                 case SummaryType.DateHeader:
                     return item.StartTime.ToLongDateString();
                 case SummaryType.LastItem:
                     return string.Empty;
                 default:
-                    return item.Description;
+                    return item?.Description;
             }
         }
 

@@ -12,7 +12,7 @@ namespace BrivaVan.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return ((WorkSummary)value).Type == SummaryType.DateHeader ? TextDecorations.Underline : TextDecorations.None;
+            return (value as WorkSummary)?.Type == SummaryType.DateHeader ? TextDecorations.Underline : TextDecorations.None;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -12,7 +12,7 @@ namespace BrivaVan.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var item = (WorkSummary)value;
+            if (!(value is WorkSummary item)) return string.Empty;
             return $"{item.StartTime:HH:mm} - {item.FinishTime:HH:mm}";
         }
 

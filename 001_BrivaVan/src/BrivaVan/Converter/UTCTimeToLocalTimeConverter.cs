@@ -5,13 +5,17 @@ using Xamarin.Forms;
 namespace BrivaVan.Converter
 {
     /// <summary>
-    /// A UTC DateTime as local time. A DateTime of unspecified kind is taken as UTC.
+    /// A UTC DateTime as local time, no time (null) as none. A DateTime of unspecified kind is
+    /// taken as UTC.
     /// </summary>
     public class UTCTimeToLocalTimeConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var time = (DateTime)value;
+            if (!(value is DateTime time))
+            {
+                return null;
+            }
             return (time.Kind == DateTimeKind.Local ? time : DateTime.SpecifyKind(time, DateTimeKind.Utc)).ToLocalTime();
         }
 

@@ -3,8 +3,8 @@ namespace BrivaVan.Settings
     public enum CallType
     {
         /// <summary>
-        /// The values are not contiguous. In and Out are the book on and book off calls of a duty's
-        /// call list under the names IsStillOnDuty reads them by.
+        /// The values are not contiguous. In is a clock-in call, which a duty's list of book on,
+        /// check and book off calls does not hold; Out is the book off call IsStillOnDuty reads.
         /// </summary>
         BookOn = 1,
         CheckCall = 2,
@@ -13,7 +13,7 @@ namespace BrivaVan.Settings
         OffSite = 6,
         Unknown = 9,
         Break = 4,
-        In = BookOn,
+        In = 7,
         Out = BookOff
     }
 }

@@ -5,8 +5,12 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using BrivaVan.Data;
+using BrivaVan.Features;
 using BrivaVan.Interfaces;
+using BrivaVan.Models;
 using BrivaVan.Models.Sync;
+using BrivaVan.Models.WebService;
+using BrivaVan.Utilities;
 using Xamarin.Forms;
 
 namespace BrivaVan.ViewModels
@@ -14,7 +18,8 @@ namespace BrivaVan.ViewModels
     /// <summary>
     /// One level of the site's location tree: the children of a location, or the top-level
     /// locations when opened without "ParentIdInfo". A tap opens the next level; locations are
-    /// added and edited on AddEditLocationPage.
+    /// added and edited on AddEditLocationPage. A site is chosen by its SIN: its details give the
+    /// site database, which is synced and then listed.
     /// </summary>
     public class SiteTreePageViewModel : BindableBase, INavigationAware
     {
@@ -24,22 +29,31 @@ namespace BrivaVan.ViewModels
         private readonly INetworkManager _networkManager;
         private readonly IApplicationProperties _applicationProperties;
         private readonly IDataService _dataService;
+        private readonly IAppConfigWorkflow _appConfigWorkflow;
+        private readonly IFeatureBaseWorkflow _featureBaseWorkflow;
+        private readonly IAlertService _alertService;
+        private readonly IActivityIndicatorService _activityIndicatorService;
+        private readonly ITranslator _translator;
         private IList<SiteLocation> _allSiteLocations = new List<SiteLocation>();
         private SiteLocation _parentLocation;
         private IList<SiteLocation> _locations;
         private SiteLocation _selectedLocation;
         private string _locationPath;
+        private string _sin;
         private bool _alreadyHandlingTap;
         private DelegateCommand _locationTappedCommand;
         private DelegateCommand _addLocationCommand;
         private DelegateCommand _editLocationCommand;
+        private DelegateCommand _selectSiteCommand;
 
         /// <summary>
         /// The data service comes from the Xamarin.Forms DependencyService, as on
         /// AddEditLocationPage.
         /// </summary>
         public SiteTreePageViewModel(INavigationService navigationService, IConfigurationManager configurationManager,
-            ILocationSearchService locationSearchService, INetworkManager networkManager, IApplicationProperties applicationProperties)
+            ILocationSearchService locationSearchService, INetworkManager networkManager, IApplicationProperties applicationProperties,
+            IAppConfigWorkflow appConfigWorkflow, IFeatureBaseWorkflow featureBaseWorkflow, IAlertService alertService,
+            IActivityIndicatorService activityIndicatorService, ITranslator translator)
         {
             _navigationService = navigationService;
             _configurationManager = configurationManager;
@@ -47,6 +61,20 @@ namespace BrivaVan.ViewModels
             _networkManager = networkManager;
             _applicationProperties = applicationProperties;
             _dataService = DependencyService.Get<IDataService>();
+            _appConfigWorkflow = appConfigWorkflow;
+            _featureBaseWorkflow = featureBaseWorkflow;
+            _alertService = alertService;
+            _activityIndicatorService = activityIndicatorService;
+            _translator = translator;
+        }
+
+        /// <summary>
+        /// The SIN of the site to open.
+        /// </summary>
+        public string Sin
+        {
+            get => _sin;
+            set => SetProperty(ref _sin, value);
         }
 
         /// <summary>
@@ -96,6 +124,61 @@ namespace BrivaVan.ViewModels
             new DelegateCommand(() => NavigateToAddEditLocationPage(true), () => !AlreadyHandlingTap && _parentLocation != null)
                 .ObservesProperty(() => AlreadyHandlingTap));
 
+        /// <summary>
+        /// Gets the site's details for the SIN, then lists what is stored for it and syncs it.
+        /// </summary>
+        public DelegateCommand SelectSiteCommand => _selectSiteCommand ?? (_selectSiteCommand =
+            new DelegateCommand(SelectSite, () => !AlreadyHandlingTap).ObservesProperty(() => AlreadyHandlingTap));
+
+        private async void SelectSite()
+        {
+            if (!Sin.IsValidSin(_configurationManager.Config.SinLength, _configurationManager.Config.DuressCode))
+            {
+                await _alertService.DisplayAlertForCode(610);
+                return;
+            }
+
+            try
+            {
+                AlreadyHandlingTap = true;
+                _activityIndicatorService.ShowLoading(true, _translator.GetValue("Loading"));
+                // A site left with changes to sync is synced before the new one.
+                _configurationManager.SetPreviousSiteConnectionInfo();
+                var requestData = new SiteDetailsRequestData
+                {
+                    SIN = Sin,
+                    UserAuthToken = (string)_applicationProperties.GetValueForKeyWithDefault("ManagerUserAuthToken", string.Empty, true)
+                };
+                var result = await _featureBaseWorkflow.RunNonUiWorkflow(() => _appConfigWorkflow.ManangerAppSiteDetailsWorkFlow(requestData), true);
+                if (result.OperationDetail.IsError)
+                {
+                    await _alertService.DisplayAlertUsingErrorInfo(result.OperationDetail);
+                    return;
+                }
+
+                _applicationProperties.SaveProperty("SiteLocationsDownloaded", false);
+                LoadLocations();
+                _networkManager.AttemptBackgroundSync(_configurationManager, _applicationProperties, true, true);
+            }
+            finally
+            {
+                _activityIndicatorService.ShowLoading(false);
+                AlreadyHandlingTap = false;
+            }
+        }
+
+        /// <summary>
+        /// The site's locations are listed again once its database has synced.
+        /// </summary>
+        private void SyncCompleted(object sender, SyncParams syncParams)
+        {
+            if (syncParams.DatabasePath == _configurationManager.GetCurrentAppPath())
+            {
+                _applicationProperties.SaveProperty("SiteLocationsDownloaded", true);
+                LoadLocations();
+            }
+        }
+
         private async void OpenSelectedLocation()
         {
             if (SelectedLocation == null)
@@ -132,6 +215,11 @@ namespace BrivaVan.ViewModels
         /// </summary>
         private void LoadLocations()
         {
+            if (_configurationManager.SiteDetailsResponseData == null)
+            {
+                return;
+            }
+
             _allSiteLocations = _dataService.GetSiteLocations(null, _configurationManager.SiteDetailsResponseData.Id.ToString());
             var parentId = _parentLocation?.Id;
             if (parentId != null)
@@ -149,6 +237,7 @@ namespace BrivaVan.ViewModels
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
+            ((ManagerApp)Application.Current).SyncCompleted -= SyncCompleted;
         }
 
         /// <summary>
@@ -157,6 +246,7 @@ namespace BrivaVan.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             AlreadyHandlingTap = false;
+            ((ManagerApp)Application.Current).SyncCompleted += SyncCompleted;
             if (parameters.ContainsKey("ParentIdInfo"))
             {
                 _parentLocation = parameters.GetValue<SiteLocation>("ParentIdInfo");
@@ -168,9 +258,15 @@ namespace BrivaVan.ViewModels
                 _networkManager.AttemptBackgroundSync(_configurationManager, _applicationProperties, true, true);
             }
 
+            // Coming back from a lower level shows what was edited there.
+            LoadLocations();
             if (parameters.ContainsKey("RefreshPage") && parameters.GetValue<bool>("RefreshPage"))
             {
-                LoadLocations();
+                // The site's locations are synced again after a new sign-in.
+                if (!(bool)_applicationProperties.GetValueForKeyWithDefault("SiteLocationsDownloaded", false, true))
+                {
+                    _networkManager.AttemptBackgroundSync(_configurationManager, _applicationProperties, true, true);
+                }
             }
         }
 
