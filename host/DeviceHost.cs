@@ -70,7 +70,9 @@ namespace BrivaVan.Host
             else
             {
                 // A start is a new process: the app started before in this one went, with its
-                // dialogs and its messaging-center subscribers (Xamarin.Forms' own reset for tests).
+                // dialogs, its running work and its messaging-center subscribers (Xamarin.Forms'
+                // own reset for tests).
+                _loop.ForgetOperations();
                 typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             _dialogs = new DialogStack();

@@ -24,6 +24,7 @@ namespace BrivaVan.Host
     public sealed class MainLoop : SynchronizationContext
     {
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+        private static readonly TimeSpan QuietLimit = TimeSpan.FromSeconds(2);
         private int _operations;
 
         public int ThreadId { get; private set; } = Environment.CurrentManagedThreadId;
@@ -36,6 +37,9 @@ namespace BrivaVan.Host
         public override SynchronizationContext CreateCopy() => this;
         public override void OperationStarted() => Interlocked.Increment(ref _operations);
         public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
+
+        /// <summary>A new process: the async void methods of the app before it no longer count.</summary>
+        public void ForgetOperations() => Interlocked.Exchange(ref _operations, 0);
 
         public void RunUntil(Func<bool> done)
         {
@@ -57,7 +61,8 @@ namespace BrivaVan.Host
 
         /// <summary>
         /// Runs queued work until none has come for <paramref name="idle"/> and no async void
-        /// method is left running (or the rest waits for the user), at most for <paramref name="limit"/>.
+        /// method is left running (or the rest waits for the user), or none has come for two
+        /// seconds (what still runs then waits on a timer), at most for <paramref name="limit"/>.
         /// </summary>
         public void RunUntilIdle(TimeSpan idle, TimeSpan limit, Func<bool> waitingForUser)
         {
@@ -71,7 +76,7 @@ namespace BrivaVan.Host
                     Run(action);
                     lastWork = DateTime.UtcNow;
                 }
-                else if (DateTime.UtcNow - lastWork >= idle && (Volatile.Read(ref _operations) <= 0 || waitingForUser()))
+                else if ((DateTime.UtcNow - lastWork >= idle && (Volatile.Read(ref _operations) <= 0 || waitingForUser())) || DateTime.UtcNow - lastWork >= QuietLimit)
                 {
                     return;
                 }

@@ -48,12 +48,16 @@ namespace BrivaVan.Tests
             Start(app);
         }
 
+        /// <summary>
+        /// Runs each command and what it starts, 2 s at most: once Alex is booked on, the app's
+        /// check-call timer is an async void that waits until the next check call.
+        /// </summary>
         private void Do(params string[] commands)
         {
             foreach (string command in commands)
             {
                 _host.Loop.Enqueue(() => _runner.Execute(command));
-                _host.Settle();
+                _host.Loop.RunUntilIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(2), () => _host.Dialogs.AnyOpen);
             }
         }
 
@@ -176,14 +180,15 @@ namespace BrivaVan.Tests
             try
             {
                 Sync();
+                Do("quit");
                 server.Execute("DELETE FROM ServiceDelivery_Heartbeat WHERE DutyId = ?", dutyId);
-                server.Execute("UPDATE ServiceDelivery_TourDefinition SET DueTime = ? WHERE Name = 'Car park check'", DateTime.UtcNow.AddSeconds(10).ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                server.Execute("UPDATE ServiceDelivery_TourDefinition SET DueTime = ? WHERE Name = 'Car park check'", DateTime.UtcNow.AddSeconds(15).ToString("yyyy-MM-dd HH:mm:ss.fff"));
                 Sync();
                 // On the phone a new start is a new process, whose heartbeat timer has not started.
                 typeof(HeartbeatOperation).GetField("_timerHasStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 int mark = Requests().Count;
 
-                Restart();
+                Start();
                 WaitFor(() => _host.Dialogs.Showing().Any(d => d.Text.Contains(_host.App.Container.Resolve<ITranslator>().GetValue("ScheduleTourIsDue"))), 40);
 
                 Assert.Contains(RequestsSince(mark), r => r.Contains("PUT /blob/tours/" + Path.GetFileName(photo)));

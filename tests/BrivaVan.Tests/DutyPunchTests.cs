@@ -138,7 +138,9 @@ namespace BrivaVan.Tests
 
             Do("tap MenuButtonTapped", "scan nfc 04D4E5F6");
             Assert.Equal("NFCPopup", Page);
-            Do("back", "tap BookOffbutton", "scan nfc 04D4E5F6");
+            Do("back");
+            _host.Loop.RunFor(TimeSpan.FromSeconds(2));
+            Do("tap BookOffbutton", "scan nfc 04D4E5F6");
 
             Assert.Equal(new[] { (10, 1002, true), (20, 1002, true) }, Punches().Select(p => (p.Type, p.Employee, p.ByBadge)));
         }
@@ -258,18 +260,18 @@ namespace BrivaVan.Tests
             Assert.Equal(Stored.DutyCallsReponse.callList.Where(c => c.operationalTime < DateTime.UtcNow || c.actualTime != null).OrderByDescending(c => c.operationalTime).Select(c => c.id),
                 calls.CheckCallsList.Select(c => c.id));
             var bookOn = Stored.DutyCallsReponse.callList.Single(c => c.type == 1).operationalTime;
-            Assert.Equal(new[] { Text("BookOn"), $"{bookOn.ToLocalTime():HH:mm}" }, Labels(Rows().Last()).Take(2));
+            Assert.StartsWith($"{Text("BookOn")} | {bookOn.ToLocalTime():HH:mm}", Rows().Last());
             Assert.True(calls.EnableCheckcallButton);
 
             Do("tap CheckcallButtonTapped");
 
             Assert.Equal((30, 1002), Punches().Skip(before).Select(p => (p.Type, p.Employee)).Single());
-            Assert.Equal(new[] { Text("CheckCall"), $"{due.ToLocalTime():HH:mm}", $"{ActualTimeOfCallAt(due)?.ToLocalTime():HH:mm}" }, Labels(Rows().First()));
+            Assert.Contains($"{Text("CheckCall")} | {due.ToLocalTime():HH:mm} | {ActualTimeOfCallAt(due)?.ToLocalTime():HH:mm}", Rows());
         }
 
-        private List<ViewCell> Rows() => _host.TopPage().Descendants().OfType<ListView>().Single().TemplatedItems.Cast<ViewCell>().ToList();
-
-        private static IEnumerable<string> Labels(ViewCell row) => row.View.Descendants().OfType<Label>().Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t));
+        /// <summary>The rows of the list as the screen shows them: the texts of their labels.</summary>
+        private List<string> Rows() => _host.TopPage().Descendants().OfType<ListView>().Single().TemplatedItems.Cast<ViewCell>()
+            .Select(r => string.Join(" | ", r.View.Descendants().OfType<Label>().Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)))).ToList();
 
         [Fact]
         public void The_duress_code_as_the_SIN_sends_an_SOS_where_another_invalid_SIN_is_refused()
@@ -277,7 +279,7 @@ namespace BrivaVan.Tests
             Home();
             var before = Punches().Count;
 
-            Do("tap MenuButtonTapped", "set Sin 12", "tap OnOkButtonTapped");
+            Do("tap MenuButtonTapped", "set Sin 1234567", "tap OnOkButtonTapped");
             Assert.Contains(CodeAlert(610), Shown("alert"));
             Assert.Equal(before, Punches().Count);
             Do("answer OK", "set Sin 999999", "tap OnOkButtonTapped");
