@@ -24,7 +24,7 @@ namespace BrivaVan.Host
     public sealed class MainLoop : SynchronizationContext
     {
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
-        private static readonly TimeSpan QuietLimit = TimeSpan.FromSeconds(2);
+        private static readonly TimeSpan QuietLimit = TimeSpan.FromSeconds(3.5);
         private int _operations;
 
         public int ThreadId { get; private set; } = Environment.CurrentManagedThreadId;
@@ -61,8 +61,9 @@ namespace BrivaVan.Host
 
         /// <summary>
         /// Runs queued work until none has come for <paramref name="idle"/> and no async void
-        /// method is left running (or the rest waits for the user), or none has come for two
-        /// seconds (what still runs then waits on a timer), at most for <paramref name="limit"/>.
+        /// method is left running (or the rest waits for the user), or none has come for longer
+        /// than the app's own short waits (what still runs then waits on a timer), at most for
+        /// <paramref name="limit"/>.
         /// </summary>
         public void RunUntilIdle(TimeSpan idle, TimeSpan limit, Func<bool> waitingForUser)
         {
