@@ -73,6 +73,7 @@ namespace BrivaVan.Host
                 // dialogs, its running work and its messaging-center subscribers (Xamarin.Forms'
                 // own reset for tests).
                 _loop.ForgetOperations();
+                ((HostPlatformServices)Device.PlatformServices).Stopped = true;
                 typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             _dialogs = new DialogStack();

@@ -17,15 +17,17 @@ using Xamarin.Forms.Internals;
 namespace BrivaVan.Host
 {
     /// <summary>
-    /// The device's UI thread: runs queued work one item at a time on the thread that pumps it. As
-    /// the synchronization context it counts the async void methods still running and prints what
+    /// The device's UI thread: runs queued work one item at a time on the thread that pumps it. Its
+    /// synchronization context counts the async void methods still running, and it prints what
     /// they throw instead of ending the program.
     /// </summary>
-    public sealed class MainLoop : SynchronizationContext
+    public sealed class MainLoop
     {
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private static readonly TimeSpan QuietLimit = TimeSpan.FromSeconds(3.5);
-        private int _operations;
+        private Operations _operations;
+
+        public MainLoop() => _operations = new Operations(this);
 
         public int ThreadId { get; private set; } = Environment.CurrentManagedThreadId;
 
@@ -33,13 +35,16 @@ namespace BrivaVan.Host
         public Action AfterEach { get; set; }
 
         public void Enqueue(Action action) => _queue.Add(action);
-        public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
-        public override SynchronizationContext CreateCopy() => this;
-        public override void OperationStarted() => Interlocked.Increment(ref _operations);
-        public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
 
-        /// <summary>A new process: the async void methods of the app before it no longer count.</summary>
-        public void ForgetOperations() => Interlocked.Exchange(ref _operations, 0);
+        /// <summary>
+        /// A new process: the app before it ends, so what it still awaits never comes back and its
+        /// async void methods no longer count (they end on the context they began on).
+        /// </summary>
+        public void ForgetOperations()
+        {
+            _operations.Ended = true;
+            _operations = new Operations(this);
+        }
 
         public void RunUntil(Func<bool> done)
         {
@@ -77,7 +82,7 @@ namespace BrivaVan.Host
                     Run(action);
                     lastWork = DateTime.UtcNow;
                 }
-                else if ((DateTime.UtcNow - lastWork >= idle && (Volatile.Read(ref _operations) <= 0 || waitingForUser())) || DateTime.UtcNow - lastWork >= QuietLimit)
+                else if ((DateTime.UtcNow - lastWork >= idle && (_operations.Count <= 0 || waitingForUser())) || DateTime.UtcNow - lastWork >= QuietLimit)
                 {
                     return;
                 }
@@ -94,7 +99,7 @@ namespace BrivaVan.Host
         private void Enter()
         {
             ThreadId = Environment.CurrentManagedThreadId;
-            SetSynchronizationContext(this);
+            SynchronizationContext.SetSynchronizationContext(_operations);
         }
 
         private void Run(Action action)
@@ -108,6 +113,24 @@ namespace BrivaVan.Host
             {
                 Report("unhandled", ex);
             }
+        }
+
+        /// <summary>The loop as the synchronization context of one start of the app.</summary>
+        private sealed class Operations : SynchronizationContext
+        {
+            private readonly MainLoop _loop;
+            private int _count;
+
+            public Operations(MainLoop loop) => _loop = loop;
+
+            public int Count => Volatile.Read(ref _count);
+
+            public bool Ended { get; set; }
+
+            public override void Post(SendOrPostCallback d, object state) => _loop.Enqueue(() => { if (!Ended) d(state); });
+            public override SynchronizationContext CreateCopy() => this;
+            public override void OperationStarted() => Interlocked.Increment(ref _count);
+            public override void OperationCompleted() => Interlocked.Decrement(ref _count);
         }
     }
 
@@ -126,6 +149,9 @@ namespace BrivaVan.Host
             _loop = loop;
             _storeFolder = storeFolder;
         }
+        /// <summary>Set when the app's process ends: its timers fire no more.</summary>
+        public bool Stopped { get; set; }
+
         public string RuntimePlatform => Device.Android;
         public bool IsInvokeRequired => Environment.CurrentManagedThreadId != _loop.ThreadId;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
@@ -145,7 +171,7 @@ namespace BrivaVan.Host
             Timer timer = null;
             timer = new Timer(_ => _loop.Enqueue(() =>
             {
-                if (callback())
+                if (!Stopped && callback())
                 {
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 }
