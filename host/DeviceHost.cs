@@ -70,10 +70,18 @@ namespace BrivaVan.Host
             else
             {
                 // A start is a new process: the app started before in this one went, with its
-                // dialogs, its running work and its messaging-center subscribers (Xamarin.Forms'
-                // own reset for tests).
+                // dialogs, its running work, its messaging-center subscribers (Xamarin.Forms'
+                // own reset for tests) and its classes' static state (their flags, all false at
+                // first, and the theme's dictionary).
                 _loop.ForgetOperations();
                 ((HostPlatformServices)Device.PlatformServices).Stopped = true;
+                var statics = typeof(BrivaVan.App).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsInitOnly && !f.IsLiteral && (f.FieldType == typeof(bool) || f.FieldType == typeof(ResourceDictionary)));
+                foreach (var field in statics)
+                {
+                    field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
+                }
                 typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             _dialogs = new DialogStack();
