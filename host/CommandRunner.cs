@@ -78,9 +78,10 @@ namespace BrivaVan.Host
             foreach (var (name, list) in Lists(page))
             {
                 Console.WriteLine($"  list {name}:");
-                for (int row = 0; row < list.TemplatedItems.Count; row++)
+                var cells = Rows(list);
+                for (int row = 0; row < cells.Count; row++)
                 {
-                    Console.WriteLine($"    {row + 1}. {RowText(list.TemplatedItems[row])}");
+                    Console.WriteLine($"    {row + 1}. {RowText(cells[row])}");
                 }
             }
             if ((UserDialogs.Instance as UserDialogsImpl)?.CurrentLoading is ProgressDialog loading)
@@ -114,7 +115,7 @@ namespace BrivaVan.Host
             if (!(property?.GetValue(viewModel) is ICommand command))
             {
                 var list = Lists(_host.TopPage()).FirstOrDefault(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)).List;
-                if (list != null && int.TryParse(text, out var row) && row >= 1 && row <= list.TemplatedItems.Count)
+                if (list != null && int.TryParse(text, out var row) && row >= 1 && row <= Rows(list).Count)
                 {
                     TapRow(list, row - 1);
                     return;
@@ -136,11 +137,11 @@ namespace BrivaVan.Host
             command.Execute(argument);
         }
 
-        /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row takes none.</summary>
+        /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row or a group's header takes none.</summary>
         private static void TapRow(ListView list, int row)
         {
-            var cell = list.TemplatedItems[row];
-            if (!cell.IsEnabled)
+            var cell = Rows(list)[row];
+            if (!cell.IsEnabled || (list.IsGroupingEnabled && list.TemplatedItems.Contains(cell)))
             {
                 Console.WriteLine($"row {row + 1} takes no tap");
                 return;
@@ -157,12 +158,16 @@ namespace BrivaVan.Host
                 Console.WriteLine($"the page has no list {name}");
                 return;
             }
-            var rows = list.TemplatedItems.Count;
-            for (int row = 0; row < rows; row++)
+            foreach (var cell in Rows(list))
             {
-                list.SendCellAppearing(list.TemplatedItems[row]);
+                list.SendCellAppearing(cell);
             }
         }
+
+        /// <summary>The list's rows top to bottom: in a grouped list each group's header, then its rows.</summary>
+        private static List<Cell> Rows(ListView list) => !list.IsGroupingEnabled ? list.TemplatedItems.Cast<Cell>().ToList()
+            : Enumerable.Range(0, list.TemplatedItems.Count).Select(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g))
+                .SelectMany(group => new[] { group.HeaderContent }.Concat(group)).ToList();
 
         /// <summary>The page's lists, each named by the view-model property it shows.</summary>
         private static IEnumerable<(string Name, ListView List)> Lists(Page page)

@@ -151,7 +151,7 @@ namespace BrivaVan.ViewModels
             {
                 _activityIndicatorService.ShowLoading(true);
 
-                _loadFormWorkflow.GetLanguageCode();
+                LanguageCode = _loadFormWorkflow.GetLanguageCode();
 
                 // ConfigureAwait(true) resumes on the captured context, so Forms is set from the
                 // UI thread.

@@ -397,11 +397,12 @@ namespace BrivaVan.ViewModels
 
         private bool NeedToSaveEndDate()
         {
-            // An end date is saved only when IncidentId, TourDefinitionLocationId and TourId are
-            // all present and non-empty. A null or Guid.Empty in any of them means no end date.
-            return !(Form.IncidentId == null || Form.IncidentId == Guid.Empty
-                || Form.TourDefinitionLocationId == null || Form.TourDefinitionLocationId == Guid.Empty
-                || Form.TourId == null || Form.TourId == Guid.Empty);
+            // An end date is saved here only for an ad hoc form, one with no IncidentId,
+            // TourDefinitionLocationId or TourId; a linked form gets it when its incident or
+            // checkpoint is saved.
+            return (Form.IncidentId == null || Form.IncidentId == Guid.Empty)
+                && (Form.TourDefinitionLocationId == null || Form.TourDefinitionLocationId == Guid.Empty)
+                && (Form.TourId == null || Form.TourId == Guid.Empty);
         }
 
         private async Task FormSubmissionSaveWorkFlow(GPSData gpsData, ServiceDelivery_FormSubmissions formSubmissions, FormState nextFormState, int employeeId)

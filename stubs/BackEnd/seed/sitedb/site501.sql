@@ -16,7 +16,7 @@ INSERT INTO ServiceDelivery_IncidentTypes VALUES
     (2, 'Maintenance issue', 'Faults to report to the facilities team', 'icon-wrench', 1, 0, at(0), 1, 1, 0, 0),
     (3, 'Fire alarm', 'Alarm activations and tests', 'icon-fire', 1, 0, at(0), 0, 0, 0, 0);
 INSERT INTO ServiceDelivery_IncidentTypesTranslate VALUES (1, 1, 'Security breach', NULL), (2, 1, 'Maintenance issue', NULL), (3, 1, 'Fire alarm', NULL);
-INSERT INTO ServiceDelivery_IncidentTypes_Forms VALUES (1, 2, 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 1);
+INSERT INTO ServiceDelivery_IncidentTypes_Forms VALUES (1, 2, 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 1), (2, 3, 302, guid('7e2a0b63-9d4c-4a8f-b0e3-4c6d8f0a2b35'), 1);
 
 -- Reasons a checkpoint was missed (TourType 0) or an audit point skipped (1); Comments: a comment is required.
 INSERT INTO ServiceDelivery_FailureReasons VALUES
@@ -56,12 +56,13 @@ INSERT INTO ServiceDelivery_TourDefinitionLocation VALUES
 INSERT INTO ServiceDelivery_TourLog_State VALUES (0, 'Not started', 0), (1, 'Started', 1), (2, 'Paused', 2), (3, 'Resumed', 3), (4, 'Completed', 4), (5, 'Incomplete', 5);
 
 -- The service profile: the site's incident types (favourites have a display order), its ad hoc
--- form, a briefing and a heartbeat every 15 minutes.
+-- forms, a briefing and a heartbeat every 15 minutes.
 INSERT INTO ServiceDelivery_ServiceProfiles VALUES (1, 'Harbour View standard', 'Patrols, incidents, briefing and heartbeat', 0, 1, 1, 15);
 INSERT INTO ServiceDelivery_SiteCards_ServiceProfiles VALUES (1, 501, 1, '2025-01-01 00:00:00.000', 1, at(0));
 INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates VALUES (1, '2025-01-01 00:00:00.000', 1);
 INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Incidents VALUES (1, 1, 1, 1), (2, 1, 2, 2), (3, 1, 3, NULL);
-INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Forms VALUES (1, 1, 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 1);
+INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Forms VALUES (1, 1, 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 1),
+    (2, 1, 302, guid('7e2a0b63-9d4c-4a8f-b0e3-4c6d8f0a2b35'), 2);
 
 -- What Sam Patel (duty 9002) did last night, as the daily occurrence book tells (seed/sites.json):
 -- the side gate incident, closed, and the night patrol, completed.
