@@ -156,11 +156,11 @@ namespace BrivaVan.Services.Webservice
         }
 
         /// <summary>
-        /// Stored as {sectionId}_{questionId}.jpg in the submission's folder.
+        /// Stored as {sectionId}-{questionId}.jpg in the submission's folder, the name the answer gives the photo.
         /// </summary>
         public Task<OperationDetail> UploadFormPhoto(Guid submissionId, Guid publishedId, int sectionId, int questionId, byte[] photoImage)
         {
-            return UploadToSubmissionFolder(submissionId, publishedId, $"{sectionId}_{questionId}.jpg", photoImage, null);
+            return UploadToSubmissionFolder(submissionId, publishedId, $"{sectionId}-{questionId}.jpg", photoImage, null);
         }
 
         private Task<OperationResult> SendFormsRequest(string action, IEnumerable<Guid> publishedIds, IEnumerable<Guid> submissionIds)
