@@ -6,9 +6,11 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using BrivaVan.Features.Form.Answer;
 using BrivaVan.Host;
+using BrivaVan.Interfaces;
 using BrivaVan.Models.Forms.UI;
 using BrivaVan.Settings;
 using BrivaVan.ViewModels;
+using Prism.Ioc;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using SQLite;
@@ -47,6 +49,11 @@ namespace BrivaVan.Tests
                 while (tests._host.Dialogs.Showing().Any(d => d.Answers.Contains("tap")))
                 {
                     tests.Do("answer tap");
+                }
+                var properties = tests._host.App.Container.Resolve<IApplicationProperties>();
+                for (int second = 0; second < 30 && !(tests.Page == "HomePage" && properties.ContainsKey("PrimarySyncCompleted") && (bool)properties.GetValueForKey("PrimarySyncCompleted")); second++)
+                {
+                    tests.Do("wait 1");
                 }
             }
         }
@@ -130,7 +137,7 @@ namespace BrivaVan.Tests
         private void Pick<T>(Action<T> choose) where T : VisualElement => OnScreen(page =>
         {
             var picker = page.Descendants().OfType<T>().First();
-            var focused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var focused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ((IElementController)picker).SetValueFromRenderer(focused, true);
             choose(picker);
             ((IElementController)picker).SetValueFromRenderer(focused, false);
@@ -288,7 +295,8 @@ namespace BrivaVan.Tests
         public void The_form_of_a_checkpoint_is_saved_linked_to_its_tour_and_checkpoint()
         {
             Tile("Tours");
-            Do($"tap ToursGrouped {Row("Car park check")}", "tap StartOrPauseTour", $"tap TourLocations {Row("Side gate B")}", "tap NavigateToForm");
+            Do($"tap ToursGrouped {Row("Car park check")}", "tap StartOrPauseTour");
+            Do($"tap TourLocations {Row("Side gate B")}", "tap NavigateToForm");
             var form = ViewModel<FormPageViewModel>();
             Guid tourId = form.Form.TourId.Value;
             try
@@ -316,14 +324,22 @@ namespace BrivaVan.Tests
             Do($"tap IncidentTypes {Row("Fire alarm")}", "set Comment Alarm sounding in the east wing", "tap SubmitButtonTapped", "wait 2", "tap NavigateToForm");
             var form = ViewModel<FormPageViewModel>();
             Guid incidentId = form.Form.IncidentId.Value;
+            try
+            {
+                Do("tap StartOrPauseForm");
+                AnswerMandatory();
+                Do("back", "tap StopForm");
 
-            Do("tap StartOrPauseForm");
-            AnswerMandatory();
-            Do("back", "tap StopForm");
-
-            Assert.Equal(("IncidentReportPage", FormState.Completed), (Page, form.Form.Status));
-            Assert.Equal(incidentId, ViewModel<IncidentReportPageViewModel>().IncidentId);
-            Assert.Equal(((Guid?)incidentId, (Guid?)null), ServerSubmission(form.Form.SubmissionId) is var s ? (s.Incident, s.Tour) : default);
+                Assert.Equal(("IncidentReportPage", FormState.Completed), (Page, form.Form.Status));
+                Assert.Equal(incidentId, ViewModel<IncidentReportPageViewModel>().IncidentId);
+                Assert.Equal(((Guid?)incidentId, (Guid?)null), ServerSubmission(form.Form.SubmissionId) is var s ? (s.Incident, s.Tour) : default);
+            }
+            finally
+            {
+                using var site = ServerSite();
+                site.Execute("DELETE FROM ServiceDelivery_IncidentLogs WHERE IncidentId = ?", incidentId.ToByteArray());
+                site.Execute("DELETE FROM ServiceDelivery_Incidents WHERE Id = ?", incidentId.ToByteArray());
+            }
         }
 
         [Fact]
