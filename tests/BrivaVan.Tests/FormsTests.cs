@@ -4,12 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using BrivaVan.Data;
 using BrivaVan.Features.Form.Answer;
 using BrivaVan.Host;
 using BrivaVan.Interfaces;
 using BrivaVan.Models.Forms.UI;
+using BrivaVan.Services;
 using BrivaVan.Settings;
 using BrivaVan.ViewModels;
+using BrivaVan.Wrapper;
 using Prism.Ioc;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -206,7 +209,7 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
-        public void A_form_filled_with_every_field_type_is_saved_and_pushed_with_its_photo_and_its_duration_kept_over_a_pause()
+        public void A_form_filled_with_every_field_type_is_paused_resumed_completed_and_pushed_with_its_photo()
         {
             FormPageViewModel form = SiteInspectionForm();
             Guid submissionId = form.Form.SubmissionId;
@@ -354,6 +357,34 @@ namespace BrivaVan.Tests
             Assert.Equal(new[] { "Car park", "Roof" }, (string[])questions.SelectedQuestion.TempAnswer);
             AnswerMandatory();
             Do("back", "tap StopForm");
+        }
+
+        [Fact]
+        public void A_forms_duration_counts_its_running_minutes_and_not_its_pauses()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "brivavan-duration-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(_folder, "site501.db3"), Path.Combine(folder, "site501.db3"));
+            var config = SyncTests.Fake<IConfigurationManager>.Of((name, args) => name switch
+            {
+                "get_ZumeroUsername" => "site501",
+                "GetCurrentAppPath" => Path.Combine(folder, (bool)args[0] ? "cache.db3" : "site501.db3"),
+                _ => throw new NotSupportedException(name)
+            });
+            var data = new DataService(config, new AutoMapperWrapper(new LoggingService(), config));
+            Guid submissionId = Guid.NewGuid();
+            using var site = new SQLiteConnection(Path.Combine(folder, "site501.db3"));
+            site.Execute("INSERT INTO ServiceDelivery_FormSubmissions (SubmissionId, PublishedId, DutyId, EmployeeId, StartDate) VALUES (?, ?, 1, 1001, '2026-11-03 10:00:00.000')",
+                submissionId.ToByteArray(), Guid.Parse(SiteInspection).ToByteArray());
+            foreach (var (state, time) in new[] { (1, "10:00"), (2, "10:10"), (3, "10:30"), (4, "10:35") })
+            {
+                site.Execute("INSERT INTO ServiceDelivery_FormSubmissionsLog (Id, SubmissionId, StatusId, LogDateTime) VALUES (?, ?, ?, ?)",
+                    Guid.NewGuid().ToByteArray(), submissionId.ToByteArray(), state, $"2026-11-03 {time}:00.000");
+            }
+
+            Assert.True(data.UpdateFormDuration(submissionId));
+
+            Assert.Equal(15, site.ExecuteScalar<int>("SELECT Duration FROM ServiceDelivery_FormSubmissions WHERE SubmissionId = ?", submissionId.ToByteArray()));
         }
 
         [Theory]
