@@ -8,7 +8,8 @@ namespace Plugin.Media
     /// <summary>
     /// A camera that is absent until <see cref="IsCameraAvailable"/> is set. A photo is the
     /// picture file given in <see cref="NextPhotoPath"/>, copied to Directory/Name under
-    /// <see cref="MediaFolder"/>; with none given the capture counts as cancelled. It records no video.
+    /// <see cref="MediaFolder"/>; with none given the capture counts as cancelled. A video is
+    /// the file given the same way.
     /// </summary>
     public class MediaImplementation : IMedia
     {
@@ -16,7 +17,7 @@ namespace Plugin.Media
 
         public bool IsTakePhotoSupported => IsCameraAvailable;
 
-        public bool IsTakeVideoSupported => false;
+        public bool IsTakeVideoSupported => IsCameraAvailable;
 
         /// <summary>
         /// Folder the captures are stored under.
@@ -24,13 +25,17 @@ namespace Plugin.Media
         public string MediaFolder { get; set; } = Path.Combine(Path.GetTempPath(), "Pictures");
 
         /// <summary>
-        /// The picture the next photo returns; used once.
+        /// The file the next photo or video returns; used once.
         /// </summary>
         public string NextPhotoPath { get; set; }
 
         public Task<bool> Initialize() => Task.FromResult(true);
 
-        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options) => Capture(options);
+
+        public Task<MediaFile> TakeVideoAsync(StoreVideoOptions options) => Capture(options);
+
+        private Task<MediaFile> Capture(StoreMediaOptions options)
         {
             var source = NextPhotoPath;
             NextPhotoPath = null;
@@ -42,10 +47,9 @@ namespace Plugin.Media
             Directory.CreateDirectory(folder);
             var name = string.IsNullOrEmpty(options.Name) ? Path.GetFileName(source) : options.Name;
             var target = Path.Combine(folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(source, target, true);
             return Task.FromResult(new MediaFile(target));
         }
-
-        public Task<MediaFile> TakeVideoAsync(StoreVideoOptions options) => Task.FromResult<MediaFile>(null);
     }
 }

@@ -983,8 +983,9 @@ namespace BrivaVan.ViewModels
             // shows the error through CheckAndDisplayAlertIfError.
             if (opDetailLocation.IsError) return new OperationResult(opDetailLocation);
 
-            // Only entries with a path are sent; the empty placeholder item is left out.
-            var photos = _photosList.Where(photo => !string.IsNullOrEmpty(photo.PhotoPath)).ToArray();
+            // The placeholder goes with the photos, as the workflow expects: it counts it and
+            // skips its empty path.
+            var photos = _photosList.ToArray();
 
             return await _featureBaseWorkflow.RunNonUiWorkflow(() =>
                 _saveIncidentWorkflow.Execute(incidentInfo.isNewSubmit, incidentInfo.incident,
