@@ -6,10 +6,14 @@ namespace SkiaSharp.Views.Forms
 {
     /// <summary>
     /// A view drawn by its PaintSurface handlers. InvalidateSurface paints at once on a raster
-    /// surface of the view's size (its requested size before layout).
+    /// surface of the view's size (its requested size before layout); as on Android, the surface
+    /// keeps what was drawn on it until its size changes.
     /// </summary>
     public class SKCanvasView : View
     {
+        private SKSurface _surface;
+        private SKImageInfo _info;
+
         public static readonly BindableProperty EnableTouchEventsProperty =
             BindableProperty.Create(nameof(EnableTouchEvents), typeof(bool), typeof(SKCanvasView), false);
 
@@ -31,11 +35,13 @@ namespace SkiaSharp.Views.Forms
             {
                 return;
             }
-            var info = new SKImageInfo(width, height);
-            using (var surface = SKSurface.Create(info))
+            if (_surface == null || _info.Width != width || _info.Height != height)
             {
-                OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
+                _surface?.Dispose();
+                _info = new SKImageInfo(width, height);
+                _surface = SKSurface.Create(_info);
             }
+            OnPaintSurface(new SKPaintSurfaceEventArgs(_surface, _info));
         }
 
         /// <summary>

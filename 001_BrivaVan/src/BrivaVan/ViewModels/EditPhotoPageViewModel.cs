@@ -244,6 +244,7 @@ namespace BrivaVan.ViewModels
 
                 // Consume touch events
                 fingerTouchPathInfo.Handled = true;
+                CanvasView.InvalidateSurface();
             }
         }
 

@@ -25,6 +25,7 @@ namespace BrivaVan.ViewModels
         private bool _alreadyHandlingTap;
         private DelegateCommand _takePhotoCommand;
         private DelegateCommand<PhotoItem> _editPhotoCommand;
+        private DelegateCommand<PhotoItem> _deletePhotoCommand;
 
         public PhotosCollectionPageViewModel(INavigationService navigationService, IMediaService mediaService,
             ICameraOptionsService cameraOptionsService, IFilenameGenerationService filenameGenerationService)
@@ -58,6 +59,9 @@ namespace BrivaVan.ViewModels
 
         public DelegateCommand<PhotoItem> EditPhotoCommand => _editPhotoCommand ?? (_editPhotoCommand =
             new DelegateCommand<PhotoItem>(EditPhoto, x => !AlreadyHandlingTap).ObservesProperty(() => AlreadyHandlingTap));
+
+        public DelegateCommand<PhotoItem> DeletePhotoCommand => _deletePhotoCommand ?? (_deletePhotoCommand =
+            new DelegateCommand<PhotoItem>(DeletePhoto, x => !AlreadyHandlingTap).ObservesProperty(() => AlreadyHandlingTap));
 
         private async void TakePhoto()
         {
@@ -97,6 +101,20 @@ namespace BrivaVan.ViewModels
             };
             await _navigationService.NavigateAsync("EditPhotoPage", parameters);
             AlreadyHandlingTap = false;
+        }
+
+        /// <summary>
+        /// The photo leaves the collection and its file is deleted; the placeholder stays.
+        /// </summary>
+        private void DeletePhoto(PhotoItem photo)
+        {
+            if (string.IsNullOrEmpty(photo?.PhotoPath))
+            {
+                return;
+            }
+
+            Photos.Remove(photo);
+            File.Delete(photo.PhotoPath);
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)
