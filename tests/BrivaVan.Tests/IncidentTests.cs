@@ -178,9 +178,9 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
-        public void A_type_picked_at_a_tour_checkpoint_opens_a_new_report_at_that_location_in_that_tour()
+        public void A_type_picked_at_a_tour_checkpoint_opens_a_new_report_at_that_location_in_that_tour_whose_list_shows_it()
         {
-            var tour = Guid.NewGuid();
+            var tour = Guid.Parse("8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d");
             Duty();
             // As the checkpoint page does (TourLocationPageViewModel.NavigateToSelectIncidentType).
             Run(async () => await _host.App.Container.Resolve<INavigationService>().NavigateAsync("IncidentTypesListPage",
@@ -196,6 +196,11 @@ namespace BrivaVan.Tests
             using var site = DeviceSite();
             var row = site.Query<ServiceDelivery_Incidents>("SELECT * FROM ServiceDelivery_Incidents WHERE Id = ?", report.IncidentId.ToByteArray()).Single();
             Assert.Equal(("Alarm at the gate", tour, SideGate), (row.Title, row.TourId, row.LocationId));
+            // As the tour page does (TourPageViewModel's incidents button).
+            Run(async () => await _host.App.Container.Resolve<INavigationService>().NavigateAsync("IncidentsListPage",
+                new NavigationParameters { { "NavigateFromTour", true }, { "TourId", tour } }));
+            var list = ViewModel<IncidentsListPageViewModel>();
+            Assert.Equal(("Night patrol incidents", false, "Alarm at the gate"), (list.Title, list.CreateNewIncidentVisibility, list.Incidents.Single().Title));
         }
 
         [Fact]
