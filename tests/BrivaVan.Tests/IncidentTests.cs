@@ -63,7 +63,8 @@ namespace BrivaVan.Tests
         private void Duty()
         {
             Start();
-            Do("gps 51.5055 -0.0235", "tap ServiceTapped");
+            // The start's last step (to the home page) may still be on its way while a toast shows.
+            Do("wait 1", "gps 51.5055 -0.0235", "tap ServiceTapped");
             Assert.Equal("DutyPage", Page);
         }
 
@@ -144,6 +145,10 @@ namespace BrivaVan.Tests
             Assert.StartsWith("tg_maintenanceissue_", photo);
             using var uploaded = SKBitmap.Decode(Path.Combine(BackEndServer.DataFolder, "blobs", "incidents", photo));
             Assert.True(uploaded.Width > 0);
+
+            // Once saved, the type's form opens for the incident.
+            Do("wait 2", "tap NavigateToForm");
+            Assert.Equal(("FormPage", report.IncidentId), (Page, ViewModel<FormPageViewModel>().Form.IncidentId));
         }
 
         [Fact]
