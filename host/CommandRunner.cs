@@ -78,9 +78,10 @@ namespace BrivaVan.Host
             foreach (var (name, list) in Lists(page))
             {
                 Console.WriteLine($"  list {name}:");
-                for (int row = 0; row < list.TemplatedItems.Count; row++)
+                var rows = Rows(list);
+                for (int row = 0; row < rows.Count; row++)
                 {
-                    Console.WriteLine($"    {row + 1}. {RowText(list.TemplatedItems[row])}");
+                    Console.WriteLine($"    {row + 1}. {RowText(rows[row].Cell)}");
                 }
             }
             if ((UserDialogs.Instance as UserDialogsImpl)?.CurrentLoading is ProgressDialog loading)
@@ -114,7 +115,7 @@ namespace BrivaVan.Host
             if (!(property?.GetValue(viewModel) is ICommand command))
             {
                 var list = Lists(_host.TopPage()).FirstOrDefault(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)).List;
-                if (list != null && int.TryParse(text, out var row) && row >= 1 && row <= list.TemplatedItems.Count)
+                if (list != null && int.TryParse(text, out var row) && row >= 1 && row <= Rows(list).Count)
                 {
                     TapRow(list, row - 1);
                     return;
@@ -139,14 +140,26 @@ namespace BrivaVan.Host
         /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row takes none.</summary>
         private static void TapRow(ListView list, int row)
         {
-            var cell = list.TemplatedItems[row];
+            var (cell, group, index) = Rows(list)[row];
             if (!cell.IsEnabled)
             {
                 Console.WriteLine($"row {row + 1} takes no tap");
                 return;
             }
-            list.NotifyRowTapped(row, cell);
+            if (group < 0)
+            {
+                list.NotifyRowTapped(index, cell);
+            }
+            else
+            {
+                list.NotifyRowTapped(group, index, cell);
+            }
         }
+
+        /// <summary>A list's rows; a grouped list's are its groups' rows in turn, each with its group and place in it.</summary>
+        private static List<(Cell Cell, int Group, int Index)> Rows(ListView list) => list.IsGroupingEnabled
+            ? Enumerable.Range(0, list.TemplatedItems.Count).SelectMany(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g).Select((c, i) => (c, g, i))).ToList()
+            : list.TemplatedItems.Select((c, i) => (c, -1, i)).ToList();
 
         /// <summary>Scrolls a list down to its end: each of its rows comes into view in turn.</summary>
         private void Scroll(string name)
@@ -157,10 +170,9 @@ namespace BrivaVan.Host
                 Console.WriteLine($"the page has no list {name}");
                 return;
             }
-            var rows = list.TemplatedItems.Count;
-            for (int row = 0; row < rows; row++)
+            foreach (var row in Rows(list))
             {
-                list.SendCellAppearing(list.TemplatedItems[row]);
+                list.SendCellAppearing(row.Cell);
             }
         }
 

@@ -20,6 +20,12 @@ namespace Prism.Navigation
         private readonly IContainerProvider _container;
 
         /// <summary>
+        /// True while this service pops a page; other pops (a page popping itself, the system
+        /// back) are the device's, and the Popped handler tells the pages as Prism does.
+        /// </summary>
+        private static bool _popping;
+
+        /// <summary>
         /// Creates a service that builds pages from the container.
         /// </summary>
         public PageNavigationService(IContainerProvider container)
@@ -43,7 +49,17 @@ namespace Prism.Navigation
             {
                 parameters = parameters ?? new NavigationParameters();
                 var navigationPage = FindNavigationPage(Page ?? GetVisiblePage(Application.Current.MainPage));
-                var popped = navigationPage == null ? null : await navigationPage.PopAsync();
+                Page popped;
+                _popping = true;
+                try
+                {
+                    popped = navigationPage == null ? null : await navigationPage.PopAsync();
+                }
+                finally
+                {
+                    _popping = false;
+                }
+
                 if (popped == null)
                 {
                     return false;
@@ -190,8 +206,29 @@ namespace Prism.Navigation
                 ViewModelLocator.SetAutowireViewModel(page, true);
             }
 
+            if (page is NavigationPage navigationPage)
+            {
+                navigationPage.Popped += OnDevicePopped;
+            }
+
             Invoke<INavigatingAware>(page, p => p.OnNavigatingTo(parameters));
             return page;
+        }
+
+        /// <summary>
+        /// A pop the device made: the popped page is left and the page under it is shown again.
+        /// </summary>
+        private static void OnDevicePopped(object sender, NavigationEventArgs e)
+        {
+            if (_popping)
+            {
+                return;
+            }
+
+            var parameters = new NavigationParameters();
+            Invoke<INavigatedAware>(e.Page, p => p.OnNavigatedFrom(parameters));
+            Invoke<INavigatedAware>(((NavigationPage)sender).CurrentPage, p => p.OnNavigatedTo(parameters));
+            Destroy(e.Page);
         }
 
         private async Task ReplaceMainPage(Queue<string> segments, INavigationParameters parameters)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Prism.Mvvm;
 using Prism.Navigation;
+using BrivaVan.Interfaces;
 using BrivaVan.Models.Forms.UI;
 
 namespace BrivaVan.ViewModels
@@ -21,10 +22,16 @@ namespace BrivaVan.ViewModels
             NOTE_THREE
         }
 
+        private readonly IActivityIndicatorService _activityIndicatorService;
         private string _noteOne;
         private string _noteTwo;
         private string _noteThree;
         private FormItem _formItem;
+
+        public NotesPageViewModel(IActivityIndicatorService activityIndicatorService)
+        {
+            _activityIndicatorService = activityIndicatorService;
+        }
 
         public string NoteOne
         {
@@ -61,6 +68,9 @@ namespace BrivaVan.ViewModels
         /// </summary>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
+            // The pages that open this one show the loading indicator as they leave.
+            _activityIndicatorService.ShowLoading(false);
+
             if (parameters.ContainsKey("FormItem"))
             {
                 _formItem = parameters.GetValue<FormItem>("FormItem");

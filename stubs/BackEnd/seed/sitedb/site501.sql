@@ -33,7 +33,8 @@ INSERT INTO ServiceDelivery_Location VALUES
     (guid('a1000000-0000-4000-8000-000000000005'), guid('a1000000-0000-4000-8000-000000000002'), 501, 'Side gate B', 1, 'Check the padlock', NULL, NULL, 2, 'HVO-GATE-B', 1, 0),
     (guid('a1000000-0000-4000-8000-000000000006'), guid('a1000000-0000-4000-8000-000000000002'), 501, 'Car park level 1', 1, NULL, NULL, NULL, 1, '04D4E5F6A7B8C9', 1, 0);
 
--- Tours (TourType 0) and an audit (1): Night patrol any time, Car park check due today at noon.
+-- Tours (TourType 0) and an audit (1): Night patrol any time, Car park check due today at noon,
+-- Perimeter check in random order with touch-and-go. Checkpoints are ordered from 0.
 INSERT INTO ServiceDelivery_TourDefinition (Id, SiteId, Name, Description, Notes, FlexibleTour, ExpectedDuration, Inactive, Scheduling, PreTime, DueTime, PostTime,
     FormId, CurrentPublishedId, IsTouchAndGoTour, RandomiseTour, IsScorableForm, PassedFormEnableUserAlerting, PassedFormContactEnableAlerting,
     FailedFormEnableUserAlerting, FailedFormContactEnableAlerting, TourType) VALUES
@@ -42,17 +43,22 @@ INSERT INTO ServiceDelivery_TourDefinition (Id, SiteId, Name, Description, Notes
     (guid('b2000000-0000-4000-8000-000000000002'), 501, 'Car park check', 'Gate and level 1', NULL,
         1, 15, 0, 1, at(0), at(720), at(1439), 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 0, 0, 0, 0, 0, 0, 0, 0),
     (guid('b2000000-0000-4000-8000-000000000003'), 501, 'Fire safety audit', 'Fire exits and call points', NULL,
-        1, 20, 0, 0, NULL, NULL, NULL, NULL, NULL, 0, 0, 0, 0, 0, 0, 0, 1);
+        1, 20, 0, 0, NULL, NULL, NULL, NULL, NULL, 0, 0, 0, 0, 0, 0, 0, 1),
+    (guid('b2000000-0000-4000-8000-000000000004'), 501, 'Perimeter check', 'Random order, a scan saves the visit', NULL,
+        0, 10, 0, 0, NULL, NULL, NULL, NULL, NULL, 1, 1, 0, 0, 0, 0, 0, 0);
 INSERT INTO ServiceDelivery_TourScheduleHeader VALUES (1, guid('b2000000-0000-4000-8000-000000000002'), 0, at(0));
 INSERT INTO ServiceDelivery_TourDefinitionLocation VALUES
-    (guid('c3000000-0000-4000-8000-000000000001'), guid('a1000000-0000-4000-8000-000000000003'), guid('b2000000-0000-4000-8000-000000000001'), 1, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000002'), guid('a1000000-0000-4000-8000-000000000004'), guid('b2000000-0000-4000-8000-000000000001'), 2, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000003'), guid('a1000000-0000-4000-8000-000000000005'), guid('b2000000-0000-4000-8000-000000000001'), 3, 'Pull the gate to test it', 0, 1, 0),
-    (guid('c3000000-0000-4000-8000-000000000004'), guid('a1000000-0000-4000-8000-000000000006'), guid('b2000000-0000-4000-8000-000000000001'), 4, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000005'), guid('a1000000-0000-4000-8000-000000000005'), guid('b2000000-0000-4000-8000-000000000002'), 1, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000006'), guid('a1000000-0000-4000-8000-000000000006'), guid('b2000000-0000-4000-8000-000000000002'), 2, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000007'), guid('a1000000-0000-4000-8000-000000000004'), guid('b2000000-0000-4000-8000-000000000003'), 1, NULL, 0, 0, 0),
-    (guid('c3000000-0000-4000-8000-000000000008'), guid('a1000000-0000-4000-8000-000000000003'), guid('b2000000-0000-4000-8000-000000000003'), 2, NULL, 0, 0, 0);
+    (guid('c3000000-0000-4000-8000-000000000001'), guid('a1000000-0000-4000-8000-000000000003'), guid('b2000000-0000-4000-8000-000000000001'), 0, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000002'), guid('a1000000-0000-4000-8000-000000000004'), guid('b2000000-0000-4000-8000-000000000001'), 1, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000003'), guid('a1000000-0000-4000-8000-000000000005'), guid('b2000000-0000-4000-8000-000000000001'), 2, 'Pull the gate to test it', 0, 1, 0),
+    (guid('c3000000-0000-4000-8000-000000000004'), guid('a1000000-0000-4000-8000-000000000006'), guid('b2000000-0000-4000-8000-000000000001'), 3, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000005'), guid('a1000000-0000-4000-8000-000000000005'), guid('b2000000-0000-4000-8000-000000000002'), 0, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000006'), guid('a1000000-0000-4000-8000-000000000006'), guid('b2000000-0000-4000-8000-000000000002'), 1, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000007'), guid('a1000000-0000-4000-8000-000000000004'), guid('b2000000-0000-4000-8000-000000000003'), 0, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000008'), guid('a1000000-0000-4000-8000-000000000003'), guid('b2000000-0000-4000-8000-000000000003'), 1, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-000000000009'), guid('a1000000-0000-4000-8000-000000000003'), guid('b2000000-0000-4000-8000-000000000004'), 0, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-00000000000a'), guid('a1000000-0000-4000-8000-000000000005'), guid('b2000000-0000-4000-8000-000000000004'), 1, NULL, 0, 0, 0),
+    (guid('c3000000-0000-4000-8000-00000000000b'), guid('a1000000-0000-4000-8000-000000000006'), guid('b2000000-0000-4000-8000-000000000004'), 2, NULL, 0, 0, 0);
 INSERT INTO ServiceDelivery_TourLog_State VALUES (0, 'Not started', 0), (1, 'Started', 1), (2, 'Paused', 2), (3, 'Resumed', 3), (4, 'Completed', 4), (5, 'Incomplete', 5);
 
 -- The service profile: the site's incident types (favourites have a display order), its ad hoc
