@@ -103,8 +103,24 @@ namespace BrivaVan.Host
                 Console.WriteLine($"the page has no field {name}");
                 return;
             }
-            property.SetValue(viewModel, Parse(text, property.PropertyType, viewModel));
+            var value = Parse(text, property.PropertyType, viewModel);
+            var picker = _host.TopPage()?.Descendants().OfType<Picker>().FirstOrDefault(p => BoundPath(p, Picker.SelectedItemProperty) == property.Name);
+            if (picker != null)
+            {
+                picker.SelectedItem = value;
+            }
+            else
+            {
+                property.SetValue(viewModel, value);
+            }
             Console.WriteLine($"{property.Name} = {Read(property, viewModel, Format)}");
+        }
+
+        /// <summary>The path of the binding that sets the element's property, if one does.</summary>
+        private static string BoundPath(BindableObject element, BindableProperty property)
+        {
+            var context = typeof(BindableObject).GetMethod("GetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(element, new object[] { property });
+            return (context?.GetType().GetField("Binding")?.GetValue(context) as Binding)?.Path;
         }
 
         /// <summary>Runs a view-model command, as a tap on its button does: only if it can run.</summary>

@@ -42,7 +42,7 @@ INSERT INTO ServiceDelivery_TourDefinition (Id, SiteId, Name, Description, Notes
         0, 30, 0, 0, NULL, NULL, NULL, NULL, NULL, 0, 0, 0, 0, 0, 0, 0, 0),
     (guid('b2000000-0000-4000-8000-000000000002'), 501, 'Car park check', 'Gate and level 1', NULL,
         1, 15, 0, 1, at(0), at(720), at(1439), 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 0, 0, 0, 0, 0, 0, 0, 0),
-    (guid('b2000000-0000-4000-8000-000000000003'), 501, 'Fire safety audit', 'Fire exits and call points', NULL,
+    (guid('b2000000-0000-4000-8000-000000000003'), 501, 'Fire safety audit', 'Fire exits and call points', 'Test each call point with the key.',
         1, 20, 0, 0, NULL, NULL, NULL, NULL, NULL, 0, 0, 0, 0, 0, 0, 0, 1),
     (guid('b2000000-0000-4000-8000-000000000004'), 501, 'Perimeter check', 'Random order, a scan saves the visit', NULL,
         0, 10, 0, 0, NULL, NULL, NULL, NULL, NULL, 1, 1, 0, 0, 0, 0, 0, 0);
