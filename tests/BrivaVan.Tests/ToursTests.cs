@@ -29,6 +29,7 @@ namespace BrivaVan.Tests
         private static readonly int DutyId = 9001000 + DateTime.UtcNow.DayOfYear;
         private static readonly string Photo = Path.Combine(AppContext.BaseDirectory, "backend", "seed", "logo.png");
         private readonly string _folder;
+        private readonly StringWriter _printed = new StringWriter();
         private DeviceHost _host;
         private CommandRunner _runner;
 
@@ -75,23 +76,31 @@ namespace BrivaVan.Tests
         /// <summary>Runs the commands as typed, each to its end, and returns what the device printed.</summary>
         private string Do(params string[] commands)
         {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
+            int from = _printed.GetStringBuilder().Length;
+            Printing(() =>
             {
                 foreach (string command in commands)
                 {
                     _host.Loop.Enqueue(() => _runner.Execute(command));
                     _host.Settle();
                 }
+            });
+            return _printed.ToString().Substring(from);
+        }
+
+        /// <summary>Runs the action with what the device prints (its toasts too) kept in _printed.</summary>
+        private void Printing(Action action)
+        {
+            var console = Console.Out;
+            Console.SetOut(_printed);
+            try
+            {
+                action();
             }
             finally
             {
                 Console.SetOut(console);
             }
-            File.AppendAllText("/tmp/h12/test.log", output.ToString());
-            return output.ToString();
         }
 
         private string Page => _host.TopPage()?.GetType().Name;
@@ -129,9 +138,35 @@ namespace BrivaVan.Tests
         private void WaitFor(Func<bool> condition, int seconds = 20)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            _host.Loop.RunUntil(() => condition() || DateTime.UtcNow > end);
+            Printing(() => _host.Loop.RunUntil(() => condition() || DateTime.UtcNow > end));
             Assert.True(condition());
         }
+
+        /// <summary>The checkpoints' tags: an NFC tag, or a QR code read through the tour page's scanner.</summary>
+        private static readonly Dictionary<string, string> Tags = new Dictionary<string, string>
+        {
+            ["Reception"] = "nfc 04A1B2C3D4E5F6",
+            ["Fire exit east"] = "qr HVO-FIRE-EAST",
+            ["Side gate B"] = "qr HVO-GATE-B",
+            ["Car park level 1"] = "nfc 04D4E5F6A7B8C9",
+        };
+
+        /// <summary>Scans the checkpoint's tag on the page shown.</summary>
+        private void Scan(string checkpoint)
+        {
+            string tag = Tags[checkpoint];
+            if (tag.StartsWith("qr"))
+            {
+                Do("tap ScanQr");
+                WaitFor(() => Page == "ScannerPage");
+            }
+            Do("scan " + tag);
+        }
+
+        /// <summary>Whether the device has shown the text (a toast, or a dialog still open).</summary>
+        private bool Showing(string text) => _printed.ToString().Contains(text) || _host.Dialogs.Showing().Any(d => d.Text.Contains(text));
+
+        private static List<string> Names(IEnumerable<TourLocation> locations) => locations.Select(l => l.Name).ToList();
 
         [Fact]
         public void A_patrol_starts_pauses_resumes_and_stops_with_a_reason_and_the_back_end_gets_it()
@@ -158,6 +193,157 @@ namespace BrivaVan.Tests
             using var server = Server();
             WaitFor(() => States(server, tour).Count == 4);
             Assert.NotNull(server.ExecuteScalar<string>("SELECT EndDate FROM ServiceDelivery_Tour WHERE Id = ?", tour));
+        }
+    
+
+        [Fact]
+        public void A_random_touch_and_go_tour_keeps_its_order_and_each_scan_in_turn_saves_the_visit_until_it_completes()
+        {
+            Tour("Perimeter check");
+            Do("tap StartOrPauseTour");
+            WaitFor(() => ViewModel<TourPageViewModel>().StopButtonVisibility);
+            List<string> order = Names(ViewModel<TourPageViewModel>().TourLocations);
+
+            Tour("Perimeter check");
+            Assert.Equal(order, Names(ViewModel<TourPageViewModel>().TourLocations));
+            Scan(order[1]);
+            WaitFor(() => Showing(order[1] + " " + Text("NotAccessible")));
+            using var device = Device();
+            byte[] tour = LatestTour(device, "Perimeter check");
+            for (int i = 0; i < order.Count; i++)
+            {
+                Scan(order[i]);
+                WaitFor(() => Visits(device, tour).Count == i + 1);
+            }
+
+            WaitFor(() => Page == "DutyPage");
+            Assert.Equal(order.Select(name => name + " True  TourTouchAndGo"), Visits(device, tour));
+            Assert.Equal(new[] { 1, 4 }, States(device, tour));
+            using var server = Server();
+            WaitFor(() => States(server, tour).Count == 2 && Visits(server, tour).Count == 3);
+        }
+
+        [Fact]
+        public void A_checkpoint_is_visited_with_a_comment_and_a_photo_and_the_next_not_visited_with_a_reason()
+        {
+            Tour("Night patrol");
+            Do("tap StartOrPauseTour");
+            WaitFor(() => ViewModel<TourPageViewModel>().StopButtonVisibility);
+            Scan("Fire exit east");
+            WaitFor(() => Page == "NotesPage");
+            Do("back");
+            Scan("Reception");
+            WaitFor(() => Page == "TourLocationPage");
+
+            Do("tap NavigateToCommentsPage", "set Comment Key safe checked", "back", "tap NavigateToPhotosCollection");
+            Assert.Equal("PhotosCollectionPage", Page);
+            Do($"photo {Photo}", "tap TakePhoto", "back");
+            Assert.Equal(1, ViewModel<TourLocationPageViewModel>().PhotoCount);
+            Do("tap CreateIncident");
+            Assert.Equal("IncidentTypesListPage", Page);
+            var incidentTypes = ViewModel<IncidentTypesListPageViewModel>();
+            Guid Field(string name) => (Guid)typeof(IncidentTypesListPageViewModel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(incidentTypes);
+            Assert.Equal(Guid.Parse("a1000000-0000-4000-8000-000000000003"), Field("_locationId"));
+            Do("back", "tap SaveButtonTapped");
+            WaitFor(() => Page == "TourPage");
+            Scan("Fire exit east");
+            WaitFor(() => Page == "TourLocationPage");
+            Do("set IsVisited false", "tap SaveButtonTapped");
+            Assert.True(Showing(Text("FailureReasonRequired")));
+            Do("answer OK", "set SelectedFailureReason Access blocked", "tap SaveButtonTapped");
+            WaitFor(() => Page == "TourPage");
+
+            using var device = Device();
+            byte[] tour = LatestTour(device, "Night patrol");
+            Assert.Equal(tour, Field("_tourId").ToByteArray());
+            Assert.Equal(new[] { "Reception True  Key safe checked", "Fire exit east False 1" }, Visits(device, tour));
+            using var server = Server();
+            WaitFor(() => Visits(server, tour).Count == 2 && server.ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_TourLocationMediaLog m JOIN ServiceDelivery_TourLocationLog l ON l.Id = m.LocationLogId WHERE l.TourId = ?", tour) == 1);
+            Do("set SelectedFailureReason Access blocked");
+            WaitFor(() => Page == "DutyPage");
+        }
+
+        [Fact]
+        public void An_audit_skips_a_point_with_a_reason_and_its_comment_and_completes_with_the_last_check()
+        {
+            Tile(3);
+            Do("tap AuditsGrouped 1");
+            Assert.Equal("AuditPage", Page);
+            Do("tap StartOrPauseTour");
+            WaitFor(() => ViewModel<AuditPageViewModel>().StopButtonVisibility);
+            Scan("Fire exit east");
+            WaitFor(() => Page == "AuditLocationPage");
+            Do("set IsVisited false", "tap SaveButtonTapped");
+            Assert.True(Showing(Text("FailureReasonRequired")));
+            Do("answer OK", "set SelectedFailureReason Not applicable today");
+            Assert.Equal("CommentsPage", Page);
+            Do("set Comment Exit boarded for works", "back", "tap SaveButtonTapped");
+            WaitFor(() => Page == "AuditPage");
+            Scan("Reception");
+            WaitFor(() => Page == "AuditLocationPage");
+            Do("tap SaveButtonTapped");
+
+            WaitFor(() => Page == "DutyPage");
+            using var device = Device();
+            byte[] audit = LatestTour(device, "Fire safety audit");
+            Assert.Equal(new[] { "Fire exit east False 5 Exit boarded for works", "Reception True" }, Visits(device, audit));
+            Assert.Equal(new[] { 1, 4 }, States(device, audit));
+            using var server = Server();
+            WaitFor(() => States(server, audit).Count == 2 && Visits(server, audit).Count == 2);
+        }
+
+        [Fact]
+        public void The_tour_history_page_lists_the_logs_of_the_tour_it_is_handed_newest_first()
+        {
+            Start();
+            var logs = DependencyService.Get<IDataService>().GetTourLogs(Guid.Parse("8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d"));
+            Do("tap ServiceTapped");
+            _host.Loop.Enqueue(() => _host.App.Container.Resolve<INavigationService>().NavigateAsync("TourHistoryPage", new NavigationParameters { { "TourLogs", logs } }));
+            _host.Settle();
+
+            Assert.Equal("TourHistoryPage", Page);
+            Assert.Equal(new[] { "Completed", "Car park level 1", "Side gate B", "Fire exit east", "Reception", "Started" },
+                ViewModel<TourHistoryPageViewModel>().Logs.Select(l => l.Status ?? l.LocationName));
+        }
+
+        [Fact]
+        public void The_notes_page_shows_the_notes_of_the_tour_the_checkpoint_the_audit_and_the_form()
+        {
+            Tour("Night patrol");
+            Do("tap NavigateToNotes");
+            Assert.Equal(("Report any open door as an incident.", (string)null), (ViewModel<NotesPageViewModel>().NoteOne, ViewModel<NotesPageViewModel>().NoteTwo));
+            Do("back", "tap TourLocations 1");
+            Assert.Equal(("Report any open door as an incident.", "Key safe behind the desk"), (ViewModel<NotesPageViewModel>().NoteOne, ViewModel<NotesPageViewModel>().NoteTwo));
+
+            Tile(3);
+            Do("tap AuditsGrouped 1", "tap NavigateToNotes");
+            Assert.Equal("Test each call point with the key.", ViewModel<NotesPageViewModel>().NoteOne);
+
+            Tour("Car park check");
+            Do("tap StartOrPauseTour");
+            WaitFor(() => ViewModel<TourPageViewModel>().StopButtonVisibility);
+            Scan("Car park level 1");
+            WaitFor(() => Page == "TourLocationPage");
+            Do("tap NavigateToForm");
+            Assert.Equal("FormPage", Page);
+            Assert.Equal(LatestTour(Device(), "Car park check"), ViewModel<FormPageViewModel>().Form.TourId.Value.ToByteArray());
+            Do("tap NavigateToNotes");
+            Assert.Equal("Check the patrol vehicle before use.", ViewModel<NotesPageViewModel>().NoteOne);
+            Do("back", "back", "back", "set SelectedFailureReason Access blocked");
+            WaitFor(() => Page == "DutyPage");
+        }
+
+        [Fact]
+        public void A_tours_duration_is_its_running_time_in_whole_minutes_without_its_pauses()
+        {
+            Start();
+            var start = DateTime.UtcNow.Date.AddHours(1);
+            ServiceDelivery_TourLog Log(int state, double minutes) => new ServiceDelivery_TourLog { StateId = state, LastUpdated = start.AddMinutes(minutes) };
+
+            var data = DependencyService.Get<IDataService>();
+
+            Assert.Equal(25, data.CalculateTourDuration(new[] { Log(4, 40.5), Log(1, 0), Log(2, 10), Log(3, 25) }));
+            Assert.Null(data.CalculateTourDuration(new[] { Log(1, 0) }));
         }
     }
 }
