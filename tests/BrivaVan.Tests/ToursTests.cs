@@ -9,8 +9,8 @@ using BrivaVan.Interfaces;
 using BrivaVan.Models;
 using BrivaVan.Models.Sync;
 using BrivaVan.ViewModels;
-using Prism.Navigation;
 using Prism.Ioc;
+using Prism.Navigation;
 using SQLite;
 using Xamarin.Forms;
 using Xunit;
@@ -194,7 +194,6 @@ namespace BrivaVan.Tests
             WaitFor(() => States(server, tour).Count == 4);
             Assert.NotNull(server.ExecuteScalar<string>("SELECT EndDate FROM ServiceDelivery_Tour WHERE Id = ?", tour));
         }
-    
 
         [Fact]
         public void A_random_touch_and_go_tour_keeps_its_order_and_each_scan_in_turn_saves_the_visit_until_it_completes()
