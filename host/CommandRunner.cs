@@ -78,10 +78,10 @@ namespace BrivaVan.Host
             foreach (var (name, list) in Lists(page))
             {
                 Console.WriteLine($"  list {name}:");
-                var cells = Rows(list);
-                for (int row = 0; row < cells.Count; row++)
+                var rows = Rows(list);
+                for (int row = 0; row < rows.Count; row++)
                 {
-                    Console.WriteLine($"    {row + 1}. {RowText(cells[row])}");
+                    Console.WriteLine($"    {row + 1}. {RowText(rows[row].Cell)}");
                 }
             }
             if ((UserDialogs.Instance as UserDialogsImpl)?.CurrentLoading is ProgressDialog loading)
@@ -103,8 +103,24 @@ namespace BrivaVan.Host
                 Console.WriteLine($"the page has no field {name}");
                 return;
             }
-            property.SetValue(viewModel, Parse(text, property.PropertyType, viewModel));
+            var value = Parse(text, property.PropertyType, viewModel);
+            var picker = _host.TopPage()?.Descendants().OfType<Picker>().FirstOrDefault(p => BoundPath(p, Picker.SelectedItemProperty) == property.Name);
+            if (picker != null)
+            {
+                picker.SelectedItem = value;
+            }
+            else
+            {
+                property.SetValue(viewModel, value);
+            }
             Console.WriteLine($"{property.Name} = {Read(property, viewModel, Format)}");
+        }
+
+        /// <summary>The path of the binding that sets the element's property, if one does.</summary>
+        private static string BoundPath(BindableObject element, BindableProperty property)
+        {
+            var context = typeof(BindableObject).GetMethod("GetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(element, new object[] { property });
+            return (context?.GetType().GetField("Binding")?.GetValue(context) as Binding)?.Path;
         }
 
         /// <summary>Runs a view-model command, as a tap on its button does: only if it can run.</summary>
@@ -137,17 +153,29 @@ namespace BrivaVan.Host
             command.Execute(argument);
         }
 
-        /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row or a group's header takes none.</summary>
+        /// <summary>A tap on a list's row (1 is the first), as the finger does: a disabled row takes none.</summary>
         private static void TapRow(ListView list, int row)
         {
-            var cell = Rows(list)[row];
-            if (!cell.IsEnabled || (list.IsGroupingEnabled && list.TemplatedItems.Contains(cell)))
+            var (cell, group, index) = Rows(list)[row];
+            if (!cell.IsEnabled)
             {
                 Console.WriteLine($"row {row + 1} takes no tap");
                 return;
             }
-            list.NotifyRowTapped(row, cell);
+            if (group < 0)
+            {
+                list.NotifyRowTapped(index, cell);
+            }
+            else
+            {
+                list.NotifyRowTapped(group, index, cell);
+            }
         }
+
+        /// <summary>A list's rows; a grouped list's are its groups' rows in turn, each with its group and place in it.</summary>
+        private static List<(Cell Cell, int Group, int Index)> Rows(ListView list) => list.IsGroupingEnabled
+            ? Enumerable.Range(0, list.TemplatedItems.Count).SelectMany(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g).Select((c, i) => (c, g, i))).ToList()
+            : list.TemplatedItems.Select((c, i) => (c, -1, i)).ToList();
 
         /// <summary>Scrolls a list down to its end: each of its rows comes into view in turn.</summary>
         private void Scroll(string name)
@@ -158,16 +186,11 @@ namespace BrivaVan.Host
                 Console.WriteLine($"the page has no list {name}");
                 return;
             }
-            foreach (var cell in Rows(list))
+            foreach (var row in Rows(list))
             {
-                list.SendCellAppearing(cell);
+                list.SendCellAppearing(row.Cell);
             }
         }
-
-        /// <summary>The list's rows top to bottom: in a grouped list each group's header, then its rows.</summary>
-        private static List<Cell> Rows(ListView list) => !list.IsGroupingEnabled ? list.TemplatedItems.Cast<Cell>().ToList()
-            : Enumerable.Range(0, list.TemplatedItems.Count).Select(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g))
-                .SelectMany(group => new[] { group.HeaderContent }.Concat(group)).ToList();
 
         /// <summary>The page's lists, each named by the view-model property it shows.</summary>
         private static IEnumerable<(string Name, ListView List)> Lists(Page page)

@@ -99,13 +99,12 @@ namespace BrivaVan.Tests
 
         private T ViewModel<T>() => (T)_host.TopPage().BindingContext;
 
-        /// <summary>The row (1 is the first) of the page's list whose text is given, counting group headers as the host does.</summary>
+        /// <summary>The row (1 is the first) of the page's list whose text is given, its groups' rows in turn as the host counts them.</summary>
         private int Row(string text)
         {
             var list = _host.TopPage().Descendants().OfType<ListView>().First();
             var cells = !list.IsGroupingEnabled ? list.TemplatedItems.Cast<Cell>().ToList()
-                : Enumerable.Range(0, list.TemplatedItems.Count).Select(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g))
-                    .SelectMany(group => new[] { group.HeaderContent }.Concat(group)).ToList();
+                : Enumerable.Range(0, list.TemplatedItems.Count).SelectMany(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g)).ToList();
             return cells.FindIndex(c => (c as TextCell)?.Text == text) + 1;
         }
 
