@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,6 +36,7 @@ namespace BrivaVan.Host
     public sealed class DeviceHost
     {
         private static MainLoop _loop;
+        private static CultureInfo _deviceCulture;
         private static DialogStack _dialogs;
         private Page _shown;
         private Page _top;
@@ -65,6 +67,8 @@ namespace BrivaVan.Host
             if (_loop == null)
             {
                 _loop = new MainLoop();
+                // The phone's language: this machine's, or British English where it has none.
+                _deviceCulture = CultureInfo.CurrentUICulture.Equals(CultureInfo.InvariantCulture) ? new CultureInfo("en-GB") : CultureInfo.CurrentUICulture;
                 TaskScheduler.UnobservedTaskException += (s, e) => MainLoop.Report("unobserved", e.Exception);
             }
             else
@@ -196,6 +200,7 @@ namespace BrivaVan.Host
             Media.MediaFolder = Path.Combine(DataFolder, "Pictures");
             CrossMedia.Current = Media;
             CrossPermissions.Current = new PermissionsImplementation();
+            CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = _deviceCulture;
             CrossMultilingual.Current = new MultilingualImplementation();
             CrossMessaging.Current = new HostMessaging();
 

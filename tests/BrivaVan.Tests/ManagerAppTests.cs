@@ -211,7 +211,8 @@ namespace BrivaVan.Tests
             Assert.Equal($"{Text("Info")} | {Text("ErrorCode_610")} (610)", Alert);
 
             Do("answer OK", "set Sin 100999", "tap SelectSite");
-            Assert.Equal($"{Text("Info")} | {Text("ErrorCode_22")} (22)", Alert);
+            // The company's texts come with the next start: until then a code with no text of its own reads as unexpected.
+            Assert.Equal($"{Text("Info")} | {Text("UnexpectedError")} (22)", Alert);
             Assert.Null(_host.App.Container.Resolve<IConfigurationManager>().SiteDetailsResponseData);
         }
 

@@ -234,16 +234,17 @@ namespace BrivaVan.Data
 
         public string DescribeSync(int syncid)
         {
-            return $"Sync {syncid}: back end {GetBackendVersion() ?? "unknown"}, {Db().ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_Incidents")} incidents, {Db().ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_Tour")} tours";
+            return $"Sync {syncid}: back end {(GetBackendVersion() is var version && version.Length > 0 ? version : "unknown")}, {Db().ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_Incidents")} incidents, {Db().ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_Tour")} tours";
         }
 
         /// <summary>
-        /// The highest version in UPGRADE_HISTORY, e.g. "18.4.0"; null before a sync.
+        /// The highest version in UPGRADE_HISTORY, e.g. "18.4.0"; empty before a sync (App sends the
+        /// version on as a message, which takes no null).
         /// </summary>
         public string GetBackendVersion()
         {
             UPGRADE_HISTORY version = Db().Query<UPGRADE_HISTORY>("SELECT * FROM UPGRADE_HISTORY ORDER BY Major DESC, Minor DESC, Revision DESC LIMIT 1").FirstOrDefault();
-            return version == null ? null : $"{version.Major}.{version.Minor}.{version.Revision}";
+            return version == null ? string.Empty : $"{version.Major}.{version.Minor}.{version.Revision}";
         }
 
         #region Incidents
