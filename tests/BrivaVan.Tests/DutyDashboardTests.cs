@@ -78,25 +78,7 @@ namespace BrivaVan.Tests
         }
 
         /// <summary>Runs the commands as typed, each to its end, and returns what the device printed.</summary>
-        private string Do(params string[] commands)
-        {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                foreach (string command in commands)
-                {
-                    _host.Loop.Enqueue(() => _runner.Execute(command));
-                    _host.Settle();
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
+        private string Do(params string[] commands) => Phone.Do(_host, _runner, commands);
 
         private string Page => _host.TopPage()?.GetType().Name;
 

@@ -68,25 +68,7 @@ namespace BrivaVan.Tests
         }
 
         /// <summary>Runs the commands as typed, each to its end, and returns what the device printed.</summary>
-        private string Do(params string[] commands)
-        {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                foreach (string command in commands)
-                {
-                    _host.Loop.Enqueue(() => _runner.Execute(command));
-                    _host.Settle();
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
+        private string Do(params string[] commands) => Phone.Do(_host, _runner, commands);
 
         /// <summary>Does on the screen what the host has no command for, as the platform does it.</summary>
         private void OnScreen(Action<Page> action)

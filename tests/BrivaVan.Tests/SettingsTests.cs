@@ -44,25 +44,10 @@ namespace BrivaVan.Tests
             Start();
         }
 
-        private string Do(params string[] commands) => string.Concat(commands.Select(command => Run(() => _runner.Execute(command))));
+        private string Do(params string[] commands) => Phone.Do(_host, _runner, commands);
 
         /// <summary>Runs the action on the device's loop to its end and returns what the device printed.</summary>
-        private string Run(Action action)
-        {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                _host.Loop.Enqueue(action);
-                _host.Settle();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
+        private string Run(Action action) => Phone.Run(_host, action);
 
         private string Page => _host.TopPage()?.GetType().Name;
 
