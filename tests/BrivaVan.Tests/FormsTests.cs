@@ -32,7 +32,6 @@ namespace BrivaVan.Tests
     public class FormsTests : IClassFixture<FormsTests.LoggedInDevice>
     {
         private const string SiteInspection = "7e2a0b63-9d4c-4a8f-b0e3-4c6d8f0a2b35";
-        private static readonly string Photo = Path.Combine(AppContext.BaseDirectory, "backend", "seed", "logo.png");
         private readonly string _folder;
         private DeviceHost _host;
         private CommandRunner _runner;
@@ -48,11 +47,7 @@ namespace BrivaVan.Tests
                 _ = BackEndServer.Url;
                 var tests = new FormsTests(this);
                 tests.Start();
-                tests.Do("set ObnedorCode BRIVA01", "tap Authenticate", "set Pin 1234", "tap Login", "answer Yes", $"photo {Photo}", "tap TakeSelfie", "tap Submit");
-                while (tests._host.Dialogs.Showing().Any(d => d.Answers.Contains("tap")))
-                {
-                    tests.Do("answer tap");
-                }
+                Phone.LogInAlex(tests._host, tests._runner);
                 var properties = tests._host.App.Container.Resolve<IApplicationProperties>();
                 for (int second = 0; second < 30 && !(tests.Page == "HomePage" && properties.ContainsKey("PrimarySyncCompleted") && (bool)properties.GetValueForKey("PrimarySyncCompleted")); second++)
                 {
@@ -218,7 +213,7 @@ namespace BrivaVan.Tests
             Draw();
             Do("set Position 11", "set TelephoneValue 02070000001", "set Position 12");
             Draw();
-            Do("set Position 13", "set TextValue All clear", "set Position 14", $"photo {Photo}", "tap TakePhoto");
+            Do("set Position 13", "set TextValue All clear", "set Position 14", $"photo {Phone.Photo}", "tap TakePhoto");
             Draw(stroke: false);
             Do("set Position 0", "back");
 

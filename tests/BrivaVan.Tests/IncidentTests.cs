@@ -28,7 +28,6 @@ namespace BrivaVan.Tests
     {
         private static readonly Guid SideGate = Guid.Parse("a1000000-0000-4000-8000-000000000005");
         private static readonly Guid Lift = Guid.Parse("d4000000-0000-4000-8000-000000000001");
-        private static readonly string Picture = Path.Combine(AppContext.BaseDirectory, "backend", "seed", "logo.png");
         private readonly string _folder;
         private DeviceHost _host;
         private CommandRunner _runner;
@@ -44,12 +43,7 @@ namespace BrivaVan.Tests
                 _ = BackEndServer.Url;
                 var tests = new IncidentTests(this);
                 tests.Start();
-                tests.Do("set ObnedorCode BRIVA01", "tap Authenticate", "set Pin 1234", "tap Login", "answer Yes");
-                tests.Do($"photo {Picture}", "tap TakeSelfie", "tap Submit");
-                while (tests._host.Dialogs.Showing().Any(d => d.Answers.Contains("tap")))
-                {
-                    tests.Do("answer tap");
-                }
+                Phone.LogInAlex(tests._host, tests._runner);
             }
         }
 
@@ -113,8 +107,8 @@ namespace BrivaVan.Tests
             var report = ViewModel<IncidentReportPageViewModel>();
             Assert.Equal((Guid.Empty, true, "Open"), (report.IncidentId, report.IsNewReport, report.SelectedItem.Name));
             Do("set SubjectLine Water on the floor", "tap NavigateToCommentsPage", "set Comment Below the boiler", "back",
-                "tap ScanQr", "scan qr HVO-GATE-B", "tap NavigateToPhotosCollection", $"photo {Picture}", "tap TakePhoto", "back",
-                $"photo {Picture}", "tap TakeVideo", "answer OK");
+                "tap ScanQr", "scan qr HVO-GATE-B", "tap NavigateToPhotosCollection", $"photo {Phone.Photo}", "tap TakePhoto", "back",
+                $"photo {Phone.Photo}", "tap TakeVideo", "answer OK");
             Assert.Equal(("Side gate B", 1, 1), (report.LocationTitle, report.PhotoCount, report.VideoCount));
             Assert.Contains(Text("Saved"), Do("tap SubmitButtonTapped", "wait 1"));
 
@@ -197,7 +191,7 @@ namespace BrivaVan.Tests
         public void Photos_are_taken_and_deleted_and_a_drawing_undone_redone_cleared_and_saved_changes_the_picture()
         {
             Duty();
-            Do("tap MoreTapped", "tap IncidentTypes 3", "tap NavigateToPhotosCollection", $"photo {Picture}", "tap TakePhoto", $"photo {Picture}", "tap TakePhoto");
+            Do("tap MoreTapped", "tap IncidentTypes 3", "tap NavigateToPhotosCollection", $"photo {Phone.Photo}", "tap TakePhoto", $"photo {Phone.Photo}", "tap TakePhoto");
             var photos = ViewModel<PhotosCollectionPageViewModel>().Photos;
             string deleted = photos[1].PhotoPath, kept = photos[2].PhotoPath;
             Do($"tap DeletePhoto {deleted}");
@@ -227,7 +221,7 @@ namespace BrivaVan.Tests
             Assert.Equal("PhotosCollectionPage", Page);
             using var saved = SKBitmap.Decode(kept);
             Assert.Equal((360, 480), (saved.Width, saved.Height));
-            Assert.NotEqual(File.ReadAllBytes(Picture), File.ReadAllBytes(kept));
+            Assert.NotEqual(File.ReadAllBytes(Phone.Photo), File.ReadAllBytes(kept));
         }
 
         [Fact]

@@ -27,7 +27,6 @@ namespace BrivaVan.Tests
     public class ToursTests : IClassFixture<ToursTests.LoggedInDevice>
     {
         private static readonly int DutyId = 9001000 + DateTime.UtcNow.DayOfYear;
-        private static readonly string Photo = Path.Combine(AppContext.BaseDirectory, "backend", "seed", "logo.png");
         private readonly string _folder;
         private readonly StringWriter _printed = new StringWriter();
         private DeviceHost _host;
@@ -44,11 +43,7 @@ namespace BrivaVan.Tests
                 _ = BackEndServer.Url;
                 var tests = new ToursTests(this);
                 tests.Start();
-                tests.Do("set ObnedorCode BRIVA01", "tap Authenticate", "set Pin 1234", "tap Login", "answer Yes", $"photo {Photo}", "tap TakeSelfie", "tap Submit");
-                while (tests._host.Dialogs.Showing().Any(d => d.Answers.Contains("tap")))
-                {
-                    tests.Do("answer tap");
-                }
+                Phone.LogInAlex(tests._host, tests._runner);
             }
         }
 
@@ -236,7 +231,7 @@ namespace BrivaVan.Tests
 
             Do("tap NavigateToCommentsPage", "set Comment Key safe checked", "back", "tap NavigateToPhotosCollection");
             Assert.Equal("PhotosCollectionPage", Page);
-            Do($"photo {Photo}", "tap TakePhoto", "back");
+            Do($"photo {Phone.Photo}", "tap TakePhoto", "back");
             Assert.Equal(1, ViewModel<TourLocationPageViewModel>().PhotoCount);
             Do("tap CreateIncident");
             Assert.Equal("IncidentTypesListPage", Page);
