@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Acr.UserDialogs;
 using BrivaVan.Data;
 using BrivaVan.Host;
 using BrivaVan.Interfaces;
@@ -231,6 +232,7 @@ namespace BrivaVan.Tests
 
             Do("tap NavigateToCommentsPage", "set Comment Key safe checked", "back", "tap NavigateToPhotosCollection");
             Assert.Equal("PhotosCollectionPage", Page);
+            Assert.Null(((UserDialogsImpl)UserDialogs.Instance).CurrentLoading);
             Do($"photo {Phone.Photo}", "tap TakePhoto", "back");
             Assert.Equal(1, ViewModel<TourLocationPageViewModel>().PhotoCount);
             Do("tap CreateIncident");

@@ -19,6 +19,7 @@ namespace BrivaVan.ViewModels
         private readonly IMediaService _mediaService;
         private readonly ICameraOptionsService _cameraOptionsService;
         private readonly IFilenameGenerationService _filenameGenerationService;
+        private readonly IActivityIndicatorService _activityIndicatorService;
         private ObservableCollection<PhotoItem> _photos = new ObservableCollection<PhotoItem>();
         private string _titleWithoutSpaces;
         private ServiceType _serviceType;
@@ -28,8 +29,9 @@ namespace BrivaVan.ViewModels
         private DelegateCommand<PhotoItem> _deletePhotoCommand;
 
         public PhotosCollectionPageViewModel(INavigationService navigationService, IMediaService mediaService,
-            ICameraOptionsService cameraOptionsService, IFilenameGenerationService filenameGenerationService)
+            ICameraOptionsService cameraOptionsService, IFilenameGenerationService filenameGenerationService, IActivityIndicatorService activityIndicatorService)
         {
+            _activityIndicatorService = activityIndicatorService;
             _navigationService = navigationService;
             _mediaService = mediaService;
             _cameraOptionsService = cameraOptionsService;
@@ -124,6 +126,9 @@ namespace BrivaVan.ViewModels
 
         public void OnNavigatedTo(INavigationParameters parameters)
         {
+            // The checkpoint pages that open this one show the loading indicator as they leave.
+            _activityIndicatorService.ShowLoading(false);
+
             if (parameters.ContainsKey("photos"))
             {
                 Photos = parameters.GetValue<ObservableCollection<PhotoItem>>("photos");
