@@ -77,14 +77,7 @@ namespace BrivaVan.Tests
         }
 
         /// <summary>Runs the commands as typed, each to its end.</summary>
-        private void Do(params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                _host.Loop.Enqueue(() => _runner.Execute(command));
-                _host.Settle();
-            }
-        }
+        private void Do(params string[] commands) => Phone.Do(_host, _runner, commands);
 
         private string Page => _host.TopPage()?.GetType().Name;
 
