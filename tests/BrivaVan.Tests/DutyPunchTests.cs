@@ -226,7 +226,7 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
-        public void The_SOS_button_sends_an_SOS_once_confirmed()
+        public void The_SOS_button_sends_an_SOS_once_confirmed_or_on_a_site_device_with_the_PIN_given()
         {
             Home();
             var before = Punches().Count;
@@ -237,6 +237,12 @@ namespace BrivaVan.Tests
 
             Assert.Contains(CodeAlert(685), Shown("alert"));
             Assert.Equal((40, 1002), Punches().Skip(before).Select(p => (p.Type, p.Employee)).Single());
+
+            SiteDevice("IsIdCardScan");
+            Do("tap MenuButtonTapped Sos", "set Pin 1234", "tap OnOkButtonTapped");
+
+            Assert.Contains(CodeAlert(685), Shown("alert"));
+            Assert.Equal((40, 1001), Punches().Select(p => (p.Type, p.Employee)).Single());
         }
 
         [Fact]

@@ -913,6 +913,7 @@ namespace BrivaVan.ViewModels
                 string errorMessage = string.Empty;
                 if (UserMode.Multi == _configurationManager.AppUserMode)
                 {
+                    SetRequestType(RequestType.Sos);
                     await PopupNavigation.Instance.PushAsync(new SinPopup(RequestType.Sos, null), true);
                 }
                 else
