@@ -63,6 +63,7 @@ namespace BackEnd
             db.Open();
             db.CreateFunction("guid", (string id) => Guid.Parse(id).ToByteArray());
             db.CreateFunction("at", (int minutes) => DateTime.UtcNow.Date.AddMinutes(minutes).ToString("yyyy-MM-dd HH:mm:ss.fff"));
+            db.CreateFunction("ago", (int minutes) => DateTime.UtcNow.AddMinutes(-minutes).ToString("yyyy-MM-dd HH:mm:ss.fff"));
             db.CreateFunction("duty", (int dutyId) => dutyId * 1000 + DateTime.UtcNow.DayOfYear);
             if (isNew)
             {

@@ -1,5 +1,6 @@
 -- Harbour View Offices (site 501, SIN 100234): its site database as first made. at(m) is the time m
--- minutes after midnight UTC of that day, duty(id) the duty's id of that day, guid(text) a Guid's bytes.
+-- minutes after midnight UTC of that day, ago(m) m minutes before it was made, duty(id) the duty's id
+-- of that day, guid(text) a Guid's bytes.
 INSERT INTO UPGRADE_HISTORY VALUES (1, 21, 5, 0, at(0));
 INSERT INTO ZumeroSites VALUES (501, '100234', 'HVO', 'Harbour View Offices', '12 Quay Street', 'Dockside', 'London', NULL, 'E14 5AB', '02070000001',
     'Patrol the car park every two hours. Reception keys are in the key safe.', 1, 0, 'Harbour View Ltd');
@@ -72,24 +73,24 @@ INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Forms VALUES (1, 1, 3
 
 -- What Sam Patel (duty 9002) did last night, as the daily occurrence book tells (seed/sites.json):
 -- the side gate incident, closed, and the night patrol, completed.
-INSERT INTO ServiceDelivery_Incidents VALUES (guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), duty(9002), 501, 1002, NULL, 1, at(135), 'Side gate found open',
+INSERT INTO ServiceDelivery_Incidents VALUES (guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), duty(9002), 501, 1002, NULL, 1, ago(225), 'Side gate found open',
     NULL, guid('a1000000-0000-4000-8000-000000000005'), 'Security breach', 'Doors, gates or fences found open or damaged', 'Closed', 'Side gate B', 'Car park > Side gate B');
 INSERT INTO ServiceDelivery_IncidentLogs VALUES
-    (guid('3f2b8c1e-0000-4000-8000-000000000001'), guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), at(130), 'Gate B was open at 02:10.', 1, 1002, NULL, NULL, NULL),
-    (guid('3f2b8c1e-0000-4000-8000-000000000002'), guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), at(135), 'Closed and locked.', 3, 1002, NULL, NULL, NULL);
-INSERT INTO ServiceDelivery_Tour VALUES (guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), guid('b2000000-0000-4000-8000-000000000001'), duty(9002), 1002, at(210), at(240), 30,
+    (guid('3f2b8c1e-0000-4000-8000-000000000001'), guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), ago(230), 'Gate B was open.', 1, 1002, NULL, NULL, NULL),
+    (guid('3f2b8c1e-0000-4000-8000-000000000002'), guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), ago(225), 'Closed and locked.', 3, 1002, NULL, NULL, NULL);
+INSERT INTO ServiceDelivery_Tour VALUES (guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), guid('b2000000-0000-4000-8000-000000000001'), duty(9002), 1002, ago(150), ago(120), 30,
     'Night patrol', 'All checkpoints of the building and car park', 30, NULL, NULL, NULL, NULL);
 INSERT INTO ServiceDelivery_TourLog VALUES
-    (guid('8a7b6c5d-0000-4000-8000-000000000001'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), 1, at(210), NULL, NULL),
-    (guid('8a7b6c5d-0000-4000-8000-000000000002'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), 4, at(240), NULL, NULL);
+    (guid('8a7b6c5d-0000-4000-8000-000000000001'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), 1, ago(150), NULL, NULL),
+    (guid('8a7b6c5d-0000-4000-8000-000000000002'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), 4, ago(120), NULL, NULL);
 INSERT INTO ServiceDelivery_TourLocationLog (Id, TourDefinitionLocationId, TourId, DutyId, LastUpdated, Visited, TagScanned, TourLocationName) VALUES
-    (guid('8a7b6c5d-0000-4000-8000-000000000011'), guid('c3000000-0000-4000-8000-000000000001'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), at(214), 1, 1, 'Reception'),
-    (guid('8a7b6c5d-0000-4000-8000-000000000012'), guid('c3000000-0000-4000-8000-000000000002'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), at(221), 1, 1, 'Fire exit east'),
-    (guid('8a7b6c5d-0000-4000-8000-000000000013'), guid('c3000000-0000-4000-8000-000000000003'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), at(229), 1, 1, 'Side gate B'),
-    (guid('8a7b6c5d-0000-4000-8000-000000000014'), guid('c3000000-0000-4000-8000-000000000004'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), at(237), 1, 1, 'Car park level 1');
+    (guid('8a7b6c5d-0000-4000-8000-000000000011'), guid('c3000000-0000-4000-8000-000000000001'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), ago(146), 1, 1, 'Reception'),
+    (guid('8a7b6c5d-0000-4000-8000-000000000012'), guid('c3000000-0000-4000-8000-000000000002'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), ago(139), 1, 1, 'Fire exit east'),
+    (guid('8a7b6c5d-0000-4000-8000-000000000013'), guid('c3000000-0000-4000-8000-000000000003'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), ago(131), 1, 1, 'Side gate B'),
+    (guid('8a7b6c5d-0000-4000-8000-000000000014'), guid('c3000000-0000-4000-8000-000000000004'), guid('8a7b6c5d-4e3f-4a2b-9c1d-0e9f8a7b6c5d'), duty(9002), ago(123), 1, 1, 'Car park level 1');
 
--- Still open: a fault reported this morning.
-INSERT INTO ServiceDelivery_Incidents VALUES (guid('d4000000-0000-4000-8000-000000000001'), duty(9002), 501, 1002, NULL, 2, at(300), 'Lift 2 out of order',
+-- Still open: a fault reported an hour before.
+INSERT INTO ServiceDelivery_Incidents VALUES (guid('d4000000-0000-4000-8000-000000000001'), duty(9002), 501, 1002, NULL, 2, ago(60), 'Lift 2 out of order',
     NULL, guid('a1000000-0000-4000-8000-000000000001'), 'Maintenance issue', 'Faults to report to the facilities team', 'In progress', 'Ground floor', 'Ground floor');
 INSERT INTO ServiceDelivery_IncidentLogs VALUES
-    (guid('d4000000-0000-4000-8000-000000000002'), guid('d4000000-0000-4000-8000-000000000001'), at(300), 'Stuck on level 2, engineer called.', 2, 1002, NULL, NULL, NULL);
+    (guid('d4000000-0000-4000-8000-000000000002'), guid('d4000000-0000-4000-8000-000000000001'), ago(60), 'Stuck on level 2, engineer called.', 2, 1002, NULL, NULL, NULL);
