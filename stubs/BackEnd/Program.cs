@@ -240,7 +240,8 @@ app.MapGet("/employeeapp/1.0/engagement/requestwork", (HttpRequest r) => Locked(
     return Results.Json(new { Response = ok, IsSuccess = reason == 0, ReasonForFailure = reason });
 }));
 
-// The site's book for the duty's day: its own entries, and the punches made there that day.
+// The site's book for the duty's day: its own entries (the briefing), the incidents and tours in its
+// site database, and the punches made there that day.
 app.MapGet("/employeeapp/1.0/servicedelivery/dailyoccurrencebook", (HttpRequest r) => Locked(() =>
 {
     if (!IsCompany(Q(r, "clockinId"))) return Refuse(Codes.UnknownCompany, "InvalidCode");
@@ -256,6 +257,11 @@ app.MapGet("/employeeapp/1.0/servicedelivery/dailyoccurrencebook", (HttpRequest 
             entry.Remove("Minute");
             return entry;
         })
+        .Concat(siteDatabases.Occurrences(site, dutyId % 1000).Select(o =>
+        {
+            o["EmployeeName"] = store.Employees.FirstOrDefault(e => e.Id == o["EmployeeId"]?.GetValue<long>())?.Name;
+            return o;
+        }))
         .Concat(store.Punches.Where(p => p.SiteId == site.Id && p.TimeUtc.Date == day).Select(p => new JsonObject
         {
             ["EntryType"] = p.RequestType == 40 ? 7 : 6,

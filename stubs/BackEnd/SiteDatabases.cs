@@ -1,5 +1,6 @@
 // Stands in for the Zumero sync server: each site's database, which the devices sync with (the
 // app's site database <ZumeroUser>.db3, through the Zumero client's Sync).
+using System.Globalization;
 using System.Text.Json.Nodes;
 using Microsoft.Data.Sqlite;
 
@@ -53,6 +54,40 @@ namespace BackEnd
             }
             transaction.Commit();
             return new JsonObject { ["syncId"] = syncId, ["tables"] = tables };
+        }
+
+        /// <summary>
+        /// The daily occurrence book's entries of the site's incidents (EntryType 1) and tours (2)
+        /// of the duty day (the last three digits of a duty id), each with its latest log's status
+        /// and time.
+        /// </summary>
+        public List<JsonObject> Occurrences(Site site, int day)
+        {
+            using var db = Open(site);
+            using var select = Command(db,
+                "SELECT 1 AS EntryType, i.Id, i.Title, l.Comments AS Description, s.Name AS Status, i.IncidentTypeId AS TypeId, t.Name AS TypeName, t.Icon, " +
+                "i.EmployeeId, COALESCE(l.LastUpdated, i.LastUpdated) AS LastUpdated FROM ServiceDelivery_Incidents i " +
+                "LEFT JOIN ServiceDelivery_IncidentLogs l ON l.Id = (SELECT x.Id FROM ServiceDelivery_IncidentLogs x WHERE x.IncidentId = i.Id ORDER BY x.LastUpdated DESC LIMIT 1) " +
+                "LEFT JOIN ServiceDelivery_Status s ON s.Id = l.StatusId LEFT JOIN ServiceDelivery_IncidentTypes t ON t.Id = i.IncidentTypeId " +
+                "WHERE i.SiteId = $0 AND i.DutyId % 1000 = $1 " +
+                "UNION ALL SELECT 2, r.Id, d.Name, d.Description, st.State, NULL, NULL, NULL, r.EmployeeId, COALESCE(l.LastUpdated, r.StartDate) " +
+                "FROM ServiceDelivery_Tour r JOIN ServiceDelivery_TourDefinition d ON d.Id = r.TourDefinitionId " +
+                "LEFT JOIN ServiceDelivery_TourLog l ON l.Id = (SELECT x.Id FROM ServiceDelivery_TourLog x WHERE x.TourId = r.Id ORDER BY x.LastUpdated DESC LIMIT 1) " +
+                "LEFT JOIN ServiceDelivery_TourLog_State st ON st.Id = l.StateId WHERE d.SiteId = $0 AND r.DutyId % 1000 = $1", site.Id, day);
+            using var reader = select.ExecuteReader();
+            var entries = new List<JsonObject>();
+            while (reader.Read())
+            {
+                var entry = new JsonObject();
+                for (var i = 0; i < reader.FieldCount; i++)
+                {
+                    entry[reader.GetName(i)] = ToJson(reader.GetValue(i));
+                }
+                entry["Id"] = new Guid((byte[])reader["Id"]);
+                entry["LastUpdated"] = DateTime.Parse(reader["LastUpdated"].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+                entries.Add(entry);
+            }
+            return entries;
         }
 
         private SqliteConnection Open(Site site)

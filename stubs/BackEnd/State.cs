@@ -59,7 +59,7 @@ namespace BackEnd
         public string ZumeroPassword { get; set; }
         public bool EmployeePhotoBookOn { get; set; }
         public bool IdCardPhotoBookOn { get; set; }
-        /// <summary>The site's daily occurrence book; each entry's time is minutes after midnight UTC of the duty's day.</summary>
+        /// <summary>The manager's entries of the site's daily occurrence book; each entry's time is minutes after midnight UTC of the duty's day.</summary>
         public List<JsonObject> OccurrenceBook { get; set; }
     }
 

@@ -88,6 +88,8 @@ namespace BrivaVan.Tests
         private List<string> Rows() => _host.TopPage().Descendants().OfType<ListView>().Single().TemplatedItems
             .Cast<TextCell>().Select(c => $"{c.Text} | {c.Detail}").ToList();
 
+        private string Text(string key) => _host.App.Container.Resolve<ITranslator>().GetValue(key);
+
         private IApplicationProperties Properties => _host.App.Container.Resolve<IApplicationProperties>();
 
         private static SQLiteConnection ServerSite() => new SQLiteConnection(Path.Combine(BackEndServer.DataFolder, "sites", "site501.db3"));
@@ -176,36 +178,66 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
-        public void The_briefing_lists_the_days_book_and_its_confirmation_reaches_the_back_end()
+        public void The_briefing_lists_the_days_book_with_a_reported_incident_and_its_confirmation_reaches_the_back_end()
         {
             Duty();
             using var server = ServerSite();
             int before = BriefingRows(server);
+            try
+            {
+                Do("gps 51.5055 -0.0235", "tap MoreTapped", "tap IncidentTypes 3", "set SubjectLine Smell of smoke", "set SelectedItem In progress");
+                Assert.Contains(Text("Saved"), Do("tap SubmitButtonTapped", "wait 1"));
+                Do("back", "back");
 
-            Do("gps 51.5055 -0.0235", "tap IncidentTypes 1");
+                Do("tap IncidentTypes 1");
 
-            Assert.Equal("BriefingPage", Page);
-            var titles = ViewModel<BriefingPageViewModel>().DailyOccurrences.Select(o => o.Title).ToList();
-            Assert.All(new[] { "Daily briefing", "Night patrol", "Side gate found open" }, title => Assert.Contains(title, titles));
-            Do("tap ConfirmBriefing");
-            Assert.Equal("DutyPage", Page);
-            Assert.Equal(before + 1, BriefingRows(server));
+                Assert.Equal("BriefingPage", Page);
+                var book = ViewModel<BriefingPageViewModel>().DailyOccurrences.Select(o => $"{o.Title} | {o.Status}").ToList();
+                Assert.All(new[] { "Daily briefing | ", "Night patrol | Completed", "Side gate found open | Closed", "Smell of smoke | In progress" }, entry => Assert.Contains(entry, book));
+                Do("tap ConfirmBriefing");
+                Assert.Equal("DutyPage", Page);
+                Assert.Equal(before + 1, BriefingRows(server));
+            }
+            finally
+            {
+                foreach (var db in new[] { server, new SQLiteConnection(Path.Combine(_folder, "site501.db3")) })
+                {
+                    using (db)
+                    {
+                        db.Execute("DELETE FROM ServiceDelivery_IncidentLogs WHERE IncidentId IN (SELECT Id FROM ServiceDelivery_Incidents WHERE Title = 'Smell of smoke')");
+                        db.Execute("DELETE FROM ServiceDelivery_Incidents WHERE Title = 'Smell of smoke'");
+                    }
+                }
+            }
         }
 
         [Fact]
-        public void A_briefings_incident_opens_its_report_and_its_tour_opens_nothing()
+        public void A_briefings_incident_opens_its_report_its_tour_the_tour_page_and_a_tour_without_history_an_alert()
         {
-            Duty();
-            Do("tap IncidentTypes 1");
-            List<DailyOccurrence> book = ViewModel<BriefingPageViewModel>().DailyOccurrences;
-            string Row(string title) => $"DailyOccurrences {book.FindIndex(o => o.Title == title) + 1}";
+            var started = Guid.NewGuid().ToByteArray();
+            using var server = ServerSite();
+            server.Execute("INSERT INTO ServiceDelivery_Tour (Id, TourDefinitionId, DutyId, EmployeeId, StartDate) VALUES (?, ?, ?, 1002, ?)",
+                started, Guid.Parse("b2000000-0000-4000-8000-000000000004").ToByteArray(), DutyId + 1000, Now(-5));
+            try
+            {
+                Duty();
+                Do("tap IncidentTypes 1");
+                List<DailyOccurrence> book = ViewModel<BriefingPageViewModel>().DailyOccurrences;
+                string Row(string title) => $"DailyOccurrences {book.FindIndex(o => o.Title == title) + 1}";
 
-            Do("tap " + Row("Night patrol"));
-            Assert.Equal("BriefingPage", Page);
-            Do("tap " + Row("Side gate found open"));
+                Do("tap " + Row("Night patrol"));
+                Assert.Equal(("TourPage", "Night patrol"), (Page, ViewModel<TourPageViewModel>().Title));
+                Do("back", "tap " + Row("Perimeter check"));
+                Assert.Contains(Text("CannotFindAnyHistoryForThisType"), _host.Dialogs.Showing().Single().Text);
+                Do("answer OK", "tap " + Row("Side gate found open"));
 
-            Assert.Equal("IncidentReportPage", Page);
-            Assert.Equal(Guid.Parse("3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c"), ViewModel<IncidentReportPageViewModel>().IncidentId);
+                Assert.Equal("IncidentReportPage", Page);
+                Assert.Equal(Guid.Parse("3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c"), ViewModel<IncidentReportPageViewModel>().IncidentId);
+            }
+            finally
+            {
+                server.Execute("DELETE FROM ServiceDelivery_Tour WHERE Id = ?", started);
+            }
         }
 
         [Fact]

@@ -121,8 +121,8 @@ namespace BrivaVan.ViewModels
                 .ObservesProperty(() => AlreadyHandlingTap)); }
         }
         /// <summary>
-        /// Async void because it is a command handler. Only entry type 1 (incident) has a workflow;
-        /// type 2 and any other type do nothing. If IncidentWorkflow threw past its own catch,
+        /// Async void because it is a command handler. Entry type 1 (incident) and type 2 (tour)
+        /// have a workflow; any other type does nothing. If a workflow threw past its own catch,
         /// AlreadyHandlingTap would stay true and lock both commands.
         /// </summary>
         private async void ShowDetailedListing()
@@ -133,7 +133,7 @@ namespace BrivaVan.ViewModels
             switch (SelectedDailyOccurrence.EntryType)
             {
                 case 1: await IncidentWorkflow(); break;
-                case 2: break;
+                case 2: await TourWorkflow(); break;
                 default:
                     break;
             }

@@ -71,7 +71,7 @@ INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Incidents VALUES (1, 
 INSERT INTO ServiceDelivery_ServiceProfiles_EffectiveDates_Forms VALUES (1, 1, 301, guid('6d1f0a52-8c3b-4f7e-a9d2-3b5c7e9f1a24'), 1),
     (2, 1, 302, guid('7e2a0b63-9d4c-4a8f-b0e3-4c6d8f0a2b35'), 2);
 
--- What Sam Patel (duty 9002) did last night, as the daily occurrence book tells (seed/sites.json):
+-- What Sam Patel (duty 9002) did in the night, as the daily occurrence book tells:
 -- the side gate incident, closed, and the night patrol, completed.
 INSERT INTO ServiceDelivery_Incidents VALUES (guid('3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c'), duty(9002), 501, 1002, NULL, 1, ago(225), 'Side gate found open',
     NULL, guid('a1000000-0000-4000-8000-000000000005'), 'Security breach', 'Doors, gates or fences found open or damaged', 'Closed', 'Side gate B', 'Car park > Side gate B');
