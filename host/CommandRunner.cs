@@ -9,6 +9,8 @@ using System.Text;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Plugin.Geolocator.Abstractions;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 
@@ -18,7 +20,8 @@ namespace BrivaVan.Host
     public sealed class CommandRunner
     {
         private const BindingFlags Public = BindingFlags.Public | BindingFlags.Instance;
-        private const string Usage = "commands: page, set NAME VALUE, tap NAME [ARG], tap LIST ROW, scroll LIST, answer TEXT, back, scan nfc ID, scan qr TEXT, photo FILE, gps LAT LON, offline, online, sleep, resume, wait [SECONDS], quit";
+        private const string Usage = "commands: page, set NAME VALUE, tap NAME [ARG], tap LIST ROW, scroll LIST, draw X1 Y1 X2 Y2, answer TEXT, back, scan nfc ID, scan qr TEXT, photo FILE, gps LAT LON, offline, online, sleep, resume, wait [SECONDS], quit";
+        private static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         private readonly DeviceHost _host;
         public CommandRunner(DeviceHost host) => _host = host;
 
@@ -38,6 +41,7 @@ namespace BrivaVan.Host
                 case "answer": Console.Write(_host.Dialogs.Answer(rest) ? string.Empty : $"no open dialog takes '{rest}'{Environment.NewLine}"); break;
                 case "back": _host.Back(); break;
                 case "scroll": Scroll(first); break;
+                case "draw": Draw(rest); break;
                 case "scan" when first == "nfc": _host.Nfc.Scan(second); break;
                 case "scan" when first == "qr": ScanQr(second); break;
                 case "photo": Photo(rest); break;
@@ -104,10 +108,16 @@ namespace BrivaVan.Host
                 return;
             }
             var value = Parse(text, property.PropertyType, viewModel);
-            var picker = _host.TopPage()?.Descendants().OfType<Picker>().FirstOrDefault(p => BoundPath(p, Picker.SelectedItemProperty) == property.Name);
+            // A form's date and time pickers are bound through their question (RootViewModel.DateTimeValue).
+            var (picker, chosen) = (_host.TopPage()?.Descendants().OfType<View>() ?? Enumerable.Empty<View>())
+                .Select(v => (View: v, Chosen: v is Picker ? Picker.SelectedItemProperty : v is DatePicker ? DatePicker.DateProperty : v is TimePicker ? TimePicker.TimeProperty : null))
+                .FirstOrDefault(p => p.Chosen != null && BoundPath(p.View, p.Chosen)?.Split('.').Last() == property.Name);
             if (picker != null)
             {
-                picker.SelectedItem = value;
+                // The finger opens the picker's dialog (the picker has the focus), chooses, and the dialog closes.
+                ((IElementController)picker).SetValueFromRenderer(IsFocusedKey, true);
+                picker.SetValue(chosen, value);
+                ((IElementController)picker).SetValueFromRenderer(IsFocusedKey, false);
             }
             else
             {
@@ -204,6 +214,22 @@ namespace BrivaVan.Host
         /// <summary>A row as its cell reads: the texts of its visible labels.</summary>
         private static string RowText(Cell cell) => cell is TextCell text ? $"{text.Text} | {text.Detail}"
             : string.Join(" | ", cell.Descendants().OfType<Label>().Where(l => l.IsVisible && !string.IsNullOrEmpty(l.Text)).Select(l => Shorten(l.Text)));
+
+        /// <summary>A finger's stroke across the canvas in front (canvas pixels), then the screen's repaint.</summary>
+        private void Draw(string text)
+        {
+            var points = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(t => float.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            var canvas = _host.TopPage()?.Descendants().OfType<SKCanvasView>().FirstOrDefault(c => c.Width > 0 && DeviceHost.IsShown(c));
+            if (canvas == null || points.Length != 4)
+            {
+                Console.WriteLine(canvas == null ? "no canvas is shown" : "draw X1 Y1 X2 Y2");
+                return;
+            }
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, new SKPoint(points[0], points[1])));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, new SKPoint(points[2], points[3])));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, new SKPoint(points[2], points[3])));
+            canvas.InvalidateSurface();
+        }
 
         private void ScanQr(string text)
         {

@@ -23,6 +23,7 @@ using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -40,6 +41,7 @@ namespace BrivaVan.Host
         private static DialogStack _dialogs;
         private Page _shown;
         private Page _top;
+        private Dictionary<SKCanvasView, Rectangle> _painted = new Dictionary<SKCanvasView, Rectangle>();
         private DeviceHost(string dataFolder) => DataFolder = dataFolder;
         public MainLoop Loop => _loop;
         public DialogStack Dialogs => _dialogs;
@@ -259,6 +261,37 @@ namespace BrivaVan.Host
                 _top = TopPage();
                 Console.WriteLine($"[screen] {_top?.GetType().Name ?? "nothing"}{(_top is PopupPage ? " (popup)" : string.Empty)}");
             }
+            LayOut(_top);
         }
+
+        /// <summary>
+        /// The page in front laid out on the screen, its views on the platform; a canvas is
+        /// painted when it is shown, and again when it becomes visible or the layout moves or
+        /// resizes it (as the photo question's does once its camera button hides).
+        /// </summary>
+        private void LayOut(Page page)
+        {
+            var painted = new Dictionary<SKCanvasView, Rectangle>();
+            if (page != null)
+            {
+                foreach (var element in page.Descendants().OfType<VisualElement>().Where(e => !e.IsPlatformEnabled))
+                {
+                    element.IsPlatformEnabled = true;
+                }
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                foreach (var canvas in page.Descendants().OfType<SKCanvasView>().Where(c => c.Width > 0 && c.Height > 0 && IsShown(c)))
+                {
+                    painted[canvas] = canvas.Bounds;
+                    if (!_painted.TryGetValue(canvas, out var bounds) || bounds != canvas.Bounds)
+                    {
+                        canvas.InvalidateSurface();
+                    }
+                }
+            }
+            _painted = painted;
+        }
+
+        /// <summary>Whether the view is on the screen: it and each of its parents are visible.</summary>
+        public static bool IsShown(Element element) => element == null || (!(element is VisualElement v) || v.IsVisible) && IsShown(element.Parent);
     }
 }
