@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using BrivaVan.Data;
 using BrivaVan.Features.Form.Answer;
@@ -14,8 +13,6 @@ using BrivaVan.Settings;
 using BrivaVan.ViewModels;
 using BrivaVan.Wrapper;
 using Prism.Ioc;
-using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using SQLite;
 using Xamarin.Forms;
 using Xunit;
@@ -65,13 +62,6 @@ namespace BrivaVan.Tests
         /// <summary>Runs the commands as typed, each to its end, and returns what the device printed.</summary>
         private string Do(params string[] commands) => Phone.Do(_host, _runner, commands);
 
-        /// <summary>Does on the screen what the host has no command for, as the platform does it.</summary>
-        private void OnScreen(Action<Page> action)
-        {
-            _host.Loop.Enqueue(() => action(_host.TopPage()));
-            _host.Settle();
-        }
-
         private string Page => _host.TopPage()?.GetType().Name;
 
         private T ViewModel<T>() => (T)_host.TopPage().BindingContext;
@@ -111,30 +101,6 @@ namespace BrivaVan.Tests
 
         /// <summary>The two mandatory questions of Site inspection answered, from its first question.</summary>
         private void AnswerMandatory() => Do("set Position 0", "tap BoolAnswerTapped true", "set Position 5", "set IntValue 4");
-
-        /// <summary>A picker set and left, as the user's choice in its dialog ends.</summary>
-        private void Pick<T>(Action<T> choose) where T : VisualElement => OnScreen(page =>
-        {
-            var picker = page.Descendants().OfType<T>().First();
-            var focused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            ((IElementController)picker).SetValueFromRenderer(focused, true);
-            choose(picker);
-            ((IElementController)picker).SetValueFromRenderer(focused, false);
-        });
-
-        /// <summary>The question's canvas laid out and drawn by the screen, a stroke of the finger on it, and the screen's repaint.</summary>
-        private void Draw(bool stroke = true) => OnScreen(page =>
-        {
-            var canvas = page.Descendants().OfType<SKCanvasView>().Single();
-            canvas.Layout(new Rectangle(0, 0, 320, 250));
-            if (stroke)
-            {
-                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, new SKPoint(10, 10)));
-                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, new SKPoint(200, 120)));
-                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, new SKPoint(200, 120)));
-            }
-            canvas.InvalidateSurface();
-        });
 
         /// <summary>What the back end recorded of the submission's upload: its JSON and the photos beside it, or null.</summary>
         private static JsonNode Submitted(Guid submissionId) =>
@@ -194,10 +160,9 @@ namespace BrivaVan.Tests
 
             Do("tap BoolAnswerTapped true");
             Question(1);
-            Pick<DatePicker>(p => p.Date = new DateTime(2026, 11, 2));
+            Do("set DateTimeValue 2026-11-02");
             Question(2);
-            Pick<DatePicker>(p => p.Date = new DateTime(2026, 11, 3));
-            Pick<TimePicker>(p => p.Time = new TimeSpan(21, 30, 0));
+            Do("set DateTimeValue 2026-11-03", "set TimeValue 21:30");
             Question(3);
             Do("set DecimalValue 45");
             Assert.Equal("#F51111", ViewModel<QuestionAnswerPageViewModel>().IsDecValidTextColor);
@@ -209,12 +174,9 @@ namespace BrivaVan.Tests
             Assert.Equal(("#F51111", "\uE36B"), (ViewModel<QuestionAnswerPageViewModel>().IsIntValidTextColor, ViewModel<QuestionAnswerPageViewModel>().IsIntValidText));
             Do("set IntValue 7", "set Position 6", "set SelectedPickList Wet", "set Position 7", "set PostcodeValue E14-5AB");
             Assert.False(ViewModel<QuestionAnswerPageViewModel>().SelectedQuestion.AnswerIsValid);
-            Do("set PostcodeValue E14 5AB", "set Position 8", "tap RatingTapped 4", "set Position 9", "tap ListItems 1", "tap ListItems 3", "set Position 10");
-            Draw();
-            Do("set Position 11", "set TelephoneValue 02070000001", "set Position 12");
-            Draw();
+            Do("set PostcodeValue E14 5AB", "set Position 8", "tap RatingTapped 4", "set Position 9", "tap ListItems 1", "tap ListItems 3", "set Position 10", "draw 10 10 200 120");
+            Do("set Position 11", "set TelephoneValue 02070000001", "set Position 12", "draw 10 10 200 120");
             Do("set Position 13", "set TextValue All clear", "set Position 14", $"photo {Phone.Photo}", "tap TakePhoto");
-            Draw(stroke: false);
             Do("set Position 0", "back");
 
             Assert.Equal("FormPage", Page);

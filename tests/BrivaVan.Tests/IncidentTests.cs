@@ -10,9 +10,7 @@ using BrivaVan.ViewModels;
 using Prism.Ioc;
 using Prism.Navigation;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using SQLite;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BrivaVan.Tests
@@ -200,27 +198,18 @@ namespace BrivaVan.Tests
 
             Do("tap Photos 2");
             var editor = ViewModel<EditPhotoPageViewModel>();
-            var canvas = _host.TopPage().Descendants().OfType<SKCanvasView>().Single();
-            // The screen lays the canvas out.
-            canvas.Layout(new Rectangle(0, 0, 360, 480));
-            void Stroke(long id, float y) => Run(() =>
-            {
-                canvas.SendTouch(new SKTouchEventArgs(id, SKTouchAction.Pressed, new SKPoint(5, y)));
-                canvas.SendTouch(new SKTouchEventArgs(id, SKTouchAction.Moved, new SKPoint(60, y + 20)));
-                canvas.SendTouch(new SKTouchEventArgs(id, SKTouchAction.Released, new SKPoint(60, y + 20)));
-            });
-            Stroke(1, 10);
+            Do("draw 5 10 60 30");
             Assert.True(editor.UndoVisibility && editor.SaveVisibility && !editor.RedoVisibility);
             Do("tap Undo");
             Assert.True(editor.RedoVisibility && !editor.UndoVisibility);
             Do("tap Redo", "tap ClearAnswer", "answer Yes");
             Assert.False(editor.UndoVisibility || editor.RedoVisibility || editor.SaveVisibility);
-            Stroke(2, 30);
-            Do("tap Save", "answer OK");
+            Do("draw 5 30 60 50", "tap Save", "answer OK");
 
             Assert.Equal("PhotosCollectionPage", Page);
             using var saved = SKBitmap.Decode(kept);
-            Assert.Equal((360, 480), (saved.Width, saved.Height));
+            // The canvas as the host's screen (360 x 640) lays it out above the hidden buttons.
+            Assert.Equal((360, 634), (saved.Width, saved.Height));
             Assert.NotEqual(File.ReadAllBytes(Phone.Photo), File.ReadAllBytes(kept));
         }
 
