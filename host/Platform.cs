@@ -26,6 +26,8 @@ namespace BrivaVan.Host
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private static readonly TimeSpan QuietLimit = TimeSpan.FromSeconds(3.5);
         private Operations _operations;
+        /// <summary>The async void methods an earlier settle found waiting on a timer.</summary>
+        private int _waitingOnTimers;
 
         public MainLoop() => _operations = new Operations(this);
 
@@ -44,6 +46,7 @@ namespace BrivaVan.Host
         {
             _operations.Ended = true;
             _operations = new Operations(this);
+            _waitingOnTimers = 0;
         }
 
         public void RunUntil(Func<bool> done)
@@ -67,8 +70,8 @@ namespace BrivaVan.Host
         /// <summary>
         /// Runs queued work until none has come for <paramref name="idle"/> and no async void
         /// method is left running (or the rest waits for the user), or none has come for longer
-        /// than the app's own short waits (what still runs then waits on a timer), at most for
-        /// <paramref name="limit"/>.
+        /// than the app's own short waits (what still runs then waits on a timer, and later settles
+        /// do not wait for it), at most for <paramref name="limit"/>.
         /// </summary>
         public void RunUntilIdle(TimeSpan idle, TimeSpan limit, Func<bool> waitingForUser)
         {
@@ -82,9 +85,18 @@ namespace BrivaVan.Host
                     Run(action);
                     lastWork = DateTime.UtcNow;
                 }
-                else if ((DateTime.UtcNow - lastWork >= idle && (_operations.Count <= 0 || waitingForUser())) || DateTime.UtcNow - lastWork >= QuietLimit)
+                else
                 {
-                    return;
+                    _waitingOnTimers = Math.Min(_waitingOnTimers, _operations.Count);
+                    if (DateTime.UtcNow - lastWork >= QuietLimit)
+                    {
+                        _waitingOnTimers = _operations.Count;
+                        return;
+                    }
+                    if (DateTime.UtcNow - lastWork >= idle && (_operations.Count <= _waitingOnTimers || waitingForUser()))
+                    {
+                        return;
+                    }
                 }
             }
         }
