@@ -97,8 +97,15 @@ namespace BrivaVan.Host
             return host;
         }
 
-        /// <summary>Runs the loop until the work started has finished or waits for the user (10 s at most).</summary>
-        public void Settle() => _loop.RunUntilIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(10), () => _dialogs.AnyOpen);
+        /// <summary>
+        /// Runs the loop until the work started has finished or waits for the user on a dialog it
+        /// opened (10 s at most); a dialog already open before does not end it.
+        /// </summary>
+        public void Settle()
+        {
+            var before = _dialogs.Showing();
+            _loop.RunUntilIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(10), () => _dialogs.Showing().Except(before).Any());
+        }
 
         /// <summary>The page in front: the top popup, else the top modal page, else the navigation's current page.</summary>
         public Page TopPage() => PopupNavigation.Instance.PopupStack.LastOrDefault() ?? ShownPage();

@@ -213,7 +213,8 @@ namespace BrivaVan.Tests
             var questions = ViewModel<QuestionAnswerPageViewModel>();
             Assert.Equal(("QuestionAnswerPage", FormState.Started), (Page, form.Form.Status));
             Assert.Equal(new[] { "All doors locked?", "People on site" }, questions.QuestionItems.Select(q => q.QuestionText));
-            Do("answer tap", "set Position 1", "set IntValue 4", "back", "tap StopForm");
+            // The message is left open: the next stop still runs to its end before its command does.
+            Do("set Position 1", "set IntValue 4", "back", "tap StopForm");
             Assert.Equal((FormState.Completed, "DutyPage"), (form.Form.Status, Page));
         }
 
