@@ -223,13 +223,14 @@ namespace BrivaVan.Tests
                 Duty();
                 Do("tap IncidentTypes 1");
                 List<DailyOccurrence> book = ViewModel<BriefingPageViewModel>().DailyOccurrences;
-                string Row(string title) => $"DailyOccurrences {book.FindIndex(o => o.Title == title) + 1}";
+                string Row(Predicate<DailyOccurrence> entry) => $"DailyOccurrences {book.FindIndex(entry) + 1}";
 
-                Do("tap " + Row("Night patrol"));
+                Do("tap " + Row(o => o.Title == "Night patrol"));
                 Assert.Equal(("TourPage", "Night patrol"), (Page, ViewModel<TourPageViewModel>().Title));
-                Do("back", "tap " + Row("Perimeter check"));
+                // The book lists every tour of the site's day, the other tests' too: the one started here has no history.
+                Do("back", "tap " + Row(o => o.Id == new Guid(started)));
                 Assert.Contains(Text("CannotFindAnyHistoryForThisType"), _host.Dialogs.Showing().Single().Text);
-                Do("answer OK", "tap " + Row("Side gate found open"));
+                Do("answer OK", "tap " + Row(o => o.Title == "Side gate found open"));
 
                 Assert.Equal("IncidentReportPage", Page);
                 Assert.Equal(Guid.Parse("3f2b8c1e-5d4a-4e6b-9a7c-1d2e3f4a5b6c"), ViewModel<IncidentReportPageViewModel>().IncidentId);
