@@ -41,8 +41,6 @@ namespace BrivaVan.Host
                     answer => a.SetResult(string.Equals(answer, a.Cancel, StringComparison.OrdinalIgnoreCase) ? null : answer)));
         }
 
-        public bool AnyOpen => Showing().Count > 0;
-
         public IReadOnlyList<Dialog> Showing()
         {
             lock (_open)

@@ -57,7 +57,7 @@ namespace BrivaVan.Tests
             foreach (string command in commands)
             {
                 _host.Loop.Enqueue(() => _runner.Execute(command));
-                _host.Loop.RunUntilIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(2), () => _host.Dialogs.AnyOpen);
+                _host.Loop.RunUntilIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(2), () => _host.Dialogs.Showing().Any());
             }
         }
 
