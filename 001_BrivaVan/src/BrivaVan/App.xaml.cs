@@ -365,7 +365,7 @@ namespace BrivaVan
             {
                 foreach (CallList call in callList)
                 {
-                    if (call.actualTime == DateTime.MinValue)
+                    if (call.actualTime.HasValue)
                     {
                         call.actualTime = DateTime.MinValue;
                     }
