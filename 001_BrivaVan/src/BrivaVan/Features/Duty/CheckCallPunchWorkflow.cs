@@ -48,7 +48,12 @@ namespace BrivaVan.Features.Duty
             var callListItem = punchResponseData.DutyCallsReponse.callList.Where(item => item.operationalTime == updatedCallItem.operationalTime).FirstOrDefault();
 
             // If no cached call has a matching operationalTime, FirstOrDefault returns null and
-            // this throws NullReferenceException.
+            // there is nothing to update.
+            if (callListItem == null)
+            {
+                return;
+            }
+
             callListItem.actualTime = updatedCallItem.actualTime;
 
             var serializedPunchResp = _jsonManager.SerializeToJson(punchResponseData);
