@@ -11,8 +11,8 @@ namespace BrivaVan.Features.Form.Answer
     {
         public bool IsDirty(object oldValue, object newValue)
         {
-            var olDate = oldValue is null || oldValue is DateTime ? (DateTime?)oldValue : DateTime.Parse((string)oldValue);
-            var newDate = newValue is null || newValue is DateTime ? (DateTime?)newValue : DateTime.Parse((string)newValue);
+            var olDate = oldValue is null || oldValue is DateTime ? (DateTime?)oldValue : DateTime.TryParse((string)oldValue, out var parsedOld) ? parsedOld : (DateTime?)null;
+            var newDate = newValue is null || newValue is DateTime ? (DateTime?)newValue : DateTime.TryParse((string)newValue, out var parsedNew) ? parsedNew : (DateTime?)null;
 
             // Going from a date back to null is not counted as a change.
             if (olDate == null && newDate != null)
@@ -31,7 +31,7 @@ namespace BrivaVan.Features.Form.Answer
         public bool IsValid(object oldValue, object value, object answerConfig)
         {
             // A null or empty entry is invalid.
-            var newDate = value is null || value is DateTime ? (DateTime?)value : DateTime.Parse((string)value);
+            var newDate = value is null || value is DateTime ? (DateTime?)value : DateTime.TryParse((string)value, out var parsed) ? parsed : (DateTime?)null;
             var dateValidation = (DateConfig)answerConfig;
             var entered = newDate?.Date;
 
