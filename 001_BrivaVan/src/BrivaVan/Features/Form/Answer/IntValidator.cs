@@ -28,11 +28,11 @@ namespace BrivaVan.Features.Form.Answer
         {
             var intValidation = (IntConfig)answerConfig;
 
-            // The regex check runs before Convert.ToInt32 so text that is not numeric is rejected
+            // The regex check runs before parsing so text that is not numeric is rejected
             // rather than throwing.
             if (string.IsNullOrEmpty((string)value) || !Regex.IsMatch((string) value, @"^\-?\d+$")) return false;
 
-            var newIntValue = Convert.ToInt32(value);
+            if (!int.TryParse((string)value, out var newIntValue)) return false;
             // Min and max both zero means any integer is accepted.
             if (intValidation.MaxInteger == 0 && intValidation.MinInteger == 0) return true;
 
