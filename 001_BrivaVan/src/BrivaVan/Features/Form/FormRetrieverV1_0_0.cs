@@ -325,8 +325,8 @@ namespace BrivaVan.Features.Form
         public string GetVersionedTemplateImage(IFormSchema formSchema, int fieldId)
         {
             var fieldSchemas = new List<IFieldSchema>(formSchema.Fields);
-            // The field is chosen by its position in the Fields list, not by its Id.
-            return (fieldSchemas[fieldId] as TemplateField).Base64Image;
+            // The field is chosen by its Id. Returns null when no template field has this ID.
+            return (fieldSchemas.FirstOrDefault(f => f.Id == fieldId) as TemplateField)?.Base64Image;
         }
 
         public string GetVersionFormQuestionHelpText(IFormSchema formSchema, int questionId)
@@ -352,7 +352,7 @@ namespace BrivaVan.Features.Form
 
             // Sections keep the order they have in the schema, not the order of
             // filteredSectionsId.
-            Section[] sections = formSchemaV1.Sections.Where(section => filteredSectionsId.Contains(section.SectionId)).ToArray();
+            Section[] sections = formSchemaV1.Sections?.Where(section => filteredSectionsId.Contains(section.SectionId)).ToArray() ?? new Section[0];
             IFieldSchema[] fields = formSchemaV1.Fields.ToArray();
             IEnumerable<SectionSchemaSubmission> submissionSections = ((FormSchemaSubmission)formSubmission).Sections;
 
