@@ -89,6 +89,10 @@ namespace BrivaVan.Features.Form
                         formDataNotAvailable = true;
                         numRetries++;
                     }
+                    else
+                    {
+                        formDataNotAvailable = false;
+                    }
                 }
                 else
                 {
