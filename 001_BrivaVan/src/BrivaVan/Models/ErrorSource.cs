@@ -12,7 +12,6 @@ namespace BrivaVan.Models
         JsonResponse = 4,
         SystemException = 5,
         Zumero = 6,
-        None = Notset,
         WebClient = 7,
         WebServer = 8,
         AppClient = 9,

@@ -77,8 +77,8 @@ namespace BrivaVan.Models
         {
             if (IsError)
             {
-                // An explicit None becomes Custom before the ranges are checked.
-                if (ErrorSource == ErrorSource.None)
+                // An explicit Notset becomes Custom before the ranges are checked.
+                if (ErrorSource == ErrorSource.Notset)
                 {
                     ErrorSource = ErrorSource.Custom;
                     return ErrorSource;
