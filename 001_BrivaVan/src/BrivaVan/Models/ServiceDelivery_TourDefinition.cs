@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
@@ -327,9 +328,9 @@ namespace BrivaVan.Models
             {
                 if(this.PreTime_raw == null)
                     return null;
-                // Parsing uses the current culture. The stored text carries no offset, so the
+                // Parsing uses the invariant culture. The stored text carries no offset, so the
                 // result comes back with an unspecified Kind whatever Kind was written.
-                return DateTime.Parse(this.PreTime_raw);
+                return DateTime.Parse(this.PreTime_raw, CultureInfo.InvariantCulture);
             }
             set
             {
@@ -352,7 +353,7 @@ namespace BrivaVan.Models
         {
             if(!date.HasValue)
                 return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }            
 
         ///<summary>
@@ -368,7 +369,7 @@ namespace BrivaVan.Models
             {
                 if(this.DueTime_raw == null)
                     return null;
-                return DateTime.Parse(this.DueTime_raw);
+                return DateTime.Parse(this.DueTime_raw, CultureInfo.InvariantCulture);
             }
             set
             {
@@ -387,7 +388,7 @@ namespace BrivaVan.Models
         {
             if(!date.HasValue)
                 return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }            
 
         ///<summary>
@@ -403,7 +404,7 @@ namespace BrivaVan.Models
             {
                 if(this.PostTime_raw == null)
                     return null;
-                return DateTime.Parse(this.PostTime_raw);
+                return DateTime.Parse(this.PostTime_raw, CultureInfo.InvariantCulture);
             }
             set
             {
@@ -421,7 +422,7 @@ namespace BrivaVan.Models
         {
             if(!date.HasValue)
                 return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }            
 
         ///<summary>
