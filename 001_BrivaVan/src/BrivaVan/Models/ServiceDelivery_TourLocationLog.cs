@@ -109,7 +109,7 @@ namespace BrivaVan.Models {
 				}
 				// DateTime.Parse uses the current culture. The stored text has the fixed form
 				// shown below, so changing that format can break reading of rows already saved.
-				return DateTime.Parse(LastUpdated_raw);
+				return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set {
 				this.SetProperty(this.LastUpdated_raw, LastUpdated_ConvertToString(value), (val) => LastUpdated_raw = val, LastUpdated_PropertyName);
@@ -119,7 +119,7 @@ namespace BrivaVan.Models {
 		public static string LastUpdated_ConvertToString(System.DateTime date) {
 			// The format is fixed and sortable to the millisecond. The time is local and no offset
 			// is stored. Example: 2:05:09.250 PM on 3 March 2021 gives "2021-03-03 14:05:09.250".
-			return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+			return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 		}
 		private bool Visited_private;
 		[SQLite.NotNull, SQLite.Column("Visited")]
