@@ -249,6 +249,7 @@ namespace BrivaVan.Services
             }
             catch (Exception)
             {
+                throw;
             }
 
         }
