@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Plugin.Media.Abstractions;
 using BrivaVan.Interfaces;
 using BrivaVan.Settings;
@@ -63,15 +64,15 @@ namespace BrivaVan.Services
             return photoSettings;
         }
         /// <summary>
-        /// The name holds DateTime.Now in the current culture, so it can contain characters such as
-        /// '/' or ':'.
+        /// The name holds DateTime.Now as a culture-invariant timestamp, so it contains only
+        /// characters that are valid in a file name.
         /// </summary>
         public StoreCameraMediaOptions GetSimpleFrontCameraSettings()
         {
             var selfieSettings = new StoreCameraMediaOptions
             {
                 Directory = "sample",
-                Name = $"test-{DateTime.Now}.jpg",
+                Name = $"test-{DateTime.Now.ToString("yyyyMMdd-HHmmss", CultureInfo.InvariantCulture)}.jpg",
                 SaveToAlbum = false,
                 DefaultCamera = CameraDevice.Front,
                 OverlayViewProvider = null,
@@ -85,7 +86,7 @@ namespace BrivaVan.Services
             var selfieSettings = new StoreCameraMediaOptions
             {
                 Directory = "sample",
-                Name = $"test-{DateTime.Now}.jpg",
+                Name = $"test-{DateTime.Now.ToString("yyyyMMdd-HHmmss", CultureInfo.InvariantCulture)}.jpg",
                 SaveToAlbum = false,
                 DefaultCamera = CameraDevice.Rear,
                 OverlayViewProvider = null,
