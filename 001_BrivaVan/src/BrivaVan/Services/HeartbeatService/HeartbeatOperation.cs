@@ -108,11 +108,13 @@ namespace BrivaVan.Services.HeartbeatService
             }
             catch (OperationCanceledException exception)
             {
+                _timerHasStarted = false;
                 _loggingService.Warn($"RecordHeartbeat=>: {exception.Message}");
                 _loggingService.Debug($"RecordHeartbeat=>: {exception.StackTrace}");
             }
             catch (Exception exception)
             {
+                _timerHasStarted = false;
                 _loggingService.Warn($"Problem inserting heartbeat record=>: {exception.Message}");
                 _loggingService.Debug($"Problem inserting heartbeat record=>: {exception.StackTrace}");
             }
@@ -199,7 +201,7 @@ namespace BrivaVan.Services.HeartbeatService
         }
 
          /// <summary>
-         /// Async void: exceptions rethrown here do not reach RecordHeartbeat or the timer
+         /// Async void: exceptions are logged here and do not reach RecordHeartbeat or the timer
          /// callback.
          /// </summary>
          private async void SaveHeartbeatToDatabase()
@@ -217,13 +219,11 @@ namespace BrivaVan.Services.HeartbeatService
             {
                 _loggingService.Warn($"SaveHeartbeatToDatabase=>: {exception.Message}");
                 _loggingService.Debug($"SaveHeartbeatToDatabase=>: {exception.StackTrace}");
-                throw;
             }
             catch (Exception exception)
             {
                 _loggingService.Warn($"Problem with inserting heartbeat record=>: {exception.Message}");
                 _loggingService.Debug($"Problem with inserting heartbeat record=>: {exception.StackTrace}");
-                throw;
             }
         }
     }
