@@ -207,7 +207,7 @@ namespace BrivaVan.Services
                 file = await CrossMedia.Current.TakeVideoAsync(new StoreVideoOptions()
                 {
                     Directory = "DefaultVideos",
-                    Name = $"test-{ DateTime.Now }.mp4",
+                    Name = $"test-{ DateTime.Now:yyyyMMdd-HHmmss}.mp4",
                     SaveToAlbum = true,
                     Quality = VideoQuality.Medium,
                 });
