@@ -190,8 +190,8 @@ namespace BrivaVan.Tests
 
             Run(async () => await Resolve<INavigationService>().NavigateAsync("ThemeChangerPage"));
             string mail = Do("tap SendEmailButton");
-            Assert.Contains("[mail] to developer@mail.example | log file | Please find attached log file!", mail);
-            Assert.Contains($"[mail] attached {Path.Combine(_folder, "file1.txt")} (text, ", mail);
+            Assert.Contains("[mail] to  | New Config json | {", mail);
+            Assert.Contains("#AA0000", mail);
         }
     }
 }

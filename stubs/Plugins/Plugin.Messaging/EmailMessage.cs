@@ -13,7 +13,5 @@ namespace Plugin.Messaging
         public string Subject { get; set; }
 
         public string Message { get; set; }
-
-        public List<EmailAttachment> Attachments { get; } = new List<EmailAttachment>();
     }
 }

@@ -26,12 +26,6 @@ namespace Plugin.Messaging
             return this;
         }
 
-        public EmailMessageBuilder WithAttachment(string filePath, string contentType)
-        {
-            _message.Attachments.Add(new EmailAttachment(filePath, contentType));
-            return this;
-        }
-
         public IEmailMessage Build() => _message;
     }
 }

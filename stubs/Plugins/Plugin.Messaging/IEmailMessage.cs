@@ -13,7 +13,5 @@ namespace Plugin.Messaging
         string Subject { get; }
 
         string Message { get; }
-
-        List<EmailAttachment> Attachments { get; }
     }
 }

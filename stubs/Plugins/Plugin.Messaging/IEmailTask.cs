@@ -6,7 +6,7 @@ namespace Plugin.Messaging
     /// </summary>
     public interface IEmailTask
     {
-        bool CanSendEmailAttachments { get; }
+        bool CanSendEmail { get; }
 
         void SendEmail(IEmailMessage email);
     }

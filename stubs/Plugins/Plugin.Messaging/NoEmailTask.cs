@@ -8,7 +8,7 @@ namespace Plugin.Messaging
     /// </summary>
     public class NoEmailTask : IEmailTask
     {
-        public bool CanSendEmailAttachments => false;
+        public bool CanSendEmail => false;
 
         public void SendEmail(IEmailMessage email)
         {

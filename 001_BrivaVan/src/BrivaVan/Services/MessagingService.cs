@@ -13,16 +13,14 @@ namespace BrivaVan.Services
         public void SendEmail(string emailAddress, string subject, string body)
         {
             var messenger = CrossMessaging.Current.EmailMessenger;
-            // Nothing is sent, and no error is raised, when the device cannot send attachments.
-            if (messenger.CanSendEmailAttachments)
+            // Nothing is sent, and no error is raised, when the device cannot send email.
+            if (messenger.CanSendEmail)
             {
-                // The recipient, subject and body here are fixed. The log file is always file1.txt
-                // under local storage, and the method parameters are not used.
+                // The recipient, subject and body are taken from the method parameters.
                 var email = new EmailMessageBuilder()
-                .To("developer@mail.example")
-                .Subject("log file")
-                .Body("Please find attached log file!")
-                .WithAttachment($"{PCLStorage.FileSystem.Current.LocalStorage.Path}/file1.txt", "text")
+                .To(emailAddress)
+                .Subject(subject)
+                .Body(body)
                 .Build();
 
                 messenger.SendEmail(email);
