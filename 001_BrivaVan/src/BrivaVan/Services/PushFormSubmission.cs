@@ -86,7 +86,13 @@ namespace BrivaVan.Services
         public async Task<int> PushPendingSubmissionsToServer(Guid SubmissionId = new Guid(), bool completed = false)
         {
             if (BusyPushingSubmissions)
+            {
+                if (!SubmissionId.Equals(Guid.Empty))
+                {
+                    _dataService.UpdateCachedFormState(SubmissionId, FormSubmissionStatus.Ready, completed);
+                }
                 return 0;
+            }
             BusyPushingSubmissions = true;
 
             int CountpendingSubmissionsNotPushed = 0;
