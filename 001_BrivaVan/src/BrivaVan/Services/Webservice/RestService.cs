@@ -99,6 +99,12 @@ namespace BrivaVan.Services.Webservice
                 if (httpResponseMessage == null)
                     return new OperationDetail((int)ex.Status, ex.Message, ErrorSource.Http) { Exception = ex };
             }
+            catch (Exception ex)
+            {
+                _loggingService.Warn($"Exception during authentication. Message : {ex?.Message}");
+                _loggingService.Debug($"Exception during authentication. Stacktrace: {ex?.StackTrace}");
+                return new OperationDetail((int)ErrorCodes.GenericWebServiceError, ex, "Authenticate");
+            }
 
             // Error code 998 means no request completed.
             return result != null ? result.OperationDetail : new OperationDetail(998, _translator.GetValue("AuthenticateResultIsNull"), ErrorSource.Custom);
