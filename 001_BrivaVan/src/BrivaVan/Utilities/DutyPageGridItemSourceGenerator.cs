@@ -64,8 +64,8 @@ namespace BrivaVan.Utilities
                 AddFormGridItem(items);
             }
 
-            // Icon colours are applied after all tiles are collected, so only tour tiles keep the
-            // colour chosen earlier.
+            // Icon colours are applied after all tiles are collected, so only tour and audit tiles
+            // keep the colour chosen earlier.
             return DutyPageGridItems(_configurationManager.Config.ThemeColours.BackgroundContrast, siteId, isDutyPage, items);
         }
 
@@ -120,9 +120,9 @@ namespace BrivaVan.Utilities
             items.AddRange(dutyPageItems);
             items = items.Select(c =>
             {
-                // Every other tile, audits included, gets iconColor in place of any colour set
+                // Every tile other than tours and audits gets iconColor in place of any colour set
                 // earlier.
-                if (c.Type != ServiceType.Tour)
+                if (c.Type != ServiceType.Tour && c.Type != ServiceType.Audit)
                 {
                     c.GridItemIconColour = iconColor;
                 }
