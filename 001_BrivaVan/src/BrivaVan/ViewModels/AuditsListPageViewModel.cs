@@ -35,6 +35,7 @@ namespace BrivaVan.ViewModels
         private readonly ITask _task;
 
         private static bool _timeStarted;
+        private static AuditsListPageViewModel _timerTarget;
         private bool _alreadyHandlingTap = false;
         private ObservableCollection<Utilities.Grouping<int, Tour>> _auditsGrouped;
         private string _countDownTextColor;
@@ -191,8 +192,9 @@ namespace BrivaVan.ViewModels
         private void StartScheduleTourTimer()
         {
             // The flag is static, so only one timer runs per process, even across new instances of
-            // this view model. It is never reset, so if the timer stops after an error it does not
-            // restart.
+            // this view model; it ticks for the latest one. An error stops the timer and clears the
+            // flag, so the next start runs it again.
+            _timerTarget = this;
             if (_timeStarted)
             {
                 return;
@@ -200,12 +202,12 @@ namespace BrivaVan.ViewModels
             _timeStarted = true;
             // The timer reads AuditsGrouped, so it must start only after DisplayTourList has
             // filled it. A null AuditsGrouped throws and stops the timer.
-            _device.StartTimer(TimeSpan.FromSeconds(1), PopulateEachTourTimer);
+            _device.StartTimer(TimeSpan.FromSeconds(1), () => _timerTarget.PopulateEachTourTimer());
         }
 
         /// <summary>
-        /// Runs on every timer tick. Returning false stops the device timer for good, so any
-        /// exception ends the countdown.
+        /// Runs on every timer tick. Returning false stops the device timer, so any exception ends
+        /// the countdown until the timer is started again.
         /// </summary>
         private bool PopulateEachTourTimer()
         {
@@ -218,6 +220,7 @@ namespace BrivaVan.ViewModels
             {
                 _loggingService.Warn("Exception when populating schedule tour timer: " + e.Message);
                 _loggingService.Debug("Exception when populating schedule tour timer : " + e.StackTrace);
+                _timeStarted = false;
                 return false;
             }
         }
