@@ -311,9 +311,9 @@ namespace BrivaVan.ViewModels
                 _activityIndicatorService.ShowLoading(true);
                 if (_networkManager.CanAccessWebservice())
                 {
-                    // ConfigureAwait(false) means the code after this await may run off the UI
-                    // thread, including the property updates and the loading indicator call.
-                    OperationResult result = await _saveBriefingWorkflow.RetrieveDOB(int.Parse(_configurationManager.PunchResponseData.DutyId)).ConfigureAwait(false);
+                    // The code after this await resumes on the UI thread, including the property
+                    // updates and the loading indicator call.
+                    OperationResult result = await _saveBriefingWorkflow.RetrieveDOB(int.Parse(_configurationManager.PunchResponseData.DutyId));
 
                     if (!result.OperationDetail.IsError)
                     {
