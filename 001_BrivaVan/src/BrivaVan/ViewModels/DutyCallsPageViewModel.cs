@@ -39,6 +39,8 @@ namespace BrivaVan.ViewModels
         private readonly ICheckCallPunchWorkflow _checkCallPunchWorkflow;
         private readonly IXamarinFormsDeviceWrapper _device;
         private readonly ICheckCallNotification _checkCallNotification;
+        private bool _isPageActive = true;
+        private bool _checkCallTimerPaused;
         private bool checkcallDone;
         private CallList _callList;
         private DateTime _nextCheckcall;
@@ -75,20 +77,28 @@ namespace BrivaVan.ViewModels
             _dueText = _translator.GetValue("CheckCall");
 
             // The timer keeps running while the callback returns true. It stops when no check call
-            // is pending or when an exception occurs, and it is not restarted by this class.
-            _device.StartTimer(TimeSpan.FromSeconds(1), () =>
+            // is pending, when an exception occurs or when the page is left; only a stop caused by
+            // leaving the page is restarted when the page is shown again.
+            _device.StartTimer(TimeSpan.FromSeconds(1), OnCheckCallTimerTick);
+        }
+
+        private bool OnCheckCallTimerTick()
+        {
+            if (!_isPageActive)
             {
-                try
-                {
-                    return IsCheckCallRequired();
-                }
-                catch (Exception e)
-                {
-                    _loggingService.Debug("Exception in DutyCallsPageViewModel Populate UI: " + e.Message);
-                    _loggingService.Trace("There is no check calls to do. Navigating back to Duty Page.");
-                    return false;
-                }
-            });
+                _checkCallTimerPaused = true;
+                return false;
+            }
+            try
+            {
+                return IsCheckCallRequired();
+            }
+            catch (Exception e)
+            {
+                _loggingService.Debug("Exception in DutyCallsPageViewModel Populate UI: " + e.Message);
+                _loggingService.Trace("There is no check calls to do. Navigating back to Duty Page.");
+                return false;
+            }
         }
 
         private void InitCheckCallsList()
@@ -100,7 +110,7 @@ namespace BrivaVan.ViewModels
                 // call due one hour ago stays in the list, while a call due in ten minutes is
                 // hidden until it is due or punched.
                 CheckCallsList = callList
-                    .Where(callItem => callItem.operationalTime < DateTime.UtcNow.ToLocalTime() || callItem.actualTime.HasValue)
+                    .Where(callItem => callItem.operationalTime < DateTime.UtcNow || callItem.actualTime.HasValue)
                     .OrderByDescending(callItem => callItem.operationalTime)
                     .ToList();
             }
@@ -263,6 +273,7 @@ namespace BrivaVan.ViewModels
             // Unsubscribes so a hidden page no longer rebuilds its list when HomePageViewModel
             // posts an update.
             UnSubscribeToEvent();
+            _isPageActive = false;
         }
 
         public void OnNavigatedTo(Prism.Navigation.INavigationParameters parameters)
@@ -270,6 +281,12 @@ namespace BrivaVan.ViewModels
 
             SubscribeToEvent();
             InitCheckCallsList();
+            _isPageActive = true;
+            if (_checkCallTimerPaused)
+            {
+                _checkCallTimerPaused = false;
+                _device.StartTimer(TimeSpan.FromSeconds(1), OnCheckCallTimerTick);
+            }
         }
 
         private void UnSubscribeToEvent()
