@@ -300,9 +300,8 @@ namespace BrivaVan.ViewModels
             {
                 if (t.IsCompleted && !t.IsFaulted)
                 {
-                    // This runs on a pool thread, not the UI thread, so IncidentTypes is raised
-                    // from there.
-                    UpdateDutyPageGridItems();
+                    // This runs on a pool thread, so IncidentTypes is raised on the UI thread.
+                    Device.BeginInvokeOnMainThread(UpdateDutyPageGridItems);
                 }
             });
         }
