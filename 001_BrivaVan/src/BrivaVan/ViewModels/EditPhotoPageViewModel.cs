@@ -112,8 +112,11 @@ namespace BrivaVan.ViewModels
         /// </summary>
         private void ConvertImageAsBytes(SKSurface surface)
         {
-            SKData data = surface.Snapshot().Encode(SKEncodedImageFormat.Jpeg, 100);
-            _imageBytes = data.ToArray();
+            using (SKImage image = surface.Snapshot())
+            using (SKData data = image.Encode(SKEncodedImageFormat.Jpeg, 100))
+            {
+                _imageBytes = data.ToArray();
+            }
             _updateImage = false;
             _isFingerPainting = false;
         }
@@ -175,9 +178,10 @@ namespace BrivaVan.ViewModels
             SKCanvas canvas = args.Surface.Canvas;
             SKImageInfo imageInfo = args.Info;
             SKImageInfo info = new SKImageInfo(imageInfo.Width, imageInfo.Height, imageInfo.ColorType, imageInfo.AlphaType, imageInfo.ColorSpace);
-            SKBitmap bitmap = _bitmap.Resize(info, SKBitmapResizeMethod.Lanczos3);
-
-            canvas.DrawBitmap(bitmap, 0, 0, null);
+            using (SKBitmap bitmap = _bitmap.Resize(info, SKBitmapResizeMethod.Lanczos3))
+            {
+                canvas.DrawBitmap(bitmap, 0, 0, null);
+            }
             _hasImageBeenDrawed = true;
         }
 
@@ -411,7 +415,7 @@ namespace BrivaVan.ViewModels
                 // of hard coding page names. 
                 await _navigationService.GoBackAsync();
             }
-            catch (OperationCanceledException ex)
+            catch (Exception ex)
             {
                 _loggingService.Warn("Exception occured when Save photo :" + ex.Message);
                 _loggingService.Debug("Exception occured when Save photo :" + ex.StackTrace);
