@@ -85,6 +85,7 @@ namespace BrivaVan.ViewModels
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
+            _nfcScannerService.NewTag -= HandleNewTag;
         }
 
         /// <summary>
