@@ -354,6 +354,7 @@ namespace BrivaVan.ViewModels
 
                 if (currentLocation.Item2.IsError)
                 {
+                    _activityIndicatorService.ShowLoading(false);
                     await _alertService.DisplayAlertUsingErrorInfo(currentLocation.Item2);
                     // Puts back the status captured before UpdateFormItem, so a failed location
                     // fix leaves the form in its earlier state and nothing is saved.
@@ -550,7 +551,7 @@ namespace BrivaVan.ViewModels
                 return;
             }
 
-            var formLoadSuccessful = false;
+            var formLoadSuccessful = true;
             // The form is repopulated when it did not load or has no questions. A null
             // QuestionItems makes the comparison false, so that case is not reloaded here.
             if (Form.LoadState != FormRetriever.FormLoadState.LoadOk || Form.QuestionItems?.Count() <= 0)
@@ -559,7 +560,7 @@ namespace BrivaVan.ViewModels
 
                 formLoadSuccessful = _loadFormWorkflow.IsFormLoadOkay(formLoadState);
             }
-            if (formLoadSuccessful)
+            if (!formLoadSuccessful)
             {
                 return;
             }
