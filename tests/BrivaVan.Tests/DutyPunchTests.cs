@@ -131,6 +131,8 @@ namespace BrivaVan.Tests
 
             Do("tap MenuButtonTapped", "scan nfc 04D4E5F6");
             Assert.Equal("NFCPopup", Page);
+            Do("scan nfc 04D4E5F6");
+            Assert.Single(Punches());
             Do("back");
             _host.Loop.RunFor(TimeSpan.FromSeconds(2));
             Do("tap BookOffbutton", "scan nfc 04D4E5F6");
@@ -147,7 +149,7 @@ namespace BrivaVan.Tests
             Assert.Equal("ScannerPage", Page);
             Assert.Equal(new[] { (10, 1002, true) }, Punches().Select(p => (p.Type, p.Employee, p.ByBadge)));
 
-            Do("scan qr 0BADBADGE");
+            Do("wait", "scan qr 0BADBADGE");
             Assert.Contains(CodeAlert(21), Shown("alert"));
             Assert.Single(Punches());
         }

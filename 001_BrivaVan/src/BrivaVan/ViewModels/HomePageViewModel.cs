@@ -647,7 +647,7 @@ namespace BrivaVan.ViewModels
             try
             {
                 var scannedDateTime = DateTime.UtcNow;
-                var diff = (LastScanDt - scannedDateTime).TotalSeconds;
+                var diff = (scannedDateTime - LastScanDt).TotalSeconds;
                 if (diff > 0 && diff <= 1) return;
                 LastScanDt = scannedDateTime;
 
@@ -726,7 +726,7 @@ namespace BrivaVan.ViewModels
             // The PIN travels in the query string. The URL is built before the null check; a null
             // PortalUrl leads only to alert 630.
             string url = _configurationManager.Config.PortalUrl + "/Account/Login" + "?fromApp=App&employeePin=" + _credentials.Pin;
-            _loggingService.Trace("Portal button tapped. URL : " + url);
+            _loggingService.Trace("Portal button tapped. URL : " + _configurationManager.Config.PortalUrl + "/Account/Login");
 
             if (_configurationManager.Config.PortalUrl != null)
             {
@@ -1130,7 +1130,7 @@ namespace BrivaVan.ViewModels
             NavigationParameters navParams = new NavigationParameters
             {
                 { "SasToken", response.ProofOfPresenceToken },
-                { "Pin", Pin },
+                { "Pin", pin },
             };
 
             await _navigationService.NavigateAsync(new Uri("app:///RootPage/PhotosUploaderPage", UriKind.Absolute), navParams);
@@ -1412,9 +1412,9 @@ namespace BrivaVan.ViewModels
         {
             var callLists = _configurationManager?.PunchResponseData?.DutyCallsReponse?.callList;
 
-            var onSiteCall = callLists.FirstOrDefault(callItem => callItem.type == 5);
+            var onSiteCall = callLists?.FirstOrDefault(callItem => callItem.type == 5);
 
-            var bookOnCall = callLists.FirstOrDefault(c => c.type == 1);
+            var bookOnCall = callLists?.FirstOrDefault(c => c.type == 1);
 
             if (onSiteCall != null && bookOnCall != null)
             {
