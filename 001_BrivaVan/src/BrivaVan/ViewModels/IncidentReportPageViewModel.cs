@@ -731,8 +731,11 @@ namespace BrivaVan.ViewModels
                     {
                         ServiceDelivery_Location location = _dataService.GetSiteLocation(currentIncident.LocationId.ToString());
 
-                        LocationTitle = location.Name;
-                        _locationId = location.Id.ToString();
+                        if (location != null)
+                        {
+                            LocationTitle = location.Name;
+                            _locationId = location.Id.ToString();
+                        }
                     }
                 }
 
@@ -834,12 +837,12 @@ namespace BrivaVan.ViewModels
                     }
 
                     // Closing is blocked while mandatory questions are unanswered; not-applicable
-                    // ones are already left out of MandatoryCount. errorOccur stays false on this
-                    // path, so the finally block still goes back or reloads, and still requests a
-                    // sync.
+                    // ones are already left out of MandatoryCount. errorOccur is set on this
+                    // path, so the finally block neither goes back, reloads nor requests a sync.
                     if (SelectedItem.StatusConstantId == (int)BrivaVanConstants.ServiceStatus.Closed && FormSummary?.MandatoryCount > 0)
                     {
                         canGoBack = false;
+                        errorOccur = true;
                         NavigateToFormsPage();
                         _alertService.DisplayNotification(_translator.GetValue("MandatoryPrompt"));
                         return;
@@ -870,6 +873,10 @@ namespace BrivaVan.ViewModels
                         _comment = string.Empty;
                         UpdatePhotoCount();
                     }
+                    else
+                    {
+                        errorOccur = true;
+                    }
 
                     _loggingService.Trace($@"Timer: {_lastTapped.ToLongTimeString()}");
 
@@ -882,6 +889,7 @@ namespace BrivaVan.ViewModels
                 }
 
                 // When click too fast
+                errorOccur = true;
                 await _alertService.DisplayAlertWithTitle(_translator.GetValue("TryAgain"));
             }
             catch (OperationCanceledException ex)
@@ -894,8 +902,8 @@ namespace BrivaVan.ViewModels
                 _activityIndicatorService.ShowLoading(false, null);
                 AlreadyHandlingTap = false;
 
-                // errorOccur is set only for a missing status or a missing title. A failed
-                // workflow result and OperationCanceledException both leave it false.
+                // errorOccur is set when validation fails, the workflow result is an error or the
+                // tap is refused. OperationCanceledException leaves it false.
                 if (errorOccur == false)
                 {
                     if (canGoBack || _isFromIncidentTypesPage)
@@ -979,9 +987,14 @@ namespace BrivaVan.ViewModels
             var baseStatus = SelectedItem.StatusConstantId;
             (GPSData gps, OperationDetail opDetailLocation) = await _locationProvider.GetLocationAsync(30).ConfigureAwait(false);
 
-            // A failed location lookup ends the save before the workflow runs. The caller then
-            // shows the error through CheckAndDisplayAlertIfError.
-            if (opDetailLocation.IsError) return new OperationResult(opDetailLocation);
+            // A failed location lookup ends the save before the workflow runs, and a new incident
+            // stays new for the next save. The caller then shows the error through
+            // CheckAndDisplayAlertIfError.
+            if (opDetailLocation.IsError)
+            {
+                if (incidentInfo.isNewSubmit) IncidentId = Guid.Empty;
+                return new OperationResult(opDetailLocation);
+            }
 
             // The placeholder goes with the photos, as the workflow expects: it counts it and
             // skips its empty path.
@@ -1024,8 +1037,9 @@ namespace BrivaVan.ViewModels
 
             };
 
-            // IncidentId is taken from the new object before the save runs. Any later save on this
-            // page therefore treats the incident as existing and reuses this Id.
+            // IncidentId is taken from the new object before the save runs. Unless the location
+            // lookup of this first save fails, any later save on this page treats the incident as
+            // existing and reuses this Id.
             if (isNew)
                 IncidentId = tempIncident.Id;
             else
@@ -1128,10 +1142,9 @@ namespace BrivaVan.ViewModels
 
         private DelegateCommand _navigateToLocationSelectionCommand;
         /// <summary>
-        /// CanExecute is re-queried only when AlreadyHandlingTap changes, not when
-        /// LocationArrowVisibility changes.
+        /// CanExecute is re-queried when AlreadyHandlingTap or LocationArrowVisibility changes.
         /// </summary>
-        public DelegateCommand NavigateToLocationSelectionCommand => _navigateToLocationSelectionCommand ?? (_navigateToLocationSelectionCommand = new DelegateCommand(CheckLocationForNavigation, () => !AlreadyHandlingTap && LocationArrowVisibility).ObservesProperty(() => AlreadyHandlingTap));
+        public DelegateCommand NavigateToLocationSelectionCommand => _navigateToLocationSelectionCommand ?? (_navigateToLocationSelectionCommand = new DelegateCommand(CheckLocationForNavigation, () => !AlreadyHandlingTap && LocationArrowVisibility).ObservesProperty(() => AlreadyHandlingTap).ObservesProperty(() => LocationArrowVisibility));
 
         async void CheckFormForNavigation()
         {
