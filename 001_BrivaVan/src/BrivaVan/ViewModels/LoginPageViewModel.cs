@@ -430,9 +430,9 @@ namespace BrivaVan.ViewModels
                 _alertService.DisplayAlertWithTitle(_translator.GetValue("AppLocked"));
                 return false;
             }
-            // Multi mode skips the PIN format check. A login already in progress (_tapped) also
-            // gets the 605 alert.
-            if (_tapped || (!pin.IsValidPin() && userMode != UserMode.Multi))
+            // Multi mode skips the PIN format check but still needs a PIN. A login already in
+            // progress (_tapped) also gets the 605 alert.
+            if (_tapped || (!pin.IsValidPin() && (userMode != UserMode.Multi || pin == null)))
             {
                 ShowAlertToUser(pin);
                 return false;
