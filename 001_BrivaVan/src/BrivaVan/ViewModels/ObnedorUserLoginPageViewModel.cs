@@ -326,7 +326,7 @@ namespace BrivaVan.ViewModels
                     {
                         // Cleared so the user has to retype the password after a rejected attempt.
                         Password = string.Empty;
-                        opDetail.ErrorMsg.Replace("Invalid Server Response", "User authentication failed");
+                        opDetail.ErrorMsg = opDetail.ErrorMsg.Replace("Invalid Server Response", "User authentication failed");
                         await _alertService.DisplayAlertUsingErrorInfo(opDetail);
                         return;
                     }
