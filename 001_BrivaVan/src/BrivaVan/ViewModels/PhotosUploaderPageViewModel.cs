@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -176,8 +177,14 @@ namespace BrivaVan.ViewModels
             // is null only when there is no path at all.
             if (!string.IsNullOrEmpty(sourcePath))
             {
-                var stream = await _fileConverter.FileToStreamAsync(sourcePath);
-                imageSource = ImageSource.FromStream(() => stream);
+                byte[] imageBytes;
+                using (var stream = await _fileConverter.FileToStreamAsync(sourcePath))
+                using (var memory = new MemoryStream())
+                {
+                    await stream.CopyToAsync(memory);
+                    imageBytes = memory.ToArray();
+                }
+                imageSource = ImageSource.FromStream(() => new MemoryStream(imageBytes));
             }
 
             _loggingService.Trace("Photo Taken : " + sourcePath);
