@@ -192,6 +192,7 @@ namespace BrivaVan.ViewModels
             AlreadyHandlingTap = true;
             if (_lastTapped < DateTime.UtcNow.AddSeconds(TAPPING_DELAY_SECONDS))
             {
+                try
                 {
                     // Stamped before sending, so a repeat tap during the send or the popup removal
                     // falls inside the 2-second window.
@@ -203,6 +204,11 @@ namespace BrivaVan.ViewModels
                     MessagingCenter.Send(this, "ExecutePortalCredentialsWorkflow",
                         (Username, Password));
                     await _popupNavigationWrapper.RemovePopupFromStackAsync();
+                }
+                catch (Exception ex)
+                {
+                    _loggingService.Warn($"OnOkButtonTapped : {ex.Message}");
+                    _loggingService.Debug($"OnOkButtonTapped : {ex.StackTrace}");
                 }
             }
 
