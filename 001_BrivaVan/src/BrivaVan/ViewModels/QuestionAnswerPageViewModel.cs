@@ -431,6 +431,7 @@ namespace BrivaVan.ViewModels
                 // photo lives only in PhotoAnswer and is not cached separately.
                 if (Form.PublishedId.HasValue)
                 {
+                    var photoQuestion = SelectedQuestion;
                     Task<OperationDetail> uploadTask = _fileUploadDownloadService.UploadFormPhoto(
                         submissionId: Form.SubmissionId,
                         publishedId: Form.PublishedId.Value,
@@ -445,14 +446,14 @@ namespace BrivaVan.ViewModels
                     {
                         if (uploadTask.Result.ErrorCode > 0)
                         {
-                            // SelectedQuestion is read when the upload finishes, not when it
-                            // starts. If the user has swiped away by then, the cache entry goes
-                            // under the question now shown.
+                            // The question is captured when the upload starts, so the cache entry
+                            // goes under the photo's own question even if the user has swiped
+                            // away.
                             _dataService.InsertCachedFormPhoto(
                                 Form.SubmissionId,
                                 Form.PublishedId.Value,
-                                SelectedQuestion.SectionId,
-                                SelectedQuestion.Id,
+                                photoQuestion.SectionId,
+                                photoQuestion.Id,
                                 imageBytes);
                         }
                     });
@@ -864,7 +865,7 @@ namespace BrivaVan.ViewModels
                 // The time is added to the date part of the value currently shown. The ToLocalTime
                 // and Date steps leave only a midnight date before the picked time is added.
                 var dateValue = DateTimeValue.Date;
-                dateValue = dateValue.ToLocalTime();
+                dateValue = dateValue.Kind == DateTimeKind.Utc ? dateValue.ToLocalTime() : dateValue;
                 dateValue = dateValue.Date;
                 if (timeValue != null)
                 {
@@ -1607,11 +1608,11 @@ namespace BrivaVan.ViewModels
             get { return _telephoneValue; }
             set
             {
-                // Null or empty input is ignored, so the telephone field cannot be cleared through
-                // this setter. Clearing goes through ClearAnswer.
+                // Null or empty input updates the field but not the answer, so the answer cannot
+                // be cleared through this setter. Clearing goes through ClearAnswer.
+                SetProperty(ref _telephoneValue, value);
                 if (!string.IsNullOrEmpty(value))
                 {
-                    SetProperty(ref _telephoneValue, value);
                     OnTelephoneChanged(SelectedQuestion.SubmissionValue, _telephoneValue);
                 }
             }
@@ -1887,6 +1888,8 @@ namespace BrivaVan.ViewModels
                 var resized = originalImage.Resize(newsize, SKBitmapResizeMethod.Lanczos3);
 
                 canvas.DrawBitmap(resized, 0, 0);
+                resized?.Dispose();
+                originalImage?.Dispose();
 
                 DrawphotoPath(canvas);
                 EnableRedoUndoVisibility();
@@ -2276,9 +2279,9 @@ namespace BrivaVan.ViewModels
                     if (AllowTimeEntry)
                     {
                         TimeFormat = SelectedQuestion?.SubmissionValue != null ? "HH:mm" : "- -:- -";
-                        // This cast assumes a non-null stored value is a DateTime. A string value,
-                        // which the DateTimeValue branch above does accept, would throw here.
-                        TimeValue = ((DateTime?)SelectedQuestion?.SubmissionValue)?.TimeOfDay ?? DateTime.UtcNow.ToLocalTime().TimeOfDay;
+                        // The time comes from DateTimeValue, which the branch above has already
+                        // built from either a string or a DateTime stored value.
+                        TimeValue = SelectedQuestion?.SubmissionValue != null ? DateTimeValue.TimeOfDay : DateTime.UtcNow.ToLocalTime().TimeOfDay;
                     }
                     break;
                 case AnswerType.Dec2:
