@@ -251,9 +251,10 @@ namespace BrivaVan.ViewModels
                 Register();
             }
 
-            finally
+            catch
             {
                 AlreadyHandlingTap = false;
+                throw;
             }
         }
 
@@ -585,6 +586,7 @@ namespace BrivaVan.ViewModels
             {
                 _loggingService.Debug("Registration process ended.");
                 _activityIndicatorService.ShowLoading(false);
+                AlreadyHandlingTap = false;
             }
         }
 
