@@ -45,6 +45,7 @@ namespace BrivaVan.ViewModels
         DateTime _finishDateTimeValue;
 
         bool _alreadyHandlingTap;
+        bool _portalAccessDenied;
         string _dateFormat;
 
         DelegateCommand _submitSearchCommand;
@@ -248,6 +249,10 @@ namespace BrivaVan.ViewModels
                 {
                     // Check the employee portal config is valid and up to date
                     await RefreshEmployeePortalCheck();
+                    if (_portalAccessDenied)
+                    {
+                        return;
+                    }
 
                     // Combines the date from the date picker with the hour and minute from the
                     // time picker. Seconds are always zero.
@@ -255,9 +260,9 @@ namespace BrivaVan.ViewModels
                                                  StartTimeValue.Hours, StartTimeValue.Minutes, 0);
                     // A start at or before now is moved to five minutes from now. For example, a
                     // start of 09:00 chosen at 09:30 becomes 09:35.
-                    if (startDate <= DateTime.UtcNow)
+                    if (startDate <= DateTime.Now)
                     {
-                        startDate = DateTime.UtcNow.AddMinutes(5);
+                        startDate = DateTime.Now.AddMinutes(5);
                     }
 
                     var finishDate = new DateTime(FinishDateTimeValue.Year, FinishDateTimeValue.Month, FinishDateTimeValue.Day,
@@ -336,6 +341,8 @@ namespace BrivaVan.ViewModels
             // Refresh once a day
             // Check the validity of the config, check if employee is valid and has appropriate rights 
 
+            _portalAccessDenied = false;
+
             // Is the Portal Config current?
             var dayAgoDt = DateTime.UtcNow.AddHours(-24);
             // DateTime.MinValue is the default when nothing is stored, so the first run always
@@ -364,6 +371,7 @@ namespace BrivaVan.ViewModels
                         !_configurationManager.PortalConfigResponseData.EmployeePortalConfig.Access.DiaryAccessFlags.HasFlag(DiaryAccessFlags.SearchForEventWork) &&
                         !_configurationManager.PortalConfigResponseData.EmployeePortalConfig.Access.DiaryAccessFlags.HasFlag(DiaryAccessFlags.SearchForDutyGiveAwayWork)))
                     {
+                        _portalAccessDenied = true;
                         await _alertService.DisplayAlertWithTitle(_translator.GetValue("NotAccessible"));
                         // Navigate back
                         await _navigationService.GoBackAsync();
