@@ -216,7 +216,17 @@ namespace BrivaVan.ViewModels
                         // Navigation is posted to the main thread because this method can run from
                         // a picker binding.
                         await Task.Run(() => Device.BeginInvokeOnMainThread(async () =>
-                            await _navigationService.NavigateAsync("app:///RootPage/HomePage")));
+                        {
+                            try
+                            {
+                                await _navigationService.NavigateAsync("app:///RootPage/HomePage");
+                            }
+                            catch (Exception ex)
+                            {
+                                _loggingService.Warn($"exception when navigating to home : {ex.Message}");
+                                _loggingService.Debug($"exception when navigating to home : {ex.StackTrace}");
+                            }
+                        }));
                     }
                     catch (Exception ex)
                     {
