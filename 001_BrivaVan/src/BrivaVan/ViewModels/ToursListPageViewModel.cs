@@ -27,6 +27,7 @@ namespace BrivaVan.ViewModels
     public class ToursListPageViewModel : BindableBase, INavigationAware
     {
         private static bool _timeStarted;
+        private static ToursListPageViewModel _timerTarget;
         private readonly IConfigurationManager _configurationManager;
         private readonly ILoggingService _loggingService;
         private readonly INavigationService _navigationService;
@@ -175,14 +176,16 @@ namespace BrivaVan.ViewModels
             if (_device.RuntimePlatform == _device.Android) return;
 
             var currentList = ToursGrouped;
+            if (currentList == null) return;
             ToursGrouped = new ObservableCollection<Utilities.Grouping<int, Tour>>(currentList);
         }
 
         private void StartScheduleTourTimer()
         {
+            _timerTarget = this;
             if (_timeStarted) return;
             _timeStarted = true;
-            _device.StartTimer(TimeSpan.FromSeconds(1), PopulateEachTourTimer);
+            _device.StartTimer(TimeSpan.FromSeconds(1), () => _timerTarget.PopulateEachTourTimer());
         }
 
         private bool PopulateEachTourTimer()
@@ -197,6 +200,7 @@ namespace BrivaVan.ViewModels
             {
                 _loggingService.Warn("Exception when populating schedule tour timer: " + ex.Message);
                 _loggingService.Debug("Exception when populating schedule tour timer : " + ex.StackTrace);
+                _timeStarted = false;
                 return false;
             }
         }
