@@ -38,7 +38,7 @@ namespace Caltemex.Obnedor.Business.FormsSchema
 
             // Interfaces are matched by simple name only, so any interface with one of these names
             // counts.
-            string[] interfaceTypes = new string[] { "IFormSubmission", "IFieldSubmission", "IFormSchema", "IFieldSchema" };
+            string[] interfaceTypes = new string[] { "IFormSchemaSubmission", "IFieldSchemaSubmission", "IFormSchema", "IFieldSchema" };
             if (_objectGraph.ContainsKey(objectType))
                 return true;
 
@@ -68,12 +68,12 @@ namespace Caltemex.Obnedor.Business.FormsSchema
             string interfaceTypename = objectType.IsInterface ? objectType.Name : _objectGraph[objectType];
             switch (interfaceTypename)
             {
-                case "IFormSubmission":
+                case "IFormSchemaSubmission":
                     _formSchemaVersion = jObject.SelectToken("schemaversion").Value<string>();
                     target = _formsSchemaFactory.GetInstance<IFormSchemaSubmission>(_formSchemaVersion);
                     break;
 
-                case "IFieldSubmission":
+                case "IFieldSchemaSubmission":
                     target = _formsSchemaFactory.GetInstance<IFieldSchemaSubmission>(_formSchemaVersion);
                     break;
 
