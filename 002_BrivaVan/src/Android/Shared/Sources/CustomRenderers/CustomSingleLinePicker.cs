@@ -33,14 +33,27 @@ namespace Android.Shared.Sources.CustomRenderers
                 var typeface = Typeface.CreateFromAsset(Context.Assets, font_name);
                 Control.Typeface = typeface;
 
-                // The cast throws unless the parent is a StackLayout. Its width is read once, at
-                // attach time.
+                // The cast throws unless the parent is a StackLayout. Its width is read at attach
+                // time if it has been measured, otherwise when its size changes.
                 StackLayout stacklayout = (StackLayout)singleLinePicker.Parent;
                 var color = Xamarin.Forms.Color.FromHex(singleLinePicker.GetUnderlineColor()).ToAndroid();
                 Control.Background.SetColorFilter(color, PorterDuff.Mode.SrcAtop);
                 // The maximum width is the parent's width less 30 pixels, so one line of text does
                 // not reach its edge.
-                Control.SetMaxWidth((int)stacklayout.Width - 30);
+                if (stacklayout.Width > 0)
+                {
+                    Control.SetMaxWidth((int)stacklayout.Width - 30);
+                }
+                else
+                {
+                    stacklayout.SizeChanged += (s, args) =>
+                    {
+                        if (stacklayout.Width > 0)
+                        {
+                            Control?.SetMaxWidth((int)stacklayout.Width - 30);
+                        }
+                    };
+                }
                 Control.SetSingleLine(true);
                 Control.SetPadding(20, 20, 20, 20);
 
