@@ -41,9 +41,10 @@ namespace Android.Shared.Sources
             // The casts to int truncate fractions, so a side can come out one pixel short.
             var resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int)newWidth, (int)newHeight, true);
 
-            // The original is recycled once the scaled copy exists, which frees its native pixel
-            // memory.
-            originalImage.Recycle();
+            // The original is recycled when the scaled copy is a separate bitmap, which frees its
+            // native pixel memory.
+            if (resizedImage != originalImage)
+                originalImage.Recycle();
 
             using (var ms = new MemoryStream())
             {
