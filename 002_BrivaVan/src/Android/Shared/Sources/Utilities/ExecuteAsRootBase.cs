@@ -20,7 +20,7 @@ namespace Android.Shared.Sources.Utilities
             try
             {
                 // Exec throws when no su binary can be run. The catch below turns that into false.
-                var suP = Runtime.GetRuntime().Exec("su");
+                var suP = global::Java.Lang.Runtime.GetRuntime().Exec("su");
                 var os = new DataOutputStream(suP.OutputStream);
                 var inputStream = new BufferedReader(new InputStreamReader(suP.InputStream));
 
