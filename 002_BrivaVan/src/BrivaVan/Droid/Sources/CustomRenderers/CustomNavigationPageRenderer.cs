@@ -102,11 +102,11 @@ namespace BrivaVan.Droid.Sources.CustomRenderers
                     {
                         string text = item.Title;
 
-                        // Removes an earlier marker and anything after it, so repeated passes give
+                        // Removes an earlier trailing marker, so repeated passes give
                         // one marker, not "Title&&".
-                        if (text.Contains(UPDATED_TEXT))
+                        if (text.EndsWith(UPDATED_TEXT, StringComparison.Ordinal))
                         {
-                            text = text.Substring(0, text.IndexOf(UPDATED_TEXT, StringComparison.Ordinal));
+                            text = text.Substring(0, text.Length - UPDATED_TEXT.Length);
                         }
                         
                         text += UPDATED_TEXT;
@@ -116,7 +116,7 @@ namespace BrivaVan.Droid.Sources.CustomRenderers
                         var spanForColour1 = new CustomTypeFaceSpan(_fontName, typeface, Color.Transparent);
                         var spanForColour2 = new CustomTypeFaceSpan(_fontName, typeface, Color.Transparent);
                         var fontSpan2 = new CustomTypeFaceSpan(_fontFamilyName, typeface2, Color.Black);
-                        var indexOfBreakingPoint = text.IndexOf(UPDATED_TEXT);
+                        var indexOfBreakingPoint = text.LastIndexOf(UPDATED_TEXT, StringComparison.Ordinal);
                         
                         // The fixed offsets assume a title at least six characters long. For
                         // "Status" plus the marker, the spans cover 0-1 black, 2-5 transparent,
@@ -161,7 +161,7 @@ namespace BrivaVan.Droid.Sources.CustomRenderers
                 // Check if there is a menu item to set
                 if(menu.NonActionItems.Count > 0)
                     // Check if the title has already been updated
-                    if (!menu.NonActionItems[0].Title.Contains(UPDATED_TEXT))
+                    if (!menu.NonActionItems[0].Title.EndsWith(UPDATED_TEXT, StringComparison.Ordinal))
                         // Trigger the setting of secondary toolbar items
                         _toDraw = true;
             }
