@@ -20,9 +20,9 @@ namespace BrivaVan.Droid.Sources.CustomRenderers
                 // only in left-to-right layouts.
                 if (et.GetCompoundDrawables()[2] != null)
                 {
-                    // RawX is a screen coordinate while Right is relative to the parent, so this
-                    // matches only when the field's parent starts at the screen's left edge.
-                    if (e.RawX >= et.Right - et.GetCompoundDrawables()[2].Bounds.Width())
+                    // GetX is relative to the field itself, so it is compared against the field's
+                    // own width regardless of where the parent sits on screen.
+                    if (e.GetX() >= et.Width - et.GetCompoundDrawables()[2].Bounds.Width())
                     {
                         et.Text = string.Empty;
 
