@@ -47,11 +47,11 @@ namespace BrivaVan.Droid.Sources.Utilities
             //Rotation is disabled and current orinetation is landscape.
             if (!IsSystemAutoRotationOn())
             {
-                // ForcePortrait itself checks auto-rotation, so while it is off this call changes
-                // nothing.
+                // ForcePortrait itself checks auto-rotation and changes nothing while it is off, so
+                // the activity is set directly.
                 if (MainActivity.CurrentActivity.RequestedOrientation != ScreenOrientation.Portrait)
                 {
-                    _orientationHandler.ForcePortrait();
+                    MainActivity.CurrentActivity.RequestedOrientation = ScreenOrientation.Portrait;
                 }
 
                 return;
