@@ -60,7 +60,7 @@ namespace BrivaVan.Data
 
         private IAutoMapper AutoMapping => _autoMapper ?? (_autoMapper = ((PrismApplicationBase)Application.Current).Container.Resolve<IAutoMapper>());
 
-        private static string Now => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff");
+        private static string Now => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 
         private int CurrentSiteId => int.Parse(Config.PunchResponseData.SiteCardId);
 

@@ -158,7 +158,7 @@ namespace BrivaVan.Models
                     return StartDate = DateTime.Now;
                 // DateTime.Parse uses the current culture; the stored text is always written with
                 // the fixed pattern below, which parses back under common cultures.
-                return DateTime.Parse(StartDate_raw);
+                return DateTime.Parse(StartDate_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -175,7 +175,7 @@ namespace BrivaVan.Models
         {
           // "HH" is the 24-hour clock; "hh" would lose the difference between morning and
           // afternoon.
-          return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Downloaded: EndDate</para>
@@ -195,7 +195,7 @@ namespace BrivaVan.Models
             {
                 if (EndDate_raw == null)
                     return null;
-                return DateTime.Parse(EndDate_raw);
+                return DateTime.Parse(EndDate_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -210,7 +210,7 @@ namespace BrivaVan.Models
         {
           if (date==null)
             return null;
-          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Evaluated: Duration</para>
@@ -299,7 +299,7 @@ namespace BrivaVan.Models
             {
                 if (TourDefinitionPreTime_raw == null)
                     return null;
-                return DateTime.Parse(TourDefinitionPreTime_raw);
+                return DateTime.Parse(TourDefinitionPreTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -311,7 +311,7 @@ namespace BrivaVan.Models
         {
           if (date==null)
             return null;
-          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Downloaded: Tour.DueTime</para>
@@ -327,7 +327,7 @@ namespace BrivaVan.Models
             {
                 if (TourDefinitionDueTime_raw == null)
                     return null;
-                return DateTime.Parse(TourDefinitionDueTime_raw);
+                return DateTime.Parse(TourDefinitionDueTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -339,7 +339,7 @@ namespace BrivaVan.Models
         {
           if (date==null)
             return null;
-          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Downloaded: Tour.PostTime</para>
@@ -355,7 +355,7 @@ namespace BrivaVan.Models
             {
                 if (TourDefinitionPostTime_raw == null)
                     return null;
-                return DateTime.Parse(TourDefinitionPostTime_raw);
+                return DateTime.Parse(TourDefinitionPostTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -367,7 +367,7 @@ namespace BrivaVan.Models
         {
           if (date==null)
             return null;
-          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         #endregion Persisted fields
@@ -602,7 +602,7 @@ namespace BrivaVan.Models
             {
                 if (StartDate_raw == null)
                     return StartDate = DateTime.Now;
-                return DateTime.Parse(StartDate_raw);
+                return DateTime.Parse(StartDate_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -612,7 +612,7 @@ namespace BrivaVan.Models
         }
         public static string StartDate_ConvertToString(DateTime date)
         {
-          return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Downloaded: EndDate</para>
@@ -628,7 +628,7 @@ namespace BrivaVan.Models
             {
                 if (EndDate_raw == null)
                     return null;
-                return DateTime.Parse(EndDate_raw);
+                return DateTime.Parse(EndDate_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -640,7 +640,7 @@ namespace BrivaVan.Models
         {
           if (date==null)
             return null;
-          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+          return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// <para>Evaluated: Duration</para>

@@ -50,7 +50,7 @@ namespace BrivaVan.Models
                 }
                 // Parses with the current culture. The stored text uses the fixed format from
                 // LastUpdated_ConvertToString.
-                return System.DateTime.Parse(this.LastUpdated_raw);
+                return System.DateTime.Parse(this.LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -61,7 +61,7 @@ namespace BrivaVan.Models
         public  static string LastUpdated_ConvertToString(System.DateTime date)
         {
             // Millisecond precision with a 24-hour clock, for example "2000-01-02 13:04:05.006".
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -154,7 +154,7 @@ public System.DateTime LastUpdated
         {
             return LastUpdated = System.DateTime.Now;
         }
-        return System.DateTime.Parse(this.LastUpdated_raw);
+        return System.DateTime.Parse(this.LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
     }
     set
     {
@@ -164,7 +164,7 @@ public System.DateTime LastUpdated
 
 public static string LastUpdated_ConvertToString(System.DateTime date)
 {
-    return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+    return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 }
 
         public override string ToString()

@@ -106,7 +106,7 @@ namespace BrivaVan.Models
 		{
 			// the returned property will be converted from it's raw elements
 			// thus, it allows the property to be a DateTime property!
-			get { return LastUpdated_raw == null ? LastUpdated = DateTime.Now : DateTime.Parse(LastUpdated_raw); }
+			get { return LastUpdated_raw == null ? LastUpdated = DateTime.Now : DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture); }
 
 				// we map the incoming value into the private raw equivalent, this way
 				// we store DateTime into it's raw components
@@ -126,7 +126,7 @@ namespace BrivaVan.Models
 		{
 			// Parsed back with DateTime.Parse, which follows the current culture; this sortable
 			// layout reads back the same way in common cultures.
-			return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+			return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		// define a property

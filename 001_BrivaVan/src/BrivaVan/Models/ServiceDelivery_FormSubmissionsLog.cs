@@ -110,7 +110,7 @@ namespace BrivaVan.Models
                 if (LogDateTime_raw == null) {
                     return LogDateTime = DateTime.Now;
                 } else {
-                    return DateTime.Parse(LogDateTime_raw); 
+                    return DateTime.Parse(LogDateTime_raw, System.Globalization.CultureInfo.InvariantCulture); 
                 }
             }
             set { SetProperty<System.String>(this.LogDateTime_raw, LogDateTime_ConvertToString(value),
@@ -123,7 +123,7 @@ namespace BrivaVan.Models
         /// order.
         /// </summary>
         public static string LogDateTime_ConvertToString(DateTime date) {
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); 
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); 
         }
         
         public static string LogDateTime_PropertyName = "LogDateTime";

@@ -171,7 +171,7 @@ namespace BrivaVan.Models
 		{
 			// the returned property will be converted from it's raw elements
 			// thus, it allows the property to be a DateTime property!
-			get { return StartDate_raw == null ? StartDate = DateTime.Now : DateTime.Parse(StartDate_raw); }
+			get { return StartDate_raw == null ? StartDate = DateTime.Now : DateTime.Parse(StartDate_raw, System.Globalization.CultureInfo.InvariantCulture); }
 
 				// we map the incoming value into the private raw equivalent, this way
 				// we store DateTime into it's raw components
@@ -188,7 +188,7 @@ namespace BrivaVan.Models
 		/// </summary>
 		static public string StartDate_ConvertToString(DateTime date)
 		{
-			return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+			return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		// define a property
@@ -199,7 +199,7 @@ namespace BrivaVan.Models
 		{
 			// the returned property will be converted from it's raw elements
 			// thus, it allows the property to be a DateTime property!
-			get { return EndDate_raw == null ? null : new DateTime?(DateTime.Parse(EndDate_raw)); }
+			get { return EndDate_raw == null ? null : new DateTime?(DateTime.Parse(EndDate_raw, System.Globalization.CultureInfo.InvariantCulture)); }
 
 				// we map the incoming value into the private raw equivalent, this way
 				// we store DateTime into it's raw components
@@ -216,7 +216,7 @@ namespace BrivaVan.Models
 		static public string EndDate_ConvertToString(DateTime? date)
 		{
 			if (!date.HasValue) return null;
-			return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+			return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		// define a property

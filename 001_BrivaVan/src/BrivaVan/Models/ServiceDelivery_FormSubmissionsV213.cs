@@ -167,7 +167,7 @@ namespace BrivaVan.Models
                     return StartDate = DateTime.Now;
                 } else {
                     // Parsing relies on the fixed format written by StartDate_ConvertToString.
-                    return DateTime.Parse(StartDate_raw); 
+                    return DateTime.Parse(StartDate_raw, System.Globalization.CultureInfo.InvariantCulture); 
                 }
             }
             set { SetProperty<System.String>(this.StartDate_raw, StartDate_ConvertToString(value),
@@ -180,7 +180,7 @@ namespace BrivaVan.Models
         /// 2:05:09.1234567 PM is stored as "… 14:05:09.123".
         /// </summary>
         public static string StartDate_ConvertToString(DateTime date) {
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); 
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); 
         }
         
         public static string StartDate_PropertyName = "StartDate";
@@ -197,7 +197,7 @@ namespace BrivaVan.Models
                 if (EndDate_raw == null) {
                     return null;
                 } else {
-                    return DateTime.Parse(EndDate_raw); 
+                    return DateTime.Parse(EndDate_raw, System.Globalization.CultureInfo.InvariantCulture); 
                 }
             }
             set { SetProperty<System.String>(this.EndDate_raw, EndDate_ConvertToString(value),
@@ -210,7 +210,7 @@ namespace BrivaVan.Models
         /// </summary>
         public static string EndDate_ConvertToString(DateTime? date) {
             if (!date.HasValue) return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff"); 
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); 
         }
         
         public static string EndDate_PropertyName = "EndDate";

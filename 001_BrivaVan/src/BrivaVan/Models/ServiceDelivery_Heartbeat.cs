@@ -143,7 +143,7 @@ namespace BrivaVan.Models
                 if (LastUpdated_raw == null) {
                     return LastUpdated = DateTime.Now;
                 } else {
-                    return DateTime.Parse(LastUpdated_raw); 
+                    return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture); 
                 }
             }
             set { SetProperty<System.String>(this.LastUpdated_raw, LastUpdated_ConvertToString(value),
@@ -155,7 +155,7 @@ namespace BrivaVan.Models
         /// Keeps millisecond precision and drops finer ticks and DateTimeKind.
         /// </summary>
         public static string LastUpdated_ConvertToString(DateTime date) {
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); 
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); 
         }
         
         public static string LastUpdated_PropertyName = "LastUpdated";

@@ -83,7 +83,7 @@ namespace BrivaVan.Models
 				if (LastUpdated_raw == null) { return (LastUpdated = DateTime.Now); }
 				// Parsing follows the current culture; strings written by
 				// LastUpdated_ConvertToString are sortable and fixed in layout.
-				return DateTime.Parse(LastUpdated_raw);
+				return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
 			} 
 			set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), val => LastUpdated_raw = val, LastUpdated_PropertyName);} 
 		}

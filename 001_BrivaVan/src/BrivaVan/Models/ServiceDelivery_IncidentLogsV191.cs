@@ -71,7 +71,7 @@ namespace BrivaVan.Models
 				// An unset timestamp is set to local now on first read.
 				if (LastUpdated_raw == null) { return (LastUpdated = DateTime.Now); }
 				// Parsing uses the current culture.
-				return DateTime.Parse(LastUpdated_raw);
+				return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
 			} 
 			set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), val => LastUpdated_raw = val, LastUpdated_PropertyName);} 
 		}

@@ -83,13 +83,13 @@ namespace BrivaVan.Models
         {
             // A missing timestamp is set to the current local time on first read. The text is
             // parsed with the current culture.
-            get { if (LastUpdated_raw == null) { return (LastUpdated = System.DateTime.Now); } return System.DateTime.Parse(LastUpdated_raw); }
+            get { if (LastUpdated_raw == null) { return (LastUpdated = System.DateTime.Now); } return System.DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture); }
             set { base.SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), (x) => LastUpdated_raw = x, LastUpdated_PropertyName); }
         }
         /// <summary>
         /// The stored text keeps milliseconds only: 10:15:30.1234567 is stored as 10:15:30.123.
         /// </summary>
-        public static string LastUpdated_ConvertToString(System.DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string LastUpdated_ConvertToString(System.DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
         public static string LastUpdated_PropertyName = "LastUpdated";
         
         private bool Image_private = false;

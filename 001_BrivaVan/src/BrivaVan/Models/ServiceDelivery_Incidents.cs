@@ -94,7 +94,7 @@ namespace BrivaVan.Models
 				// An unset timestamp becomes local now on first read.
 				if (LastUpdated_raw == null) { return (LastUpdated = DateTime.Now); }
 				// Parsing follows the current culture.
-				return DateTime.Parse(LastUpdated_raw);
+				return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
 			} 
 			set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), val => LastUpdated_raw = val, LastUpdated_PropertyName);} 
 		}

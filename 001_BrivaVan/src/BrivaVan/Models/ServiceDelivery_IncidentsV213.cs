@@ -85,7 +85,7 @@ namespace BrivaVan.Models
         {
             // A null LastUpdated_raw is filled with the current local time on first read, because
             // the column is NotNull.
-            get { if (LastUpdated_raw == null) { return (LastUpdated = System.DateTime.Now); } return System.DateTime.Parse(LastUpdated_raw); }
+            get { if (LastUpdated_raw == null) { return (LastUpdated = System.DateTime.Now); } return System.DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture); }
             set { base.SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), (x) => LastUpdated_raw = x, LastUpdated_PropertyName); }
         }
         /// <summary>
@@ -93,7 +93,7 @@ namespace BrivaVan.Models
         /// 10:15:30.123. Comparing a round-tripped value with the original can therefore differ by
         /// under one millisecond.
         /// </summary>
-        public static string LastUpdated_ConvertToString(System.DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string LastUpdated_ConvertToString(System.DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
         public static string LastUpdated_PropertyName = "LastUpdated";
         
         private string Title_private = null;

@@ -70,7 +70,7 @@ namespace BrivaVan.Models
 				// When there is no stored text, reading the value sets it to the current local
 				// time and keeps it. Later reads return that time, not a new Now.
 				if (LastUpdated_raw == null) return LastUpdated = System.DateTime.Now;
-				else return System.DateTime.Parse(LastUpdated_raw);				}
+				else return System.DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);				}
 			set {
 				SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), val => LastUpdated_raw = val, LastUpdated_PropertyName);
 			}
@@ -82,7 +82,7 @@ namespace BrivaVan.Models
 		/// </summary>
 		public static string LastUpdated_ConvertToString(System.DateTime date)
 			{
-				return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+				return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 			}
 		#endregion //properties
 		

@@ -52,7 +52,7 @@ namespace BrivaVan.Models
 				// A missing date reads as the current local time and is then stored, so a fresh
 				// row is effective from the moment it is first read.
 				if (EffectiveDate_raw == null) return EffectiveDate = System.DateTime.Now;
-				else return System.DateTime.Parse(EffectiveDate_raw);				}
+				else return System.DateTime.Parse(EffectiveDate_raw, System.Globalization.CultureInfo.InvariantCulture);				}
 			set {
 				SetProperty(EffectiveDate_raw, EffectiveDate_ConvertToString(value), val => EffectiveDate_raw = val, EffectiveDate_PropertyName);
 			}
@@ -63,7 +63,7 @@ namespace BrivaVan.Models
 		/// </summary>
 		public static string EffectiveDate_ConvertToString(System.DateTime date)
 			{
-				return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+				return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 			}
 		
 		[NotNull]

@@ -46,14 +46,14 @@ namespace BrivaVan.Models
             // Reading with no stored value writes DateTime.Now into the raw column, so a get can
             // change the row. Parsing uses the current culture, and DateTime.Parse throws on text
             // it can't read.
-            get { return EffectiveDate_raw == null ? (EffectiveDate = DateTime.Now) : DateTime.Parse(EffectiveDate_raw);  }
+            get { return EffectiveDate_raw == null ? (EffectiveDate = DateTime.Now) : DateTime.Parse(EffectiveDate_raw, System.Globalization.CultureInfo.InvariantCulture);  }
             set { SetProperty(EffectiveDate_raw, EffectiveDate_ConvertToString(value), value_ => EffectiveDate_raw = value_, EffectiveDate_PropertyName); }
         }
         /// <summary>
         /// Fixed sortable format with milliseconds, for example 2020-03-01 08:05:09.120. The
         /// DateTimeKind is not stored, so reading it back gives local-style values.
         /// </summary>
-        public static string EffectiveDate_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string EffectiveDate_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
         int UserId_private;
         public static string UserId_PropertyName = "UserId";
         [NotNull, Column("UserId")]
@@ -68,10 +68,10 @@ namespace BrivaVan.Models
         [Ignore]
         public DateTime LastUpdated {
             // A null raw value is replaced by the current time on first read.
-            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw);  }
+            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);  }
             set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), value_ => LastUpdated_raw = value_, LastUpdated_PropertyName); }
         }
-        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
 
         /// <summary>
         /// Dates are written back in their stored format, so this output round-trips with the

@@ -49,13 +49,13 @@ namespace BrivaVan.Models
         public DateTime LastUpdated {
             // A missing stored value is filled with DateTime.Now on first read, which alters the
             // row. A malformed value makes DateTime.Parse throw.
-            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw);  }
+            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);  }
             set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), value_ => LastUpdated_raw = value_, LastUpdated_PropertyName); }
         }
         /// <summary>
         /// Stored as text like 2020-03-01 08:05:09.120, without time zone.
         /// </summary>
-        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
 
         /// <summary>
         /// Name.ToString throws if Name is null, so rows must be fully loaded before this is

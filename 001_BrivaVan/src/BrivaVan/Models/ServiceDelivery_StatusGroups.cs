@@ -40,13 +40,13 @@ namespace BrivaVan.Models
         public DateTime LastUpdated {
             // Reading with an empty stored value stamps the current time into the raw column.
             // Malformed text throws on parse.
-            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw);  }
+            get { return LastUpdated_raw == null ? (LastUpdated = DateTime.Now) : DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);  }
             set { SetProperty(LastUpdated_raw, LastUpdated_ConvertToString(value), value_ => LastUpdated_raw = value_, LastUpdated_PropertyName); }
         }
         /// <summary>
         /// Text format with millisecond precision and no time zone.
         /// </summary>
-        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string LastUpdated_ConvertToString(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture); }
 
         /// <summary>
         /// Name must be non-null here, otherwise ToString throws.

@@ -211,7 +211,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(PreTime_raw);
+				return DateTime.Parse(PreTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -226,7 +226,7 @@ namespace BrivaVan.Models
 		/// </summary>
 		public static String PreTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String PreTime_PropertyName = "PreTime";
@@ -243,7 +243,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(DueTime_raw);
+				return DateTime.Parse(DueTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -253,7 +253,7 @@ namespace BrivaVan.Models
 
 		public static String DueTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String DueTime_PropertyName = "DueTime";
@@ -270,7 +270,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(PostTime_raw);
+				return DateTime.Parse(PostTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -280,7 +280,7 @@ namespace BrivaVan.Models
 
 		public static String PostTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String PostTime_PropertyName = "PostTime";
@@ -605,7 +605,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(PreTime_raw);
+				return DateTime.Parse(PreTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -615,7 +615,7 @@ namespace BrivaVan.Models
 
 		public static String PreTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String PreTime_PropertyName = "PreTime";
@@ -632,7 +632,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(DueTime_raw);
+				return DateTime.Parse(DueTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -642,7 +642,7 @@ namespace BrivaVan.Models
 
 		public static String DueTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String DueTime_PropertyName = "DueTime";
@@ -659,7 +659,7 @@ namespace BrivaVan.Models
 				{
 					return null;
 				}
-				return DateTime.Parse(PostTime_raw);
+				return DateTime.Parse(PostTime_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -669,7 +669,7 @@ namespace BrivaVan.Models
 
 		public static String PostTime_ConvertToString(DateTime? date)
 		{
-			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff")) : null;
+			return date.HasValue ? String.Concat(date?.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)) : null;
 		}
 
 		public static String PostTime_PropertyName = "PostTime";

@@ -139,7 +139,7 @@ namespace BrivaVan.Models
                 // DateTime.Parse uses the current culture, so the stored text must stay in the
                 // fixed "yyyy-MM-dd HH:mm:ss.fff" shape that the setter writes; unparsable text in
                 // the column throws here on every read.
-                return DateTime.Parse(this.PreTime_raw);
+                return DateTime.Parse(this.PreTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -158,7 +158,7 @@ namespace BrivaVan.Models
             // A custom format string with only digit fields, dashes, spaces, colons and the dot
             // gives the same text under any culture, since the separators are literals rather than
             // culture placeholders.
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         public static string PreTime_PropertyName = "PreTime";
 
@@ -172,7 +172,7 @@ namespace BrivaVan.Models
             {
                 if (this.DueTime_raw == null)
                     return null;
-                return DateTime.Parse(this.DueTime_raw);
+                return DateTime.Parse(this.DueTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -187,7 +187,7 @@ namespace BrivaVan.Models
         {
             if (!date.HasValue)
                 return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         public static string DueTime_PropertyName = "DueTime";
 
@@ -201,7 +201,7 @@ namespace BrivaVan.Models
             {
                 if (this.PostTime_raw == null)
                     return null;
-                return DateTime.Parse(this.PostTime_raw);
+                return DateTime.Parse(this.PostTime_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -216,7 +216,7 @@ namespace BrivaVan.Models
         {
             if (!date.HasValue)
                 return null;
-            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         public static string PostTime_PropertyName = "PostTime";
 

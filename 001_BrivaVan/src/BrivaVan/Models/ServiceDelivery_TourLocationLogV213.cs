@@ -101,7 +101,7 @@ namespace BrivaVan.Models {
 				}
 				// Parsing depends on culture, so it must stay in step with the fixed write format
 				// below.
-				return DateTime.Parse(LastUpdated_raw);
+				return DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			set {
 				this.SetProperty(this.LastUpdated_raw, LastUpdated_ConvertToString(value), (val) => LastUpdated_raw = val, LastUpdated_PropertyName);
@@ -111,7 +111,7 @@ namespace BrivaVan.Models {
 		public static string LastUpdated_ConvertToString(System.DateTime date) {
 			// The format must stay the same as in ServiceDelivery_TourLocationLog so that rows
 			// written by either class parse.
-			return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+			return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 		}
 		private bool Visited_private;
 		[SQLite.NotNull, SQLite.Column("Visited")]

@@ -126,7 +126,7 @@ namespace BrivaVan.Models
                 if (LastUpdated_raw == null)
                     return LastUpdated = System.DateTime.Now;
 
-                return System.DateTime.Parse(LastUpdated_raw);
+                return System.DateTime.Parse(LastUpdated_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -141,7 +141,7 @@ namespace BrivaVan.Models
         /// </summary>
         public static string LastUpdated_ConvertToString(DateTime date)
         {
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         
         

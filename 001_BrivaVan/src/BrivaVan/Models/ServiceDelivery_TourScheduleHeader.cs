@@ -86,7 +86,7 @@ namespace BrivaVan.Models
 				// A missing start date becomes the current local time on first read and stays that
 				// way after.
 				if (StartDate_raw == null) return StartDate = System.DateTime.Now;
-				else return System.DateTime.Parse(StartDate_raw);				}
+				else return System.DateTime.Parse(StartDate_raw, System.Globalization.CultureInfo.InvariantCulture);				}
 			set {
 				SetProperty(StartDate_raw, StartDate_ConvertToString(value), val => StartDate_raw = val, StartDate_PropertyName);
 			}
@@ -98,7 +98,7 @@ namespace BrivaVan.Models
 		/// </summary>
 		public static string StartDate_ConvertToString(System.DateTime date)
 			{
-				return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+				return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 			}
 		#endregion //properties
 		

@@ -127,7 +127,7 @@ namespace BrivaVan.Models
                 if (Timestamp_raw == null)
                     return Timestamp = System.DateTime.Now;
 
-                return System.DateTime.Parse(Timestamp_raw);
+                return System.DateTime.Parse(Timestamp_raw, System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -141,7 +141,7 @@ namespace BrivaVan.Models
         /// </summary>
         public static string Timestamp_ConvertToString(DateTime date)
         {
-            return date.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return date.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
         
         
