@@ -229,6 +229,22 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
+        public void A_new_report_whose_location_fix_fails_stays_open_and_is_saved_as_new_on_the_next_try()
+        {
+            Duty();
+            Do("tap MoreTapped", "tap IncidentTypes 3", "set SubjectLine Smoke");
+            _host.Geolocator.IsGeolocationEnabled = false;
+            Do("tap SubmitButtonTapped", "wait 1", "answer OK");
+            Assert.Equal("IncidentReportPage", Page);
+
+            _host.Geolocator.IsGeolocationEnabled = true;
+            // A save within five seconds of the last one is refused as a double tap.
+            Assert.Contains(Text("Saved"), Do("wait 5", "tap SubmitButtonTapped", "wait 1"));
+            using var site = DeviceSite();
+            Assert.Equal(1, site.ExecuteScalar<int>("SELECT COUNT(*) FROM ServiceDelivery_Incidents WHERE EmployeeId = 1001 AND Title = 'Smoke'"));
+        }
+
+        [Fact]
         public void A_tile_starts_a_report_with_no_open_incident_opens_the_one_open_and_lists_more()
         {
             DutyPageGridItem Tile(int open) => new DutyPageGridItem { Id = 7, Type = ServiceType.Incident, ExistingIncidentsCount = open };
