@@ -10,6 +10,6 @@ namespace BrivaVan.Interfaces
         /// locId is required even for a new location, and isUpdate chooses between insert and
         /// update.
         /// </summary>
-        OperationResult Execute(string locName, string locNotes, LocationType locType, LocationTagType tagType, string tagCode, Guid? parendId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isActive, bool isUpdate);
+        OperationResult Execute(string locName, string locNotes, LocationType locType, LocationTagType tagType, string tagCode, Guid? parentId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isInactive, bool isUpdate);
     }
 }

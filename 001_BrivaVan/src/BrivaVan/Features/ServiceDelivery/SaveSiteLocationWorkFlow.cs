@@ -68,13 +68,13 @@ namespace BrivaVan.Features.ServiceDelivery
 		}
 
 		private ServiceDelivery_Location CreateSiteLocation(string locName, string locNotes, LocationType locType, LocationTagType tagType,
-			string tagCode, Guid? parentId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isActive)
+			string tagCode, Guid? parentId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isInactive)
 		{
 			// An empty tag code is stored as null so blank and missing codes look the same.
 			return new ServiceDelivery_Location
 			{
 				TagCode = string.IsNullOrEmpty(tagCode) ? null : tagCode,
-				Inactive = isActive,
+				Inactive = isInactive,
 				TypeId = locType?.Id,
 				ParentId = parentId,
 				SiteId = _configurationManager.SiteDetailsResponseData.Id,
@@ -89,9 +89,9 @@ namespace BrivaVan.Features.ServiceDelivery
 		}
 
 		public OperationResult Execute(string locName, string locNotes, LocationType locType, LocationTagType tagType,
-			string tagCode, Guid? parentId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isActive, bool isUpdate)
+			string tagCode, Guid? parentId, Guid locId, double? gpsLatitude, double? gpsLongitude, bool isTourPoint, bool isInactive, bool isUpdate)
 		{
-			var siteLocation = CreateSiteLocation(locName, locNotes, locType, tagType, tagCode, parentId, locId, gpsLatitude, gpsLongitude, isTourPoint, isActive);
+			var siteLocation = CreateSiteLocation(locName, locNotes, locType, tagType, tagCode, parentId, locId, gpsLatitude, gpsLongitude, isTourPoint, isInactive);
 
 			if (!SaveLocation(siteLocation, isUpdate))
 			{
