@@ -16,7 +16,7 @@ using ZXing.Net.Mobile.Forms;
 
 namespace BrivaVan.Host
 {
-    /// <summary>The typed commands (PLAN.md, "The host"): each does what the user would do on the phone.</summary>
+    /// <summary>The typed commands: each does what the user would do on the phone.</summary>
     public sealed class CommandRunner
     {
         private const BindingFlags Public = BindingFlags.Public | BindingFlags.Instance;
