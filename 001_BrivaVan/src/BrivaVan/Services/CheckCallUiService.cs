@@ -28,7 +28,7 @@ namespace BrivaVan.Services
             if (_configurationManager.PunchResponseData?.DutyCallsReponse?.callList != null)
             {
                 var nextCallList = _configurationManager.PunchResponseData.DutyCallsReponse.callList
-                   .Where(a => a.postTime.ToUniversalTime() > DateTime.UtcNow && a.type == 2 && (!a.actualTime.HasValue || a.actualTime.HasValue && a.actualTime < Constants.MINDATE_ONE_DAY))
+                   .Where(a => a.postTime.ToUniversalTime() > DateTime.UtcNow && a.type == (int)CallType.CheckCall && (!a.actualTime.HasValue || a.actualTime.HasValue && a.actualTime < Constants.MINDATE_ONE_DAY))
                    .OrderBy(a => a.operationalTime)
                    .FirstOrDefault();
 

@@ -1399,7 +1399,7 @@ namespace BrivaVan.ViewModels
         private bool PreviousIsBookOff()
         {
             var bookOffCall = _configurationManager?.PunchResponseData?.DutyCallsReponse?.callList?
-                              .FirstOrDefault(callItem => callItem.type == 3 && callItem.actualTime.HasValue);
+                              .FirstOrDefault(callItem => callItem.type == (int)CallType.BookOff && callItem.actualTime.HasValue);
 
             return bookOffCall != null;
         }
@@ -1412,9 +1412,9 @@ namespace BrivaVan.ViewModels
         {
             var callLists = _configurationManager?.PunchResponseData?.DutyCallsReponse?.callList;
 
-            var onSiteCall = callLists?.FirstOrDefault(callItem => callItem.type == 5);
+            var onSiteCall = callLists?.FirstOrDefault(callItem => callItem.type == (int)CallType.OnSite);
 
-            var bookOnCall = callLists?.FirstOrDefault(c => c.type == 1);
+            var bookOnCall = callLists?.FirstOrDefault(c => c.type == (int)CallType.BookOn);
 
             if (onSiteCall != null && bookOnCall != null)
             {
@@ -1641,8 +1641,8 @@ namespace BrivaVan.ViewModels
 
             if (callLists != null)
             {
-                var bookOffCall = callLists.FirstOrDefault(callItem => callItem.type == 3);
-                var offSiteCall = callLists.FirstOrDefault(c => c.type == 6);
+                var bookOffCall = callLists.FirstOrDefault(callItem => callItem.type == (int)CallType.BookOff);
+                var offSiteCall = callLists.FirstOrDefault(c => c.type == (int)CallType.OffSite);
 
                 if (bookOffCall != null && (offSiteCall == null || (!bookOffCall.actualTime.HasValue && DateTime.UtcNow < bookOffCall.postTime.ToUniversalTime())))
                 {
@@ -1687,14 +1687,14 @@ namespace BrivaVan.ViewModels
         {
             var isLateBooking = false;
 
-            var bookOnCallInResponse = jsonResponseObject?.DutyCallsReponse?.callList?.FirstOrDefault(callItem => callItem.type == 1);
+            var bookOnCallInResponse = jsonResponseObject?.DutyCallsReponse?.callList?.FirstOrDefault(callItem => callItem.type == (int)CallType.BookOn);
             if (bookOnCallInResponse != null)
             {
                 isLateBooking = DateTime.UtcNow > bookOnCallInResponse.postTime.ToUniversalTime();
             }
 
-            var punchDataOnSiteCallInResponse = jsonResponseObject?.DutyCallsReponse?.callList.FirstOrDefault(callItem => callItem.type == 5);
-            var cachedOnSiteCall = _configurationManager?.PunchResponseData?.DutyCallsReponse?.callList?.FirstOrDefault(callItem => callItem.type == 5 && callItem.actualTime.HasValue);
+            var punchDataOnSiteCallInResponse = jsonResponseObject?.DutyCallsReponse?.callList.FirstOrDefault(callItem => callItem.type == (int)CallType.OnSite);
+            var cachedOnSiteCall = _configurationManager?.PunchResponseData?.DutyCallsReponse?.callList?.FirstOrDefault(callItem => callItem.type == (int)CallType.OnSite && callItem.actualTime.HasValue);
 
             if (isLateBooking)
             {
@@ -1775,10 +1775,10 @@ namespace BrivaVan.ViewModels
         private void PassCachedOnSiteActualTimeToNewPunchData(PunchResponseData oldPunchData, PunchResponseData newPunchData)
         {
             var cachedOnSiteCall = oldPunchData?.DutyCallsReponse?.callList
-                                    .FirstOrDefault(callItem => callItem.type == 5);
+                                    .FirstOrDefault(callItem => callItem.type == (int)CallType.OnSite);
 
             var currentOnSiteCall = newPunchData?.DutyCallsReponse?.callList
-                                                       .FirstOrDefault(callItem => callItem.type == 5);
+                                                       .FirstOrDefault(callItem => callItem.type == (int)CallType.OnSite);
 
             if (cachedOnSiteCall != null)
             {
