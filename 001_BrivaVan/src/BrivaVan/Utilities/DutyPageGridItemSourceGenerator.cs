@@ -80,7 +80,7 @@ namespace BrivaVan.Utilities
                 var latestScheduleAuditColor = GetLatestScheduleTourColor(availableAudits);
                 var auditItem = new DutyPageGridItem()
                 {
-                    ExistingIncidentsCount = inProgressAuditCount == 0 ? 0 : inProgressAuditCount,
+                    ExistingIncidentsCount = inProgressAuditCount,
                     DataItems = availableAudits.OfType<object>().ToList(),
                     Icon = "icon-signup",
                     Name = _translator.GetValue("Audits"),
@@ -161,7 +161,7 @@ namespace BrivaVan.Utilities
                 var latestScheduleTourColor = GetLatestScheduleTourColor(availableTours);
                 var tourItem = new DutyPageGridItem()
                 {
-                    ExistingIncidentsCount = inProgressToursCount == 0 ? 0 : inProgressToursCount,
+                    ExistingIncidentsCount = inProgressToursCount,
                     DataItems = availableTours.OfType<object>().ToList(),
                     Icon = "icon-steps",
                     Name = _translator.GetValue("Tours"),

@@ -53,7 +53,7 @@ namespace BrivaVan.ViewModels
         /// Background task that fills gridItems; OnNavigatingTo starts it before OnNavigatedTo
         /// chains a continuation onto it, so it must be set before SetDutyPageItemsInView runs.
         /// </summary>
-        private Task t1;
+        private Task _gridItemsTask;
         private System.Collections.Generic.List<DutyPageGridItem> gridItems;
         private bool _isSyncButtonEnabled;
         private DelegateCommand _syncDbCommand;
@@ -286,7 +286,7 @@ namespace BrivaVan.ViewModels
         /// </summary>
         private void GetDutyPageItems()
         {
-            t1 = Task.Factory.StartNew(() =>
+            _gridItemsTask = Task.Factory.StartNew(() =>
             {
                 gridItems = _dutyPageGridItemSourceGenerator.GetDutyPageGridItems(int.Parse(_punchResponseData.SiteCardId), true);
             });
@@ -296,7 +296,7 @@ namespace BrivaVan.ViewModels
         {
             // The continuation only publishes items when the task ran without fault, so on a fault
             // the grid keeps its old contents.
-            t1.ContinueWith(t =>
+            _gridItemsTask.ContinueWith(t =>
             {
                 if (t.IsCompleted && !t.IsFaulted)
                 {
@@ -313,7 +313,7 @@ namespace BrivaVan.ViewModels
 
         /// <summary>
         /// Tables are created and the grid load is started before OnNavigatedTo, which depends on
-        /// t1 existing.
+        /// _gridItemsTask existing.
         /// </summary>
         public void OnNavigatingTo(INavigationParameters parameters)
         {

@@ -532,7 +532,7 @@ namespace BrivaVan.ViewModels
                     // current selection.
                     Form.SelectedQuestion = filteredQuestionItems != null ? filteredQuestionItems.FirstOrDefault() : SelectedQuestion;
                     navParams.Add("FormItem", Form);
-                    navParams.Add("QuestionItems", filteredQuestionItems == null ? null : filteredQuestionItems);
+                    navParams.Add("QuestionItems", filteredQuestionItems);
                     await _navigationService.NavigateAsync("QuestionAnswerPage", navParams).ConfigureAwait(true);
                 }
             }

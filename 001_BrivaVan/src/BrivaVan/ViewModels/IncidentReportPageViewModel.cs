@@ -942,7 +942,7 @@ namespace BrivaVan.ViewModels
                 }
             });
 
-            PhotoCount = PhotoCount = _photosList.Count(a => !string.IsNullOrEmpty(a.PhotoPath));
+            PhotoCount = _photosList.Count(a => !string.IsNullOrEmpty(a.PhotoPath));
 
             // If nothing remains, the list is replaced with a single placeholder, as the
             // constructor does.
