@@ -64,8 +64,8 @@ namespace BrivaVan.Utilities
                 AddFormGridItem(items);
             }
 
-            // Icon colours are applied after all tiles are collected, so only tour tiles keep the
-            // colour chosen earlier.
+            // Icon colours are applied after all tiles are collected, so only tour and audit tiles
+            // keep the colour chosen earlier.
             return DutyPageGridItems(_configurationManager.Config.ThemeColours.BackgroundContrast, siteId, isDutyPage, items);
         }
 
@@ -80,7 +80,7 @@ namespace BrivaVan.Utilities
                 var latestScheduleAuditColor = GetLatestScheduleTourColor(availableAudits);
                 var auditItem = new DutyPageGridItem()
                 {
-                    ExistingIncidentsCount = inProgressAuditCount == 0 ? 0 : inProgressAuditCount,
+                    ExistingIncidentsCount = inProgressAuditCount,
                     DataItems = availableAudits.OfType<object>().ToList(),
                     Icon = "icon-signup",
                     Name = _translator.GetValue("Audits"),
@@ -120,9 +120,9 @@ namespace BrivaVan.Utilities
             items.AddRange(dutyPageItems);
             items = items.Select(c =>
             {
-                // Every other tile, audits included, gets iconColor in place of any colour set
+                // Every tile other than tours and audits gets iconColor in place of any colour set
                 // earlier.
-                if (c.Type != ServiceType.Tour)
+                if (c.Type != ServiceType.Tour && c.Type != ServiceType.Audit)
                 {
                     c.GridItemIconColour = iconColor;
                 }
@@ -161,7 +161,7 @@ namespace BrivaVan.Utilities
                 var latestScheduleTourColor = GetLatestScheduleTourColor(availableTours);
                 var tourItem = new DutyPageGridItem()
                 {
-                    ExistingIncidentsCount = inProgressToursCount == 0 ? 0 : inProgressToursCount,
+                    ExistingIncidentsCount = inProgressToursCount,
                     DataItems = availableTours.OfType<object>().ToList(),
                     Icon = "icon-steps",
                     Name = _translator.GetValue("Tours"),
