@@ -166,7 +166,7 @@ namespace BrivaVan.Tests
         }
 
         [Fact]
-        public void A_colour_applied_on_the_theme_page_is_used_by_the_theme_and_kept_and_the_log_goes_by_mail()
+        public void A_colour_applied_on_the_theme_page_is_used_by_the_theme_and_kept_and_the_config_goes_by_mail()
         {
             SignInOnMultiDevice();
             Do("set SinEntry 100234", "tap Save");
