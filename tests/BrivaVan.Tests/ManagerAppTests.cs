@@ -109,6 +109,8 @@ namespace BrivaVan.Tests
         [Fact]
         public void Sign_in_opens_the_maintenance_menu()
         {
+            // The toolbar's picker (iOS), opened and left without a choice, leaves sign-in enabled.
+            Do("tap DisplayToolBarPicker");
             SignIn();
 
             Assert.Equal("MaintanenceSelectionPage", Page);

@@ -168,6 +168,10 @@ namespace BrivaVan.Tests
         public void A_patrol_starts_pauses_resumes_and_stops_with_a_reason_and_the_back_end_gets_it()
         {
             Tour("Night patrol");
+            // A start without a location fix leaves the tour as it was, so the next tap starts it.
+            _host.Geolocator.IsGeolocationEnabled = false;
+            Do("tap StartOrPauseTour", "answer OK");
+            _host.Geolocator.IsGeolocationEnabled = true;
             Do("tap StartOrPauseTour");
             Assert.Contains(Text("InvalidCode"), Do("scan nfc 0BADBADBAD"));
             Do("tap StartOrPauseTour");
@@ -265,6 +269,9 @@ namespace BrivaVan.Tests
             Tile(3);
             Do("tap AuditsGrouped 1");
             Assert.Equal("AuditPage", Page);
+            _host.Geolocator.IsGeolocationEnabled = false;
+            Do("tap StartOrPauseTour", "answer OK");
+            _host.Geolocator.IsGeolocationEnabled = true;
             Do("tap StartOrPauseTour");
             WaitFor(() => ViewModel<AuditPageViewModel>().StopButtonVisibility);
             Scan("Fire exit east");

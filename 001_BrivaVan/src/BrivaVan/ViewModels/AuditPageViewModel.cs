@@ -1043,10 +1043,7 @@ namespace BrivaVan.ViewModels
                     return;
                 }
 
-                // The state change is applied to the tour before the location and GPS checks
-                // below.
                 var nextTourState = tourStopped ? TourState.Completed : GetNextTourStateId();
-                var serviceDeliveryTour = GetUpdatedTourForStateChange(_selectedTour, nextTourState);
 
                 if (gpsData is null)
                 {
@@ -1058,6 +1055,9 @@ namespace BrivaVan.ViewModels
                     }
                     gpsData = locationInfo.Item1;
                 }
+
+                // The state change is applied to the tour after the location check above.
+                var serviceDeliveryTour = GetUpdatedTourForStateChange(_selectedTour, nextTourState);
 
                 var notvistedLocations = SelectedFailureReason != null ? GetNotVisitedTourLocations() : null;
                 var result = await SaveTourWorkflow(gpsData, serviceDeliveryTour, nextTourState, SelectedFailureReason?.Id, _comments, notvistedLocations);

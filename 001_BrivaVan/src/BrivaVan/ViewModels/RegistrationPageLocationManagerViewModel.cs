@@ -90,11 +90,12 @@ namespace BrivaVan.ViewModels
 
         private void DisplayToolbarPickeriOS()
         {
-            // Stays set until OnNavigatedTo or Authenticate clears it. Both commands remain
-            // disabled until then.
+            // The flag is cleared once Focus is queued, so a picker dismissed without a choice
+            // leaves both commands enabled.
             AlreadyHandlingTap = true;
             // Focus is set on the main thread because it changes the UI.
             _device.BeginInvokeOnMainThread(() => { pickeriOS.Focus(); });
+            AlreadyHandlingTap = false;
         }
 
         /// <summary>

@@ -1148,10 +1148,6 @@ namespace BrivaVan.ViewModels
                 }
 
                 var nextTourState = tourStopped ? TourState.Completed : GetNextTourStateId();
-                // The new state is written onto _selectedTour here, before the location fix and
-                // the save. A GPS error, a failed save or an exception therefore leaves the cached
-                // tour in the new state.
-                var serviceDeliveryTour = GetUpdatedTourForStateChange(_selectedTour, nextTourState);
 
                 if (gpsData == null)
                 {
@@ -1164,6 +1160,11 @@ namespace BrivaVan.ViewModels
                     }
                     gpsData = locationData;
                 }
+
+                // The new state is written onto _selectedTour here, after the location fix and
+                // before the save. A failed save or an exception therefore leaves the cached tour
+                // in the new state.
+                var serviceDeliveryTour = GetUpdatedTourForStateChange(_selectedTour, nextTourState);
 
                 // Without a failure reason the not visited locations are left unchanged
                 var notVistedTourLocations = SelectedFailureReason != null ? GetNotVisitedTourLocations() : null;

@@ -69,12 +69,12 @@ namespace Android.Shared.Sources.Utilities
                 string providerName = locationManager.GetBestProvider(locationCritera, false);
 
                 // The listener registration asks for updates every 5000 ms with no minimum
-                // distance.
+                // distance, and is removed once the last known fix is read.
                 locationManager.RequestLocationUpdates(providerName, checkFrequency, 0, this);
                 Android.Locations.Location location = locationManager.GetLastKnownLocation(providerName);
+                locationManager.RemoveUpdates(this);
                 if (location != null)
                 {
-                    locationManager.RemoveUpdates(this);
                     return location.IsFromMockProvider;
                 }
             }

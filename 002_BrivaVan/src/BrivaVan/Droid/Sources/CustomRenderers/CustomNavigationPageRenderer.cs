@@ -118,12 +118,13 @@ namespace BrivaVan.Droid.Sources.CustomRenderers
                         var fontSpan2 = new CustomTypeFaceSpan(_fontFamilyName, typeface2, Color.Black);
                         var indexOfBreakingPoint = text.LastIndexOf(UPDATED_TEXT, StringComparison.Ordinal);
                         
-                        // The fixed offsets assume a title at least six characters long. For
-                        // "Status" plus the marker, the spans cover 0-1 black, 2-5 transparent,
-                        // 6-6 second font, then the marker transparent.
+                        // The fixed offsets stop at the marker, so a title shorter than six
+                        // characters gets shorter or empty spans. For "Status" plus the marker,
+                        // the spans cover 0-1 black, 2-5 transparent, 6-6 second font, then the
+                        // marker transparent.
                         SS.SetSpan(fontSpan, 0, 1, SpanTypes.InclusiveInclusive);
-                        SS.SetSpan(spanForColour1, 2, 5, SpanTypes.InclusiveInclusive);
-                        SS.SetSpan(fontSpan2, 6, indexOfBreakingPoint, SpanTypes.InclusiveInclusive);
+                        SS.SetSpan(spanForColour1, Math.Min(2, indexOfBreakingPoint), Math.Min(5, indexOfBreakingPoint), SpanTypes.InclusiveInclusive);
+                        SS.SetSpan(fontSpan2, Math.Min(6, indexOfBreakingPoint), indexOfBreakingPoint, SpanTypes.InclusiveInclusive);
                         // The marker itself is drawn transparent, so it tags the title without
                         // showing.
                         SS.SetSpan(spanForColour2, indexOfBreakingPoint, SS.Length(), SpanTypes.InclusiveInclusive);
